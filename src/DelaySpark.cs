@@ -1,0 +1,141 @@
+using UnityEngine;
+
+/// <summary>
+/// Spark that grows in, aims at the nearest player, then fires a fan of nine projectiles and
+/// bursts.
+/// </summary>
+public class DelaySpark : FPBaseObject
+{
+	public static int classID;
+
+	[Header("Projectile Settings")]
+	public string faction;
+
+	public float launchDelay;
+
+	public float launchSpeed;
+
+	public FPHitBox hbTouch;
+
+	public RuntimeAnimatorController childAnimator;
+
+	private float launchAngle;
+
+	private int launchCount;
+
+	[HideInInspector]
+	public FPBaseObject parentObject;
+
+	[HideInInspector]
+	public bool collision;
+
+	[HideInInspector]
+	public Animator animator;
+
+	private float launchTimer;
+
+	[Header("Sfx Settings")]
+	public float soundRange;
+
+	private bool playSounds;
+
+	public AudioClip sfxShoot;
+
+	public AudioClip sfxExplode;
+
+	private void Start()
+	{
+		animator = GetComponent<Animator>();
+		base.Start();
+		classID = FPStage.RegisterObjectType(base.gameObject, GetType().Name, 32);
+		objectID = classID;
+	}
+
+	public override void ObjectCreated()
+	{
+		activationMode = FPActivationMode.ALWAYS_ACTIVE;
+		collision = false;
+		launchTimer = 0f;
+		velocity.x = 0f;
+		velocity.y = 0f;
+		scale = new Vector3(0f, 0f, 1f);
+		launchCount = 0;
+	}
+
+	private void Update()
+	{
+		if (launchTimer < launchDelay)
+		{
+			launchTimer += FPStage.deltaTime;
+			// Scales from 0 to 1 over launchDelay; a zero delay skips this branch entirely.
+			scale = new Vector3(Mathf.Min(launchTimer * (1f / launchDelay), 1f), Mathf.Min(launchTimer * (1f / launchDelay), 1f), 1f);
+		}
+		else
+		{
+			launchTimer += FPStage.deltaTime;
+			// Fires while the timer's remainder modulo 6 is under 1, usually once per 6 units; a
+			// large frame step could skip a shot or double one.
+			if (Mathf.Repeat(launchTimer, 6f) < 1f)
+			{
+				ProjectileBasic projectileBasic = (ProjectileBasic)FPStage.CreateStageObject(ProjectileBasic.classID, position.x, position.y);
+				projectileBasic.animatorController = childAnimator;
+				projectileBasic.animator = projectileBasic.GetComponent<Animator>();
+				projectileBasic.animator.runtimeAnimatorController = projectileBasic.animatorController;
+				// launchAngle is in radians, but the 80 is added without conversion, while each
+				// shot turns by 40 degrees.
+				projectileBasic.velocity.x = Mathf.Cos(launchAngle + 80f + MathF4.Deg2Rad * ((float)launchCount * -40f)) * launchSpeed;
+				projectileBasic.velocity.y = Mathf.Sin(launchAngle + 80f + MathF4.Deg2Rad * ((float)launchCount * -40f)) * launchSpeed;
+				projectileBasic.explodeType = FPExplodeType.WHITEBURST;
+				projectileBasic.parentObject = this;
+				projectileBasic.faction = faction;
+				launchCount++;
+				FPAudio.PlaySfx(sfxShoot);
+			}
+			else if (launchCount >= 9)
+			{
+				CreateExplosion();
+				FPStage.DestroyStageObject(this);
+				if (playSounds)
+				{
+					FPAudio.PlaySfx(sfxExplode);
+				}
+			}
+		}
+		if (position.x >= FPCamera.stageCamera.left - soundRange && position.x <= FPCamera.stageCamera.right + soundRange && position.y <= FPCamera.stageCamera.top + soundRange && position.y >= FPCamera.stageCamera.bottom - soundRange)
+		{
+			playSounds = true;
+		}
+		else
+		{
+			playSounds = false;
+		}
+		FPBaseObject obj = null;
+		float num = 10000f;
+		while (FPStage.ForEach(FPPlayer.classID, ref obj))
+		{
+			FPPlayer fPPlayer = (FPPlayer)obj;
+			// "Nearest" means smallest horizontal distance; the aim is fixed once the delay ends.
+			float num2 = Mathf.Abs(obj.position.x - position.x);
+			if (num2 < num)
+			{
+				num = num2;
+				if (launchTimer < launchDelay)
+				{
+					launchAngle = Mathf.Atan2(fPPlayer.position.y - position.y, fPPlayer.position.x - position.x);
+					velocity.x = Mathf.Cos(launchAngle) * launchSpeed;
+					velocity.y = Mathf.Sin(launchAngle) * launchSpeed;
+				}
+			}
+			if (FPCollision.CheckOOBB(this, hbTouch, obj, fPPlayer.hbTouch) && fPPlayer.invincibilityTime <= 0f)
+			{
+				fPPlayer.healthDamage += 0.5f;
+				fPPlayer.hurtKnockbackX = velocity.x * 0.6f;
+			}
+		}
+	}
+
+	private void CreateExplosion()
+	{
+		FPStage.CreateStageObject(WhiteBurst.classID, position.x, position.y);
+	}
+}

@@ -1,0 +1,76 @@
+using UnityEngine;
+
+/// <summary>
+/// A zone that moves every player overlapping it by pushVelocity per frame.
+/// </summary>
+public class FPPusher : FPBaseObject
+{
+	public static int classID = 0;
+
+	[Header("Pusher Settings")]
+	public FPHitBox hbTouch;
+	public Vector2 pushVelocity;
+
+	void Start()
+	{
+		base.Start();
+		classID = FPStage.RegisterObjectType( gameObject, GetType().Name, 0 );
+		// All pushers share the registered type id.
+		objectID = (int)classID;
+	}
+
+	/// <summary>
+	/// Draws the touch box in the editor as a grey fill with a white outline.
+	/// </summary>
+	void OnDrawGizmos()
+	{
+		Vector3 v, v2;
+		v.z = v2.z = 0;
+
+		if(hbTouch.visible)
+		{
+			Gizmos.color = new Color(0.75f, 0.75f, 0.75f, 0.5f);
+			Gizmos.DrawCube(transform.position, new Vector3(hbTouch.right - hbTouch.left, hbTouch.top - hbTouch.bottom, 1.0f));
+
+			Gizmos.color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
+
+			v.x = transform.position.x + hbTouch.left;
+			v2.x = transform.position.x + hbTouch.right;
+			v.y = v2.y = transform.position.y + hbTouch.top;
+			Gizmos.DrawLine(v, v2);
+
+			v.x = transform.position.x + hbTouch.left;
+			v2.x = transform.position.x + hbTouch.right;
+			v.y = v2.y = transform.position.y + hbTouch.bottom;
+			Gizmos.DrawLine(v, v2);
+
+			v.x = v2.x = transform.position.x + hbTouch.left;
+			v.y = transform.position.y + hbTouch.top;
+			v2.y = transform.position.y + hbTouch.bottom;
+			Gizmos.DrawLine(v, v2);
+
+			v.x = v2.x = transform.position.x + hbTouch.right;
+			v.y = transform.position.y + hbTouch.top;
+			v2.y = transform.position.y + hbTouch.bottom;
+			Gizmos.DrawLine(v, v2);
+		}
+	}
+
+	void Update ()
+	{
+		FPBaseObject baseObject = null;
+
+		while(FPStage.ForEach(FPPlayer.classID, ref baseObject))
+		{
+			FPPlayer player = (FPPlayer)baseObject;
+
+			if(FPCollision.CheckAABB(this, hbTouch, baseObject, player.hbTouch))
+			{
+				// Position is moved directly, so velocity and ground speed stay untouched and the
+				// push adds on top of the player's own movement.
+				player.position.x +=  pushVelocity.x * FPStage.deltaTime;
+				player.position.y +=  pushVelocity.y * FPStage.deltaTime;
+			}
+		}
+	}
+}

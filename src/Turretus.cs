@@ -1,0 +1,326 @@
+using System;
+using UnityEngine;
+
+public class Turretus : FPBaseEnemy
+{
+	/// <summary>
+	/// Counts up to 100 before the first shot, so starting at 40 makes the first volley come after
+	/// 60 ticks instead of 100.
+	/// </summary>
+	private float shootTimer = 40f;
+	public static int classID;
+	private float flashTime;
+	private bool flashing;
+	public float shotVelocityX = 7f;
+	public float shotVelocityY = 6f;
+	private bool hasShot;
+
+	[HideInInspector]
+	public Animator animator;
+
+	[Header("Turretus Settings")]
+	public RuntimeAnimatorController projectileAnimator;
+
+	[Header("Sfx Settings")]
+	public AudioClip sfxShoot;
+	public AudioClip sfxProjectileHit;
+	public AudioClip sfxKO;
+	public AudioClip sfxExplode;
+
+	[Header("Debris Sprites")]
+	public Sprite[] debrisSprites = new Sprite[4];
+
+	private Renderer render;
+
+	private void OnDrawGizmosSelected()
+	{
+		Vector3 result = default(Vector3);
+		result.z = 0f;
+		Vector3 result2 = default(Vector3);
+		result2.z = 0f;
+		if (hbWeakpoint.visible)
+		{
+			Gizmos.color = new Color(0.75f, 0f, 0f, 1f);
+			result.x = base.transform.position.x + hbWeakpoint.left;
+			result2.x = base.transform.position.x + hbWeakpoint.right;
+			result.y = base.transform.position.y + hbWeakpoint.top;
+			result2.y = base.transform.position.y + hbWeakpoint.top;
+			Gizmos.DrawLine(result, result2);
+			result.x = base.transform.position.x + hbWeakpoint.left;
+			result2.x = base.transform.position.x + hbWeakpoint.right;
+			result.y = base.transform.position.y + hbWeakpoint.bottom;
+			result2.y = base.transform.position.y + hbWeakpoint.bottom;
+			Gizmos.DrawLine(result, result2);
+			result.x = base.transform.position.x + hbWeakpoint.left;
+			result2.x = base.transform.position.x + hbWeakpoint.left;
+			result.y = base.transform.position.y + hbWeakpoint.top;
+			result2.y = base.transform.position.y + hbWeakpoint.bottom;
+			Gizmos.DrawLine(result, result2);
+			result.x = base.transform.position.x + hbWeakpoint.right;
+			result2.x = base.transform.position.x + hbWeakpoint.right;
+			result.y = base.transform.position.y + hbWeakpoint.top;
+			result2.y = base.transform.position.y + hbWeakpoint.bottom;
+			Gizmos.DrawLine(result, result2);
+		}
+	}
+
+	private void Start()
+	{
+		state = State_Default;
+		animator = GetComponent<Animator>();
+		// Cached once here; ShaderUpdate swaps the material on this renderer.
+		render = GetComponentInParent<Renderer>();
+		base.Start();
+		// classID is static and gets overwritten by each instance's Start, so every Turretus
+		// shares the one registered type id.
+		classID = FPStage.RegisterObjectType(base.gameObject, GetType().Name, 0);
+		objectID = classID;
+	}
+
+	private void Update()
+	{
+		if (invincibility > 0f)
+		{
+			invincibility -= FPStage.deltaTime;
+		}
+		// Each state runs its own damage check and material flash, so a null state also stops
+		// taking hits.
+		if (state != null)
+		{
+			state();
+		}
+		if (direction == FPDirection.FACING_LEFT)
+		{
+			scale.x = -1f;
+		}
+		else
+		{
+			scale.x = 1f;
+		}
+	}
+
+	private void InteractWithObjects()
+	{
+		// Result codes used here: 1 is a plain hit, 2 is a knockout and 4 is a freeze. Any other
+		// value changes nothing.
+		int num = DamageCheck();
+		if (num == 1)
+		{
+			flashTime = 2f;
+		}
+		else if (num == 2)
+		{
+			flashTime = 2f;
+			FPAudio.PlaySfx(sfxKO);
+			state = State_Death;
+			// Stays active off screen so the falling body can still reach terrain and be removed.
+			activationMode = FPActivationMode.ALWAYS_ACTIVE;
+			invincibility = 20f;
+		}
+		else if (num == 4)
+		{
+			// Health is set back to 1 so the frozen foe survives until it is hit again.
+			health = 1f;
+			state = State_Frozen;
+			animator.speed = 0f;
+		}
+	}
+
+	private void ShaderUpdate()
+	{
+		if (this != null)
+		{
+			// The renderer is fetched again before each swap, so the material is only changed
+			// while one is still there.
+			if (flashTime > 0f && GetComponentInParent<Renderer>() != null)
+			{
+				flashTime -= FPStage.deltaTime;
+				if (!flashing)
+				{
+					render.material = FPResources.material[1];
+					flashing = true;
+				}
+			}
+			else if (flashing && GetComponentInParent<Renderer>() != null)
+			{
+				render.material = FPResources.material[0];
+				flashing = false;
+			}
+		}
+	}
+
+	private void State_Default()
+	{
+		FPBaseObject target = null;
+		float num = 10000f;
+		// Only horizontal distance counts, so the turret faces whichever player is nearest along
+		// x, whatever the height.
+		while (FPStage.ForEach(FPPlayer.classID, out target))
+		{
+			float num2 = Mathf.Abs(target.position.x - position.x);
+			// While frozen the loop skips every player and the facing stays as it was.
+			if (frozen)
+			{
+				continue;
+			}
+			if (num2 < num)
+			{
+				num = num2;
+				if (target.position.x < position.x)
+				{
+					direction = FPDirection.FACING_LEFT;
+				}
+				else
+				{
+					direction = FPDirection.FACING_RIGHT;
+				}
+			}
+		}
+		shootTimer += FPStage.deltaTime;
+		// 100 ticks of idling between volleys; the timer is reset here so that State_Shooting
+		// counts from zero.
+		if (shootTimer > 100f)
+		{
+			shootTimer = 0f;
+			hasShot = false;
+			animator.Play("Shooting");
+			state = State_Shooting;
+		}
+		InteractWithObjects();
+		ShaderUpdate();
+	}
+
+	private void State_Shooting()
+	{
+		shootTimer += FPStage.deltaTime;
+		// hasShot allows one projectile per volley, fired 22.5 ticks into the animation.
+		if (!hasShot && shootTimer > 22.5f)
+		{
+			// Spawned 16 units up and 32 units out on the facing side, so the shot begins ahead of
+			// the barrel.
+			ProjectileBasic projectileBasic = (ProjectileBasic)FPStage.CreateStageObject(ProjectileBasic.classID, position.x, position.y + 16f);
+			projectileBasic.animatorController = projectileAnimator;
+			projectileBasic.animator = projectileBasic.GetComponent<Animator>();
+			projectileBasic.animator.runtimeAnimatorController = projectileBasic.animatorController;
+			projectileBasic.direction = direction;
+			projectileBasic.angle = 0f;
+			projectileBasic.velocity.y = shotVelocityY;
+			projectileBasic.explodeType = FPExplodeType.EXPLOSION;
+			projectileBasic.sfxExplode = sfxProjectileHit;
+			projectileBasic.parentObject = this;
+			projectileBasic.faction = faction;
+			if (direction == FPDirection.FACING_LEFT)
+			{
+				projectileBasic.position.x -= 32f;
+				projectileBasic.velocity.x = 0f - shotVelocityX;
+			}
+			else
+			{
+				projectileBasic.position.x += 32f;
+				projectileBasic.velocity.x = shotVelocityX;
+			}
+			FPAudio.PlaySfx(sfxShoot);
+			hasShot = true;
+		}
+		// The shooting phase lasts 45 ticks, then control returns to State_Default with the timer
+		// at zero.
+		if (shootTimer > 45f)
+		{
+			shootTimer = 0f;
+			animator.Play("Default");
+			state = State_Default;
+		}
+		InteractWithObjects();
+		ShaderUpdate();
+	}
+
+	private void State_Frozen()
+	{
+		// The ice blocks are built only once, on the first frozen tick, so that they are not
+		// created again on later ticks.
+		if (!frozen && freezeTimer > 0f)
+		{
+			iceBlockBack = UnityEngine.Object.Instantiate(FPResources.childSprite[1]);
+			iceBlockBack.parentObject = this;
+			iceBlockBack.yOffset = 6f;
+			iceBlock = UnityEngine.Object.Instantiate(FPResources.childSprite[0]);
+			iceBlock.parentObject = this;
+			iceBlock.yOffset = 6f;
+			iceBlock.GetComponent<SpriteRenderer>().sortingOrder = 3;
+			frozen = true;
+		}
+		InteractWithObjects();
+		ShaderUpdate();
+	}
+
+	private void State_Death()
+	{
+		// Falls under gravity of 0.3 per tick while spinning, until the 24-unit terrain circle
+		// touches ground.
+		velocity.y -= 0.3f * FPStage.deltaTime;
+		position.x += velocity.x * FPStage.deltaTime;
+		position.y += velocity.y * FPStage.deltaTime;
+		angle -= deathSpinSpeed;
+		int num = DamageCheck();
+		if (num == 2)
+		{
+			flashTime = 2f;
+			FPAudio.PlaySfx(sfxKO);
+			frozen = false;
+		}
+		else if (num == 4)
+		{
+			health = 1f;
+			state = State_Frozen;
+			animator.speed = 0f;
+		}
+		if (FPCollision.CheckTerrainCircle(this, 24f))
+		{
+			// Shuffles the debris sprites in place by swapping each slot with a random slot at or
+			// after it, which changes their order in the inspector array for later deaths.
+			for (int i = 0; i < debrisSprites.Length; i++)
+			{
+				Sprite sprite = debrisSprites[i];
+				int num2 = UnityEngine.Random.Range(i, debrisSprites.Length);
+				debrisSprites[i] = debrisSprites[num2];
+				debrisSprites[num2] = sprite;
+			}
+			for (int j = 0; j < debrisSprites.Length; j++)
+			{
+				Action_Debris(j);
+			}
+			Action_ReleaseCrystals();
+			FPStage.CreateStageObject(Explosion.classID, position.x, position.y);
+			FPStage.DestroyStageObject(this);
+			FPAudio.PlaySfx(sfxExplode);
+		}
+		ShaderUpdate();
+	}
+
+	private void Action_ReleaseCrystals()
+	{
+		// Three crystals are thrown at 55, 90 and 125 degrees with speed 5, so they spread up and
+		// out in a fan.
+		for (float num = 55f; num <= 125f; num += 35f)
+		{
+			ItemCrystal itemCrystal = (ItemCrystal)FPStage.CreateStageObject(ItemCrystal.classID, position.x, position.y);
+			itemCrystal.state = itemCrystal.State_Released;
+			itemCrystal.velocity.x = Mathf.Cos(num * ((float)Math.PI / 180f)) * 5f;
+			itemCrystal.velocity.y = Mathf.Sin(num * ((float)Math.PI / 180f)) * 5f;
+		}
+	}
+
+	private void Action_Debris(int sprite)
+	{
+		Debris obj = (Debris)FPStage.CreateStageObject(Debris.classID, position.x, position.y);
+		// The bases for 4 sprites are -6, -2, 2 and 6, so the pieces fan from left to right, plus
+		// a random jitter of ±8.
+		obj.velocity.x = UnityEngine.Random.Range(-8f, 8f) - 8f + ((float)sprite + 0.5f) * (16f / (float)debrisSprites.Length);
+		// Faster sideways pieces are thrown less high. A piece with x speed 8 loses 6 from its
+		// upward speed of 8 to 20.
+		obj.velocity.y = UnityEngine.Random.Range(8f, 20f) - Mathf.Abs(obj.velocity.x) * 0.75f;
+		obj.gravityStrength = -0.7f;
+		obj.debrisSprite = debrisSprites[sprite];
+		obj.playSound = true;
+	}
+}

@@ -1,0 +1,180 @@
+using IDHash = System.Int32;
+
+using System;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+/// <summary>
+/// A bobbing water column that pushes overlapping players and MeteorRollers upward and spawns
+/// splashes on them each frame.
+/// </summary>
+public class WaterFountain : FPBaseObject
+{
+    private void OnDrawGizmosSelected()
+    {
+        Vector3 p1; p1.z = 0;
+        Vector3 p2; p2.z = 0;
+
+        if (hbTouch.visible)
+        {
+            Gizmos.color = new Color(0.0f, 0f, 0.75f, 1.0f);
+
+            p1.x = transform.position.x + hbTouch.left;
+            p2.x = transform.position.x + hbTouch.right;
+            p1.y = transform.position.y + hbTouch.top;
+            p2.y = transform.position.y + hbTouch.top;
+            Gizmos.DrawLine(p1, p2);
+
+            p1.x = transform.position.x + hbTouch.left;
+            p2.x = transform.position.x + hbTouch.right;
+            p1.y = transform.position.y + hbTouch.bottom;
+            p2.y = transform.position.y + hbTouch.bottom;
+            Gizmos.DrawLine(p1, p2);
+
+            p1.x = transform.position.x + hbTouch.left;
+            p2.x = transform.position.x + hbTouch.left;
+            p1.y = transform.position.y + hbTouch.top;
+            p2.y = transform.position.y + hbTouch.bottom;
+            Gizmos.DrawLine(p1, p2);
+
+            p1.x = transform.position.x + hbTouch.right;
+            p2.x = transform.position.x + hbTouch.right;
+            p1.y = transform.position.y + hbTouch.top;
+            p2.y = transform.position.y + hbTouch.bottom;
+            Gizmos.DrawLine(p1, p2);
+        }
+    }
+
+    public static IDHash classID;
+
+    [Header("Fountain Settings")]
+    public FPChildSprite backSprite;
+    public float hoverSpeed;
+    public float hoverHeight;
+    public float hoverAngleOffset;
+    public float fountainStrength;
+    public float fountainMaxVelocity;
+    public FPHitBox hbTouch;
+
+    [Header("Sfx Settings")]
+    public AudioClip    sfxSplash;
+
+    [HideInInspector]
+    public bool spawnParticles;
+
+    private float startY;
+
+    private void Start()
+    {
+        // The bob is measured from the placed height, so startY must be captured before anything
+        // moves the object.
+        startY = transform.position.y;
+        if (backSprite != null)
+        {
+            // Replaces the prefab reference with a fresh instance attached to this object.
+            backSprite = Instantiate(backSprite);
+            backSprite.parentObject = this;
+        }
+
+        base.Start();
+        classID = FPStage.RegisterObjectType(gameObject, GetType().Name);
+        objectID = classID;
+    }
+
+    private void Update()
+    {
+        FPBaseObject go = null;
+
+        // The offset is wrapped at 360 degrees to keep the float small. Sin is periodic, so the
+        // motion stays smooth.
+        position.y = startY + Mathf.Sin(0.0174532925f * hoverAngleOffset) * hoverHeight;
+        hoverAngleOffset += hoverSpeed * FPStage.deltaTime;
+        if (hoverAngleOffset >= 360)
+            hoverAngleOffset -= 360;
+
+        while (FPStage.ForEach(FPPlayer.classID, ref go))
+        {
+            FPPlayer p = (FPPlayer)go;
+
+            if (FPCollision.CheckAABB(this, hbTouch, go, p.hbTouch))
+            {
+                // Air animations are switched to Spring so a player who enters mid-jump shows the
+                // lifted pose.
+                if (p.currentAnimation == "Jumping" ||
+                    p.currentAnimation == "DoubleJump" ||
+                    p.currentAnimation == "Pounce" ||
+                    p.currentAnimation == "Floating")
+                    p.SetPlayerAnimation("Spring");
+
+                // Compares delegates by target and method, so this matches only when the player is
+                // in the second dive-kick state.
+                if (p.state == new FPObjectState(p.State_Lilac_DivekickPt2))
+                {
+                    p.state = new FPObjectState(p.State_InAir);
+                    p.SetPlayerAnimation("Spring");
+                }
+
+                p.jumpReleaseFlag = false;
+                p.jumpAbilityFlag = false;
+                p.boostCount = 0;
+                // A grounded player is lifted off with their ground speed carried into horizontal
+                // velocity, so they don't lose momentum.
+                if (p.onGround)
+                {
+                    p.angle = 0;
+                    p.velocity.x = p.groundVel;
+                    p.onGround = false;
+                }
+
+                // The push is only applied below the cap, so the final step can overshoot
+                // fountainMaxVelocity by up to fountainStrength.
+                if (p.velocity.y < fountainMaxVelocity)
+                    p.velocity.y += fountainStrength;
+
+                { // Spawn Particles
+                    float xSpawn = UnityEngine.Random.Range(-15f, 15f);
+                    float ySpawn = UnityEngine.Random.Range(-20f, 30f);
+                    TinySplash obj = (TinySplash)FPStage.CreateStageObject(TinySplash.classID, p.position.x + xSpawn, p.position.y + ySpawn);
+                    // Splashes are parented to the player and keep their offset, so they follow
+                    // the player.
+                    obj.parentObject = p;
+                    obj.velocity.x = xSpawn * .5f;
+                    obj.velocity.y = ySpawn * .2f + 1f;
+                    obj.xOffset = xSpawn;
+                    obj.yOffset = ySpawn;
+                }
+            }
+        }
+
+
+        go = null;
+        while (FPStage.ForEach(MeteorRoller.classID, ref go))
+        {
+            MeteorRoller p = (MeteorRoller)go;
+
+            if (FPCollision.CheckAABB(this, hbTouch, go, p.hbWeakpoint))
+            {
+                if (p.onGround)
+                {
+                    p.angle = 0;
+                    p.velocity.x = p.groundVel;
+                    p.onGround = false;
+                }
+
+                // Rollers are clamped exactly, and at half the player cap.
+                p.velocity.y = Mathf.Min(p.velocity.y + fountainStrength, fountainMaxVelocity * 0.5f);
+
+                { // Spawn Particles
+                    float xSpawn = UnityEngine.Random.Range(-15f, 15f);
+                    float ySpawn = UnityEngine.Random.Range(-20f, 30f);
+                    TinySplash obj = (TinySplash)FPStage.CreateStageObject(TinySplash.classID, p.position.x + xSpawn, p.position.y + ySpawn);
+                    obj.parentObject = p;
+                    obj.velocity.x = xSpawn * .5f;
+                    obj.velocity.y = ySpawn * .2f + 1f;
+                    obj.xOffset = xSpawn;
+                    obj.yOffset = ySpawn;
+                }
+            }
+        }
+    }
+}
