@@ -214,7 +214,7 @@ public class Jawdrop : FPBase360Enemy
         // Results from DamageCheck: 1 is a hit that flashes, 2 is defeat, 3 is a block, 4 is
         // freezing; any other value does nothing.
         byte id;
-        id = DamageCheck();
+        id = (byte)DamageCheck();
 
         switch (id)
         {

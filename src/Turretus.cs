@@ -155,7 +155,7 @@ public class Turretus : FPBaseEnemy
 		float num = 10000f;
 		// Only horizontal distance counts, so the turret faces whichever player is nearest along
 		// x, whatever the height.
-		while (FPStage.ForEach(FPPlayer.classID, out target))
+		while (FPStage.ForEach(FPPlayer.classID, ref target))
 		{
 			float num2 = Mathf.Abs(target.position.x - position.x);
 			// While frozen the loop skips every player and the facing stays as it was.

@@ -174,7 +174,7 @@ public class WoodHopper : FPBase360Enemy
 	{
 		FPBaseObject target = null;
 		float num = 10000f;
-		while (FPStage.ForEach(FPPlayer.classID, out target))
+		while (FPStage.ForEach(FPPlayer.classID, ref target))
 		{
 			float num2 = Mathf.Abs(target.position.x - position.x);
 			if (num2 < num)
@@ -337,7 +337,7 @@ public class WoodHopper : FPBase360Enemy
 			{
 				angle = 10f;
 			}
-			while (FPStage.ForEach(FPPlayer.classID, out target))
+			while (FPStage.ForEach(FPPlayer.classID, ref target))
 			{
 				FPPlayer fPPlayer = (FPPlayer)target;
 				if (FPCollision.CheckOOBB(this, hbAttack, target, fPPlayer.hbTouch) && fPPlayer.invincibilityTime <= 0f)

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// The stage HUD.
+/// </summary>
+public class FPHudMaster : MonoBehaviour
+{
+	public int state;
+}

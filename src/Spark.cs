@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class Spark : FPBaseObject
+{
+	public static int classID = -1;
+
+	void Start()
+	{
+		base.Start();
+		classID = FPStage.RegisterObjectType(gameObject, GetType().Name, 64);
+		objectID = classID;
+	}
+}
