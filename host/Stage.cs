@@ -594,7 +594,7 @@ public sealed class Stage
             return null;
         }
         t = Nullable.GetUnderlyingType(t) ?? t;
-        if (raw.StartsWith("@")) return Ref(l, Unquote(raw.Substring(1)), t, check);
+        if (raw.StartsWith("@") && ElementType(t) == null) return Ref(l, Unquote(raw.Substring(1)), t, check);
         string s = Unquote(raw);
         if (t == typeof(string)) return s;
         if (t == typeof(bool))
