@@ -331,7 +331,8 @@ public sealed class Stage
 
     void CheckName(Line l, string name)
     {
-        if (names.ContainsKey(name) || spawnNames.Contains(name)) return;
+        // Objects the game instantiates later are named by their clone name.
+        if (names.ContainsKey(name) || spawnNames.Contains(name) || name.EndsWith("(Clone)")) return;
         foreach (var go in Engine.Objects) if ((object)go != null && go.name == name) return;
         throw Err(l, "no object '" + name + "'");
     }
@@ -863,14 +864,20 @@ public sealed class Stage
 
     // ---------------------------------------------------------------- queries (for tests)
 
-    /// <summary>The object of that name: a loaded or spawned one, else the first live object (active or not) of that name.</summary>
+    /// <summary>The object of that name: a loaded or spawned one, else the first live object of that name, active
+    /// ones first.</summary>
     public GameObject Find(string name)
     {
         names.TryGetValue(name, out var known);
         if ((object)known != null && known != null) return known;
+        GameObject inactive = null;
         foreach (var go in Engine.Objects)
-            if ((object)go != null && go.name == name) return go;
-        return known;
+            if ((object)go != null && go.name == name)
+            {
+                if (go.activeInHierarchy) return go;
+                if ((object)inactive == null) inactive = go;
+            }
+        return inactive ?? known;
     }
 
     public T Get<T>(string name) where T : class

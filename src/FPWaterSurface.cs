@@ -7,7 +7,20 @@ public class FPWaterSurface : MonoBehaviour
 {
 	public AudioClip sfxSplash;
 
+	// Spawns a splash of droplets at x on the surface line. Callers pass +24 or -24: the size sets how many
+	// droplets there are and how high they are thrown.
 	public void CreateSplash(float x, float strength)
 	{
+		float size = Mathf.Abs(strength);
+		int i = 0;
+		while (i < size / 4)
+		{
+			float xSpawn = UnityEngine.Random.Range(-15f, 15f);
+			TinySplash obj = (TinySplash)FPStage.CreateStageObject(TinySplash.classID, x + xSpawn, transform.position.y);
+			obj.parentObject = null;
+			obj.velocity.x = xSpawn * 0.2f;
+			obj.velocity.y = UnityEngine.Random.Range(0.5f, 1f) * size * 0.25f;
+			i++;
+		}
 	}
 }

@@ -1,22 +1,54 @@
 using UnityEngine;
 
+/// <summary>
+/// Collectible crystal. Spawners set one of its released states right after creating it: State_Released
+/// throws it out with the velocity they give and lets it fall until it lands; State_ReleasedInAir leaves it
+/// hovering where it was placed.
+/// </summary>
 public class ItemCrystal : FPBaseObject
 {
 	public static int classID = -1;
 	public FPObjectState state;
-
-	public void State_Released()
-	{
-	}
-
-	public void State_ReleasedInAir()
-	{
-	}
 
 	void Start()
 	{
 		base.Start();
 		classID = FPStage.RegisterObjectType(gameObject, GetType().Name, 64);
 		objectID = classID;
+	}
+
+	public override void ObjectCreated()
+	{
+		// Callers overwrite the state right after creation, so a new crystal starts at rest.
+		state = null;
+		velocity = new Vector2(0, 0);
+		activationMode = FPActivationMode.ALWAYS_ACTIVE;
+	}
+
+	void Update()
+	{
+		if (state != null)
+		{
+			state();
+		}
+	}
+
+	public void State_Released()
+	{
+		velocity.y -= 0.5f * FPStage.deltaTime;
+		position.x += velocity.x * FPStage.deltaTime;
+		position.y += velocity.y * FPStage.deltaTime;
+		if (FPCollision.CheckTerrainCircle(this, 12f))
+		{
+			// Landed: it rests where it is.
+			state = null;
+		}
+	}
+
+	public void State_ReleasedInAir()
+	{
+		// No gravity: the crystal stays on the point it was placed on.
+		position.x += velocity.x * FPStage.deltaTime;
+		position.y += velocity.y * FPStage.deltaTime;
 	}
 }

@@ -1,5 +1,8 @@
 using UnityEngine;
 
+/// <summary>
+/// Cutting line placed in a stage; a PlantBlock whose weakpoint meets its hbAttack breaks.
+/// </summary>
 public class LineCutter : FPBaseObject
 {
 	public static int classID = -1;
