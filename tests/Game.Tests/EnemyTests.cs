@@ -1,0 +1,250 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// Enemies (J21-J32), each through its host/stages/enemies-*.stage file, and the shared damage rules.
+// Counts include the one far-away template of each spawned type.
+public class EnemyTests
+{
+	static Stage Run(string file, int frames)
+	{
+		Stage stage = Stage.Load(Path.Combine(StageRun.StagesDir, "enemies-" + file + ".stage"));
+		stage.RunTo(frames);
+		return stage;
+	}
+
+	const string Lilac = StageRun.Lilac + "include enemies.stage\n";
+
+	// A Turretus (FPBaseEnemy) right of Lilac, and her attack box switched on at frame 5.
+	const string Target = Lilac +
+		"object T 260 -568\n+Turretus health=5 faction=\"Enemy\" debrisSprites=[4] hbWeakpoint.left=-16 hbWeakpoint.right=16 hbWeakpoint.top=32 hbWeakpoint.bottom=-32 hbWeakpoint.enabled=true\n+Animator\n+SpriteRenderer\n";
+	const string Attack = "at 5 \"Player 1\" FPPlayer hbAttack.enabled=true hbAttack.left=0 hbAttack.right=96 hbAttack.top=32 hbAttack.bottom=-32 attackPower=2 attackEnemyInvTime=5 attackHitstun=4\n";
+
+	[Fact]
+	public void KeonBurstsOutChasesHurtsAndDies()
+	{
+		Stage stage = Run("keon", 30);
+		Keon keon = stage.Get<Keon>("Keon");
+		Assert.Equal("State_Land", keon.state.Method.Name);
+		Assert.Equal(2, stage.Count("WhiteBurst"));
+		stage.RunTo(84);
+		Assert.Equal(1f, keon.health);
+		Assert.Equal(-5f, keon.groundVel);
+		Assert.Equal(3, stage.Count("HitSpark"));
+		stage.RunTo(90);
+		Assert.Equal("State_Death", keon.state.Method.Name);
+		Assert.Equal(-8f, (float)stage.GetValue("Keon", "Keon", "deathSpinSpeed"));
+		Assert.Equal(FPActivationMode.ALWAYS_ACTIVE, keon.activationMode);
+		stage.RunTo(125);
+		Assert.Equal(0, stage.Count("Keon"));
+		Assert.Equal(5, stage.Count("Debris"));
+		Assert.Equal(2, stage.Count("Shade"));
+		Assert.Equal(2, stage.Count("Explosion"));
+	}
+
+	[Fact]
+	public void TowerCannonTurnsFiresAVolleyAndBurstsIntoCrystals()
+	{
+		Stage stage = Run("towercannon", 82);
+		TowerCannon cannon = stage.Get<TowerCannon>("TowerCannon");
+		Assert.Equal(FPDirection.FACING_LEFT, cannon.direction);
+		Assert.Equal(6f, stage.Get<FPPlayer>("Player 1").health);
+		stage.RunTo(184);
+		Assert.Equal(0, stage.Count("TowerCannon"));
+		Assert.Equal(4, stage.Count("ItemCrystal"));
+		Assert.Equal(5, stage.Count("Debris"));
+	}
+
+	[Fact]
+	public void TurretusShootsThenFallsAndDropsCrystals()
+	{
+		Stage stage = Run("turretus", 90);
+		Assert.Equal(2, stage.Count("ProjectileBasic"));
+		Turretus turret = stage.Get<Turretus>("Turretus");
+		stage.RunTo(122);
+		Assert.Equal("State_Death", turret.state.Method.Name);
+		stage.RunTo(160);
+		Assert.Equal(0, stage.Count("Turretus"));
+		Assert.Equal(4, stage.Count("ItemCrystal"));
+		Assert.Equal(2, stage.Count("Explosion"));
+	}
+
+	[Fact]
+	public void WoodHopperHopsLashesAndDies()
+	{
+		Stage stage = Run("woodhopper", 20);
+		WoodHopper hopper = stage.Get<WoodHopper>("WoodHopper");
+		Assert.Equal(-5f, hopper.velocity.x);
+		stage.RunTo(100);
+		Assert.True(hopper.hbAttack.enabled);
+		Assert.Equal(6.5f, stage.Get<FPPlayer>("Player 1").health);
+		stage.RunTo(170);
+		Assert.Equal(0, stage.Count("WoodHopper"));
+		Assert.Equal(2, stage.Count("Explosion"));
+	}
+
+	[Fact]
+	public void MeteorRollerFallsOntoItsSpotRollsAndDies()
+	{
+		Stage stage = Run("meteorroller", 2);
+		MeteorRoller meteor = stage.Get<MeteorRoller>("MeteorRoller");
+		Assert.Equal(new Vector2(1100, 32), meteor.position);
+		Assert.Equal(2, stage.Count("Warning"));
+		stage.RunTo(80);
+		Assert.Equal(-4f, meteor.groundVel);
+		Assert.Equal(1, stage.Count("Warning"));
+		stage.RunTo(180);
+		Assert.Equal(0, stage.Count("MeteorRoller"));
+	}
+
+	[Fact]
+	public void PellerAimsDropsBombVolleysAndDies()
+	{
+		Stage stage = Run("peller", 98);
+		Assert.Equal(6, stage.Count("PellerBomb"));
+		Peller peller = stage.Get<Peller>("Peller");
+		stage.RunTo(164);
+		Assert.Equal("State_Death", peller.state.Method.Name);
+		stage.RunTo(210);
+		Assert.Equal(0, stage.Count("Peller"));
+		Assert.Equal(4, stage.Count("PellerBomb"));
+	}
+
+	[Fact]
+	public void JawdropDropsOnThePlayerOpensAndDies()
+	{
+		Stage stage = Run("jawdrop", 8);
+		Jawdrop jaw = stage.Get<Jawdrop>("Jawdrop");
+		Assert.True(jaw.hbSpike.enabled);
+		Assert.Equal(2, stage.Count("Warning"));
+		stage.RunTo(70);
+		Assert.Equal(-576f, jaw.position.y);
+		Assert.True(jaw.hbAttack.enabled);
+		stage.RunTo(200);
+		Assert.Equal(0, stage.Count("Jawdrop"));
+		Assert.Equal(2, stage.Count("Shade"));
+	}
+
+	[Fact]
+	public void TraumagotchaPatrolsFiresItsLaserAndDies()
+	{
+		Stage stage = Run("traumagotcha", 130);
+		Traumagotcha eye = stage.Get<Traumagotcha>("Traumagotcha");
+		Assert.True(eye.hbLaser[0].enabled);
+		Assert.Equal(6f, stage.Get<FPPlayer>("Player 1").health);
+		stage.RunTo(230);
+		Assert.Equal(0, stage.Count("Traumagotcha"));
+		Assert.Equal(4, stage.Count("ItemCrystal"));
+	}
+
+	[Fact]
+	public void MacerBallBouncesIsReflectedByMillasShieldAndExplodes()
+	{
+		Stage stage = Run("macerball", 14);
+		MacerBall ball = stage.Get<MacerBall>("MacerBall");
+		Assert.Equal("Player", ball.faction);
+		Assert.Equal(3f, ball.velocity.x);
+		stage.RunTo(46);
+		Assert.Equal(8.875f, ball.velocity.y);
+		stage.RunTo(130);
+		Assert.Equal(2, stage.Count("Explosion"));
+		Assert.Equal(0, stage.Count("MacerBall"));
+	}
+
+	[Fact]
+	public void PlantBlockFallsWhenTriggeredAndBreaks()
+	{
+		Stage stage = Run("plantblock", 4);
+		PlantBlock block = stage.Get<PlantBlock>("PlantBlock");
+		Assert.True(stage.Get<PlantBlockFallTrigger>("Trigger").active);
+		Assert.Equal(-504.9f, block.position.y, 3);
+		stage.RunTo(30);
+		Assert.Equal(-568f, block.position.y);
+		stage.RunTo(62);
+		Assert.False(block.GetComponent<BoxCollider2D>().enabled);
+		Assert.Equal(5, stage.Count("Glass"));
+		Assert.Equal(18, stage.Count("FallingLeaf"));
+	}
+
+	[Fact]
+	public void LargeBellSwingsOnAnExplosionAndReleasesItsItemsOnce()
+	{
+		Stage stage = Run("largebell", 21);
+		LargeBell bell = stage.Get<LargeBell>("LargeBell");
+		Assert.Equal(4, stage.Count("ItemCrystal"));
+		stage.RunTo(32);
+		Assert.Equal(4, stage.Count("ItemPetal"));
+		Assert.False(stage.Get<LargeBell>("Petal Bell").containsPetals);
+		stage.RunTo(36);
+		Assert.Equal(15.2f, Mathf.Abs(bell.angle), 1);
+		stage.RunTo(120);
+		Assert.True(Mathf.Abs(bell.angle) < 8);
+		Assert.Equal(4, stage.Count("ItemCrystal"));
+		ItemCrystal crystal = null;
+		FPBaseObject obj = null;
+		while (FPStage.ForEach(ItemCrystal.classID, ref obj))
+			crystal = (ItemCrystal)obj;
+		Assert.Null(crystal.state);
+		Assert.True(crystal.position.y < -570);
+	}
+
+	[Fact]
+	public void FPBaseEnemyHitsBlocksAndKills()
+	{
+		// hbBlock only: the attack is blocked (HitBlock, invincibility), no damage.
+		Stage stage = StageRun.Load(Target + "at 1 T Turretus hbWeakpoint.enabled=false hbBlock.left=-16 hbBlock.right=16 hbBlock.top=32 hbBlock.bottom=-32 hbBlock.enabled=true\n" + Attack, 5);
+		Turretus t = stage.Get<Turretus>("T");
+		Assert.Equal(5f, t.health);
+		Assert.Equal(2, stage.Count("HitBlock"));
+		Assert.Equal(5f, t.invincibility);
+		Assert.Equal(4f, stage.Get<FPPlayer>("Player 1").hitStun);
+
+		// Weakpoint: 2 a hit, 5 frames apart, the third one kills.
+		stage = StageRun.Load(Target + Attack, 15);
+		t = stage.Get<Turretus>("T");
+		Assert.Equal(-1f, t.health);
+		Assert.Equal("State_Death", t.state.Method.Name);
+		Assert.Equal(4, stage.Count("HitSpark"));
+	}
+
+	[Fact]
+	public void ItemBoxHitDealsFixedDamageAndKnocksAway()
+	{
+		Stage stage = StageRun.Load(Target +
+			"object Box 230 -560\n+ItemBox velocity=6,0 hbAttack.left=-16 hbAttack.right=16 hbAttack.top=16 hbAttack.bottom=-16 hbAttack.enabled=true\n", 2);
+		Turretus t = stage.Get<Turretus>("T");
+		Assert.Equal("State_Death", t.state.Method.Name);
+		Assert.Equal(-15f, t.health);
+		Assert.Equal(-9f, (float)stage.GetValue("T", "Turretus", "deathSpinSpeed"));
+	}
+
+	[Fact]
+	public void FreezeShotEncasesAnEnemyAndTheKillShattersTheIce()
+	{
+		Stage stage = Run("freeze", 96);
+		Turretus t = stage.Get<Turretus>("Turretus");
+		Assert.True(t.frozen && t.iceBlock != null);
+		Assert.Equal(180f, t.freezeTimer);
+		Assert.Equal(1f, t.health);
+		stage.RunTo(110);
+		Assert.Equal("State_Death", t.state.Method.Name);
+		Assert.True(t.cannotBeFrozen && t.iceBlock == null);
+		Assert.Equal(9, stage.Count("Glass"));
+	}
+
+	[Fact]
+	public void WarningFollowsItsParentForItsDurationAndSplashesRiseFromTheSurface()
+	{
+		Stage stage = StageRun.Load(Lilac + "object Water 0 -500\n+FPWaterSurface\n" +
+			"spawn 2 W Warning 0 0 duration=5 snapToParent=true parentObject=@\"Player 1\" parentOffset=0,40\n", 3);
+		Assert.Equal(stage.Get<FPPlayer>("Player 1").position + new Vector2(0, 40), stage.Get<Warning>("W").position);
+		stage.RunTo(7);
+		Assert.Equal(1, stage.Count("Warning"));
+		stage.Find("Water").GetComponent<FPWaterSurface>().CreateSplash(300, 24);
+		Assert.Equal(7, stage.Count("TinySplash"));
+		FPBaseObject obj = null;
+		while (FPStage.ForEach(TinySplash.classID, ref obj))
+			if (obj.name != "TinySplash")
+				Assert.True(obj.position.y == -500 && obj.velocity.y > 0);
+	}
+}
