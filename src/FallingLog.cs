@@ -166,6 +166,7 @@ public class FallingLog : FPBaseObject
                 state = State_Ground;
                 activationMode = FPActivationMode.XY_RANGE;
                 FPAudio.PlaySfx(sfxSlam);
+                return;
             }
         }
         else
@@ -180,11 +181,12 @@ public class FallingLog : FPBaseObject
                 state = State_Ground;
                 activationMode = FPActivationMode.XY_RANGE;
                 FPAudio.PlaySfx(sfxSlam);
+                return;
             }
         }
 
-        // Applied after the check, so the angle can pass endAngle by one step before the next
-        // update clamps it.
+        // Applied after the check, so the angle can pass endAngle by one step; the next update
+        // clamps it to endAngle.
         angle += rotationSpeed * FPStage.deltaTime;
     }
 
