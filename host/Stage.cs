@@ -31,6 +31,7 @@ public sealed class Stage
     sealed class Assign { public string Path; public PStep[] Steps; public string Value; }
     sealed class Timed { public Line L; public int Frame; public string Kind; public string Name; public Type Type; public string TypeName; public float X, Y; public List<Assign> Sets; public string Method; public string[] Args; }
     sealed class Hold { public string Button; public int From, To; }
+    sealed class Statics { public Type T; }   // the target of `static TYPE`: that type's static fields
     sealed class TraceItem { public Line L; public string Name; public Type Type; public string TypeName; public List<PStep[]> Paths; public List<string> PathText; public string[] Counts; }
 
     static readonly string[] Buttons = { "left", "right", "up", "down", "jump", "attack", "special", "guard" };
@@ -189,6 +190,15 @@ public sealed class Stage
                     last = go;
                     break;
                 }
+                case "asset":
+                {
+                    if (t.Length != 3) throw Err(l, "asset needs NAME TYPE");
+                    var at = FindType(t[2]);
+                    if (at == null || !typeof(UnityEngine.Object).IsAssignableFrom(at) || at == typeof(GameObject) || typeof(Component).IsAssignableFrom(at))
+                        throw Err(l, "'" + t[2] + "' is not an asset type");
+                    Engine.AddAsset(Placeholder(l, at, Unquote(t[1])));
+                    break;
+                }
                 case "hold":
                 {
                     if (t.Length < 3 || t.Length > 4) throw Err(l, "hold needs BUTTON FROM [TO]");
@@ -206,7 +216,7 @@ public sealed class Stage
                         throw Err(l, t[0] == "at" ? "at needs FRAME NAME TYPE PATH=VALUE ..." : t[0] == "call" ? "call needs FRAME NAME TYPE METHOD [ARG ...]" : "spawn needs FRAME NAME TYPE X Y [PATH=VALUE ...]");
                     var tm = new Timed { L = l, Kind = t[0], Frame = Int(l, t[1], "frame"), Name = Unquote(t[2]), TypeName = t[3] };
                     if (tm.Frame < 1) throw Err(l, "frame numbers start at 1");
-                    if (t[0] == "at") { tm.Type = ComponentType(l, t[3]); tm.Sets = Assigns(l, t, 4); }
+                    if (t[0] == "at") { tm.Type = TargetType(l, tm.Name, t[3]); tm.Sets = Assigns(l, t, 4); }
                     else if (t[0] == "call") { tm.Type = ComponentType(l, t[3]); tm.Method = t[4]; tm.Args = t.Skip(5).ToArray(); }
                     else
                     {
@@ -222,7 +232,7 @@ public sealed class Stage
                 case "watch":
                 {
                     if (t.Length < 4) throw Err(l, "watch needs NAME TYPE PATH ...");
-                    var ti = new TraceItem { L = l, Name = Unquote(t[1]), TypeName = t[2], Type = ComponentType(l, t[2]), Paths = new List<PStep[]>(), PathText = new List<string>() };
+                    var ti = new TraceItem { L = l, Name = Unquote(t[1]), TypeName = t[2], Type = TargetType(l, Unquote(t[1]), t[2]), Paths = new List<PStep[]>(), PathText = new List<string>() };
                     for (int k = 3; k < t.Length; k++) { ti.Paths.Add(ParsePath(l, t[k])); ti.PathText.Add(t[k]); }
                     traces.Add(ti);
                     break;
@@ -261,8 +271,9 @@ public sealed class Stage
         foreach (var ti in traces)
         {
             if (ti.Counts != null) continue;
-            CheckName(ti.L, ti.Name);
-            foreach (var p in ti.Paths) StaticType(ti.L, ti.Type, p);
+            bool st = ti.Name == "static";
+            if (!st) CheckName(ti.L, ti.Name);
+            foreach (var p in ti.Paths) StaticType(ti.L, ti.Type, p, st);
         }
     }
 
@@ -314,11 +325,12 @@ public sealed class Stage
             foreach (var a in tm.Sets) ParseValue(l, a.Value, StaticType(l, tm.Type, a.Steps), true);
             return;
         }
-        CheckName(l, tm.Name);
+        bool st = tm.Kind == "at" && tm.Name == "static";
+        if (!st) CheckName(l, tm.Name);
         if (tm.Kind == "at")
             foreach (var a in tm.Sets)
             {
-                var ft = StaticType(l, tm.Type, a.Steps);
+                var ft = StaticType(l, tm.Type, a.Steps, st);
                 if (ft != null) ParseValue(l, a.Value, ft, true);
             }
         else
@@ -372,6 +384,10 @@ public sealed class Stage
         return t;
     }
 
+    // `static` in place of an object name: the static fields of any type.
+    static Type TargetType(Line l, string name, string type) =>
+        name != "static" ? ComponentType(l, type) : FindType(type) ?? throw Err(l, "unknown type '" + type + "'");
+
     sealed class Member
     {
         public FieldInfo F; public PropertyInfo P;
@@ -382,31 +398,35 @@ public sealed class Stage
         public void Set(object o, object v) { if (F != null) F.SetValue(o, v); else P.SetValue(o, v); }
     }
 
-    static readonly Dictionary<(Type, string), Member> members = new Dictionary<(Type, string), Member>();
+    static readonly Dictionary<(Type, string, bool), Member> members = new Dictionary<(Type, string, bool), Member>();
 
-    static Member FindMember(Type t, string name)
+    static Member FindMember(Type t, string name, bool stat)
     {
-        if (members.TryGetValue((t, name), out var m)) return m;
+        if (members.TryGetValue((t, name, stat), out var m)) return m;
+        var flags = stat ? All & ~BindingFlags.Instance | BindingFlags.Static : All;
         for (var b = t; b != null && m == null; b = b.BaseType)
         {
-            var f = b.GetField(name, All);
+            var f = b.GetField(name, flags);
             if (f != null) m = new Member { F = f };
         }
         for (var b = t; b != null && m == null; b = b.BaseType)
         {
-            var p = b.GetProperty(name, All);
+            var p = b.GetProperty(name, flags);
             if (p != null && p.GetIndexParameters().Length == 0) m = new Member { P = p };
         }
-        members[(t, name)] = m;
+        members[(t, name, stat)] = m;
         return m;
     }
 
-    static Member NeedMember(Line l, Type t, string name)
+    static Member NeedMember(Line l, Type t, string name, bool stat)
     {
-        var m = FindMember(t, name);
-        if (m == null) throw Err(l, t.Name + " has no field '" + name + "'");
+        var m = FindMember(t, name, stat);
+        if (m == null) throw Err(l, t.Name + " has no " + (stat ? "static " : "") + "field '" + name + "'");
         return m;
     }
+
+    // A member of the object, or a static one of the type for a Statics target.
+    static Member MemberOf(Line l, object o, string name) => o is Statics s ? NeedMember(l, s.T, name, true) : NeedMember(l, o.GetType(), name, false);
 
     static Type ElementType(Type t)
     {
@@ -416,12 +436,13 @@ public sealed class Stage
     }
 
     // The declared type at the end of a path (null when it can't be known before running).
-    static Type StaticType(Line l, Type t, PStep[] steps)
+    static Type StaticType(Line l, Type t, PStep[] steps, bool stat = false)
     {
         foreach (var st in steps)
         {
             if (t == null || t == typeof(object) || t.IsInterface) return null;
-            t = NeedMember(l, t, st.Name).Type;
+            t = NeedMember(l, t, st.Name, stat).Type;
+            stat = false;
             foreach (var _ in st.Idx)
             {
                 var e = ElementType(t);
@@ -463,7 +484,7 @@ public sealed class Stage
     void SetStep(Line l, object target, PStep[] s, int k, string raw)
     {
         var st = s[k];
-        var m = NeedMember(l, target.GetType(), st.Name);
+        var m = MemberOf(l, target, st.Name);
         bool lastStep = k == s.Length - 1;
         string here = PathText(s, k);
         if (st.Idx.Count == 0)
@@ -519,7 +540,7 @@ public sealed class Stage
         for (int k = 0; k < s.Length; k++)
         {
             if (cur == null) return null;
-            var m = NeedMember(l, cur.GetType(), s[k].Name);
+            var m = MemberOf(l, cur, s[k].Name);
             if (!m.CanRead) throw Err(l, PathText(s, k) + " can't be read");
             try { cur = m.Get(cur); }
             catch (TargetInvocationException e) when (e.InnerException != null) { throw Err(l, "reading " + PathText(s, k) + ": " + e.InnerException.Message); }
@@ -662,17 +683,7 @@ public sealed class Stage
             return box;
         }
         if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)) return Ref(l, s, t, check);
-        if (typeof(UnityEngine.Object).IsAssignableFrom(t))
-        {
-            if (t.IsAbstract || t == typeof(UnityEngine.Object)) throw Err(l, "can't make a placeholder " + t.Name + " '" + s + "'");
-            if (!assets.TryGetValue((t, s), out var a))
-            {
-                a = (UnityEngine.Object)Activator.CreateInstance(t, true);
-                a.name = s;
-                assets[(t, s)] = a;
-            }
-            return a;
-        }
+        if (typeof(UnityEngine.Object).IsAssignableFrom(t)) return Placeholder(l, t, s);
         if (t == typeof(object)) return s;
         foreach (var op in t.GetMethods(BindingFlags.Static | BindingFlags.Public))
         {
@@ -682,6 +693,19 @@ public sealed class Stage
             if (pt.IsPrimitive && pt != typeof(bool)) return op.Invoke(null, new[] { ParseNumber(l, s, pt) });
         }
         throw Err(l, "can't read '" + raw + "' as a " + t.Name);
+    }
+
+    // The blank placeholder asset of that type and name (one instance for the stage).
+    UnityEngine.Object Placeholder(Line l, Type t, string s)
+    {
+        if (t.IsAbstract || t == typeof(UnityEngine.Object)) throw Err(l, "can't make a placeholder " + t.Name + " '" + s + "'");
+        if (!assets.TryGetValue((t, s), out var a))
+        {
+            a = (UnityEngine.Object)Activator.CreateInstance(t, true);
+            a.name = s;
+            assets[(t, s)] = a;
+        }
+        return a;
     }
 
     object Ref(Line l, string name, Type t, bool check)
@@ -792,6 +816,7 @@ public sealed class Stage
 
     object Target(Line l, string name, Type t, bool required)
     {
+        if (name == "static") return new Statics { T = t };
         var go = Find(name);
         if ((object)go == null)
         {
@@ -865,19 +890,35 @@ public sealed class Stage
     // ---------------------------------------------------------------- queries (for tests)
 
     /// <summary>The object of that name: a loaded or spawned one, else the first live object of that name, active
-    /// ones first.</summary>
+    /// ones first; null when removed.</summary>
     public GameObject Find(string name)
     {
         names.TryGetValue(name, out var known);
-        if ((object)known != null && known != null) return known;
+        if (!Removed(known)) return known;
         GameObject inactive = null;
         foreach (var go in Engine.Objects)
-            if ((object)go != null && go.name == name)
+            if (go.name == name && !Removed(go))
             {
                 if (go.activeInHierarchy) return go;
                 if ((object)inactive == null) inactive = go;
             }
-        return inactive ?? known;
+        return inactive;
+    }
+
+    // Destroyed, or a stage object of a registered type that FPStage.ForEach no longer lists as live (such as a
+    // pooled copy sent back); an object switched off by activation stays live.
+    static bool Removed(GameObject go)
+    {
+        if (go == null) return true;
+        foreach (var c in go.GetComponents<FPBaseObject>())
+        {
+            int id = FPStage.FindObjectType(c.GetType().Name);
+            bool live = id < 0;
+            FPBaseObject o = null;
+            while (!live && FPStage.ForEach(id, ref o)) live = o == c;
+            if (!live) return true;
+        }
+        return false;
     }
 
     public T Get<T>(string name) where T : class
@@ -894,7 +935,7 @@ public sealed class Stage
     public object GetValue(string objectName, string typeName, string path)
     {
         var l = new Line { File = "query", No = 0 };
-        var t = ComponentType(l, typeName);
+        var t = TargetType(l, objectName, typeName);
         return GetPath(l, Target(l, objectName, t, true), ParsePath(l, path));
     }
 

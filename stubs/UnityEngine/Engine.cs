@@ -73,6 +73,9 @@ namespace UnityEngine
             if (!prefabs.Contains(go)) prefabs.Add(go);
         }
 
+        // A named asset of the Resources folder that is not a prefab, for Resources.Load.
+        public static void AddAsset(Object asset) { Resources.assets[asset.m_Name] = asset; }
+
         static void SetPrefab(Transform t)
         {
             t.m_GameObject.m_Prefab = true;

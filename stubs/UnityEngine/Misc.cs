@@ -11,7 +11,10 @@ namespace UnityEngine
         static readonly Type[] placeholderTypes =
             { typeof(Material), typeof(Sprite), typeof(RuntimeAnimatorController), typeof(AudioClip), typeof(Texture), typeof(RenderTexture) };
 
-        internal static void ClearCache() { placeholders.Clear(); }
+        // Named assets of the game's Resources folder that are not prefabs, declared by the host.
+        internal static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
+
+        internal static void ClearCache() { placeholders.Clear(); assets.Clear(); }
 
         static GameObject FindPrefab(string path)
         {
@@ -22,12 +25,14 @@ namespace UnityEngine
             return null;
         }
 
-        // The prefab GameObject of that name, or null.
-        public static Object Load(string path) => FindPrefab(path);
+        // The prefab GameObject of that name, else the declared asset of that name, or null.
+        public static Object Load(string path) => FindPrefab(path) ?? (path != null && assets.TryGetValue(path, out Object a) ? a : null);
 
-        // A prefab's GameObject or component of type T; else a blank placeholder asset for asset types; else null.
+        // The declared asset of that name if it is a T; else a prefab's GameObject or component of type T; else a
+        // blank placeholder asset for asset types; else null.
         public static T Load<T>(string path) where T : Object
         {
+            if (path != null && assets.TryGetValue(path, out Object a) && a is T t) return t;
             GameObject prefab = FindPrefab(path);
             if ((object)prefab != null)
                 return typeof(T) == typeof(GameObject) || typeof(T) == typeof(Object) ? prefab as T : prefab.GetComponent(typeof(T)) as T;

@@ -51,9 +51,11 @@ public class EffectTests
 	[Fact]
 	public void J54_DebrisShardsAndParticlesLandFadeAndGo()
 	{
-		Stage stage = Load("fx-debris.stage", 12);
-		Assert.False(stage.Find("Fused").activeSelf);          // 10-frame fuse: a SmokeBlast in mid-air
-		Assert.Contains(Live<SmokeBlast>(), s => s.position.y == stage.Get<Debris>("Fused").position.y);
+		Stage stage = Load("fx-debris.stage", 2);
+		Debris fused = stage.Get<Debris>("Fused");
+		stage.RunTo(12);
+		Assert.True(stage.Find("Fused") == null);              // 10-frame fuse: a SmokeBlast in mid-air
+		Assert.Contains(Live<SmokeBlast>(), s => s.position.y == fused.position.y);
 		stage.RunTo(26);
 		Assert.Equal(0.5f, stage.Get<IceFloor>("Ice").scale.y, 3);      // holds to 20, gone after 30
 		Assert.Equal(0.7f, stage.Get<IceFloor>("Ice").scale.x, 3);
@@ -77,7 +79,7 @@ public class EffectTests
 		Assert.Empty(Live<IceFloor>());
 		Assert.Empty(Live<BoostFlameTrail>());
 		stage.RunTo(120);
-		Assert.False(stage.Find("Spirit").activeSelf);                  // left the camera range
+		Assert.True(stage.Find("Spirit") == null);                      // left the camera range
 	}
 
 	[Fact]
@@ -135,7 +137,7 @@ public class EffectTests
 		Assert.Equal(40f, Dist(star.position, carol.position + new Vector2(0, -4)), 2);
 		Assert.Equal(190f, star.rotation);                                    // 10 degrees a frame
 		stage.RunTo(50);
-		Assert.False(stage.Find("Falling").activeSelf);                       // knocked off: radius below -200
+		Assert.True(stage.Find("Falling") == null);                           // knocked off: radius below -200
 		Assert.True(star.gameObject.activeSelf);
 		ShieldOrb orb = stage.Get<ShieldOrb>("Orb");
 		Assert.True(Dist(orb.position, carol.position + new Vector2(40, 16)) <= 5);
@@ -161,10 +163,11 @@ public class EffectTests
 		Stage stage = StageRun.Load(StageRun.Lilac + "include fx-templates.stage\nat 2 \"Player 1\" FPPlayer shieldHealth=3\n" +
 			"spawn 2 A ShieldOrb 200 -560 parentObject=@\"Player 1\"\nspawn 2 B ShieldOrb 200 -560 parentObject=@\"Player 1\"\n", 30);
 		Assert.Equal(2, Live<ShieldOrb>().Count);
+		ShieldOrb a = stage.Get<ShieldOrb>("A");
 		stage.Step();
 		// The first orb to update sees the other and bursts; the survivor then finds no other live orb.
 		Assert.Same(stage.Get<ShieldOrb>("B"), Assert.Single(Live<ShieldOrb>()));
-		Assert.Equal(stage.Get<ShieldOrb>("A").position, Assert.Single(Live<WhiteBurst>()).position);
+		Assert.Equal(a.position, Assert.Single(Live<WhiteBurst>()).position);
 	}
 
 	[Fact]
