@@ -18,7 +18,9 @@ public class BossWeakpoint : FPBaseEnemy
 
 	void Update()
 	{
-		position = transform.position;
+		// The zone keeps its offset from the boss's transform (mirrored and turned with it) and stands
+		// where the boss now is; LateUpdate writes it back after the boss's transform has moved there too.
+		position = boss.position + (Vector2)(transform.position - boss.transform.position);
 
 		if (invincibility > 0)
 			invincibility -= FPStage.deltaTime;

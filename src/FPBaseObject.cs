@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Base of every stage object. position, angle and scale are the object's logical state: Start reads the
-/// position from the transform, LateUpdate writes the state back to the transform. The stage calls
+/// position from the transform, LateUpdate writes the state back to the transform (the scale only when
+/// useScaling is set; otherwise the object sizes its transform itself). The stage calls
 /// ObjectCreated whenever it hands out the object through FPStage.CreateStageObject.
 /// </summary>
 public class FPBaseObject : MonoBehaviour {
@@ -33,7 +34,9 @@ public class FPBaseObject : MonoBehaviour {
 		if (useRotation) {
 			transform.rotation = Quaternion.Euler(0, 0, angle);
 		}
-		transform.localScale = scale;
+		if (useScaling) {
+			transform.localScale = scale;
+		}
 	}
 
 	public virtual void ObjectCreated () {

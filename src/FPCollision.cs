@@ -6,13 +6,14 @@ using UnityEngine;
 /// </summary>
 public static class FPCollision {
 
-	// Boxes rotated by their objects' angles about their positions.
+	// Boxes in their objects' own frames: mirrored when the object's scale is flipped (left..right becoming
+	// -right..-left), then rotated by its angle about its position.
 	public static bool CheckOOBB (FPBaseObject a, FPHitBox hbA, FPBaseObject b, FPHitBox hbB) {
 		if (!hbA.enabled || !hbB.enabled) {
 			return false;
 		}
-		Vector2[] cornersA = Corners(a.position, hbA, a.angle);
-		Vector2[] cornersB = Corners(b.position, hbB, b.angle);
+		Vector2[] cornersA = Corners(a.position, Mirrored(a, hbA), a.angle);
+		Vector2[] cornersB = Corners(b.position, Mirrored(b, hbB), b.angle);
 		return !Separated(cornersA, cornersB, a.angle) && !Separated(cornersA, cornersB, b.angle);
 	}
 
@@ -79,6 +80,15 @@ public static class FPCollision {
 			}
 		}
 		return false;
+	}
+
+	static FPHitBox Mirrored (FPBaseObject obj, FPHitBox hb) {
+		if (obj.scale.x < 0) {
+			float left = hb.left;
+			hb.left = -hb.right;
+			hb.right = -left;
+		}
+		return hb;
 	}
 
 	static Vector2[] Corners (Vector2 position, FPHitBox hb, float angle) {

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -10,12 +11,28 @@ public class BossTests
 
 	static string State(FPObjectState state) => state == null ? "none" : state.Method.Name;
 
+	// The boss's stage file without its at lines for Player 1's attack box: the test aims the box itself.
+	static Stage BossWithoutAttackLines(string file) => StageRun.Load(string.Join("\n",
+		File.ReadAllLines(Path.Combine(StageRun.StagesDir, file)).Where(l => !l.StartsWith("at ") || !l.Contains("hbAttack"))));
+
+	// Where a zone placed at offset from its boss stands now: the offset mirrored with the boss's flipped body.
+	static Vector2 OnBoss(FPBaseObject boss, Vector2 offset) =>
+		boss.position + new Vector2(offset.x * boss.transform.localScale.x, offset.y);
+
+	// Opens Player 1's attack box, the size of a hair whip (48 by 48), over target, given in her facing's frame.
+	static void AimAttack(FPPlayer p, Vector2 target)
+	{
+		float dx = (target.x - p.position.x) * Mathf.Sign(p.scale.x), dy = target.y - p.position.y;
+		p.hbAttack = new FPHitBox { left = dx - 24, right = dx + 24, top = dy + 24, bottom = dy - 24, enabled = true };
+	}
+
 	[Fact]
 	public void ProtoPincerRisesBouncesFlinchesOnItsEyesAndDiesIntoAStarCard()
 	{
-		Stage stage = Boss("bosses-protopincer.stage");
+		Stage stage = BossWithoutAttackLines("bosses-protopincer.stage");
 		ProtoPincer boss = stage.Get<ProtoPincer>("Boss");
 		BossWeakpoint eye = stage.Get<BossWeakpoint>("Boss Left Eye");
+		BossWeakpoint rightEye = stage.Get<BossWeakpoint>("Boss Right Eye");
 		FPPlayer player = stage.Get<FPPlayer>("Player 1");
 		stage.RunTo(3);
 		Assert.Equal(-536f - 1440f, boss.position.y);
@@ -25,17 +42,24 @@ public class BossTests
 		int maxBombs = 0, maxPlayerHealth = 0;
 		bool ballSpeed = false, flinched = false, clawed = false;
 		float eyeHits = 0, healthBefore = boss.health;
-		while (stage.Frame < stage.Frames && boss != null)
+		while (stage.Frame < 2000 && boss != null)
 		{
 			string before = State(boss.state);
+			// Player 1 whips at one eye or the other, where it should now stand on the crab, unless it is a ball.
+			if (stage.Frame >= 520 && !before.StartsWith("State_Ball"))
+				AimAttack(player, OnBoss(boss, new Vector2(stage.Frame % 2 == 0 ? -24 : 24, 48)));
 			stage.Step();
 			if (boss == null) break;
 			string now = State(boss.state);
+			// Each eye rides on the crab, mirrored with its flipped body, on every frame of the fight.
+			Assert.Equal(boss.direction == FPDirection.FACING_LEFT ? -1f : 1f, boss.transform.localScale.x);
+			Assert.Equal(OnBoss(boss, new Vector2(-24, 48)), eye.position);
+			Assert.Equal(OnBoss(boss, new Vector2(24, 48)), rightEye.position);
 			// Ball speed 10 + (200 - (100 - 50)) * 0.05 = 17.5 on each axis.
 			if (before == "State_Initialize" && now == "State_BallMode")
 				ballSpeed = boss.velocity == new Vector2(17.5f, 17.5f);
 			if (now == "State_Claw") clawed = true;
-			if (before == "State_Walking" && now == "State_BallModeEnter")
+			if (before != now && now == "State_BallModeEnter")
 				flinched = eye.invincibility > 55f && boss.health <= 50f;
 			if (boss.health < healthBefore) eyeHits++;
 			healthBefore = boss.health;
@@ -53,8 +77,10 @@ public class BossTests
 	[Fact]
 	public void TriggerJoyAmbushesAtItsFirstPointThenFightsShootsLasersAndExplodes()
 	{
-		Stage stage = Boss("bosses-triggerjoy.stage");
+		Stage stage = BossWithoutAttackLines("bosses-triggerjoy.stage");
 		TriggerJoy boss = stage.Get<TriggerJoy>("Mech");
+		BossWeakpoint cannonBase = stage.Get<BossWeakpoint>("Mech Cannon Base");
+		FPPlayer player = stage.Get<FPPlayer>("Player 1");
 		stage.RunTo(3);
 		Assert.Equal(new Vector2(120, -300), boss.position);
 		Assert.Equal(1, boss.currentActivationPoint);
@@ -62,9 +88,20 @@ public class BossTests
 		Assert.Equal(1 + 3, stage.Count("SmokeBlast"));   // the landing's 3 smoke blasts
 		Assert.Equal(1f, FPStage.deltaTime);               // an ambush landing keeps full speed
 		bool slowLanding = false, lasers = false;
+		Vector2 lastBase = cannonBase.position;
 		while (stage.Frame < stage.Frames)
 		{
+			// Player 1 whips at the cannon base where it should now stand on the mech.
+			if (stage.Frame >= 600 && stage.Frame < 900 && boss != null)
+				AimAttack(player, OnBoss(boss, new Vector2(10, 32)));
 			stage.Step();
+			if (boss != null)
+			{
+				// The cannon base rides on the mech, mirrored with its flipped body.
+				Assert.Equal(boss.direction == FPDirection.FACING_LEFT ? -1f : 1f, boss.transform.localScale.x);
+				Assert.Equal(OnBoss(boss, new Vector2(10, 32)), cannonBase.position);
+				lastBase = cannonBase.position;
+			}
 			if (boss != null && boss.currentActivationPoint == 2 && State(boss.state) == "State_Falling" && boss.onGround)
 				slowLanding = FPStage.deltaTime == 0.5f;
 			if (stage.Count("ProjectileBasic") == 1 + 7 && stage.Count("Warning") == 1 + 7)
@@ -74,6 +111,9 @@ public class BossTests
 		Assert.True(stage.Get<FPPlayer>("Player 1").health < 7);
 		Assert.True(stage.Find("Mech") == null);
 		Assert.Equal(2, stage.Count("ItemStarCard"));
+		// The star card appears where the cannon base last stood, on the stage.
+		Assert.Equal(lastBase, stage.Get<ItemStarCard>("ItemStarCard(Clone)").position);
+		Assert.InRange(lastBase.x, 0, 2000);
 	}
 
 	[Fact]

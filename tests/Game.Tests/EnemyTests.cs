@@ -83,6 +83,39 @@ public class EnemyTests
 		Assert.Equal(2, stage.Count("Explosion"));
 	}
 
+	// Hit boxes are given for one facing and mirrored with the object's flipped scale.
+	[Fact]
+	public void FlippedHitBoxesReachOnlyTheSideTheObjectFaces()
+	{
+		// A left-facing eye fires at Lilac below-left of it; its laser box is written for the flipped scale.
+		Stage stage = StageRun.Load(Lilac + "object Orb prefab\n+FPChildSprite\n+SpriteRenderer\nobject Laser prefab\n+FPChildSprite\n+Animator\n+SpriteRenderer\n"
+			+ "object Eye 520 -480\n+Traumagotcha health=5 faction=\"Enemy\" patrolWidth=300 patrolHeight=16 targetCoordinates=[1] targetCoordinates[0]=0,0 childOrb=@Orb,@Orb childLaser=@Laser hbLaser=[1]\n+Animator\n+SpriteRenderer\n", 170);
+		Assert.Equal(-1f, stage.Get<Traumagotcha>("Eye").scale.x);
+		Assert.Equal(6f, stage.Get<FPPlayer>("Player 1").health);
+
+		// A second player stands right of the hopper, a little farther than Lilac on its left: the tongue
+		// lashes left, reaching Lilac and not the player behind.
+		string player2 = File.ReadAllLines(Path.Combine(StageRun.StagesDir, "lilac.stage"))[6].Replace("direction=FACING_RIGHT ", "");
+		// Player 2 comes first: the last player to start sets the spawn point that Player 1 is put on.
+		System.Func<int, string> withPlayer2 = x => "include base.stage\nobject \"Player 2\" " + x + " -568\n" + player2 + "\n+Animator\n+SpriteRenderer\n" + Lilac.Replace("include base.stage\n", "");
+		stage = StageRun.Load(withPlayer2(410) + File.ReadAllText(Path.Combine(StageRun.StagesDir, "enemies-woodhopper.stage")).Split("enemies.stage\n")[1].Replace("WoodHopper 340", "WoodHopper 440"), 104);
+		Assert.Equal(FPDirection.FACING_LEFT, stage.Get<WoodHopper>("WoodHopper").direction);
+		Assert.Equal(6.5f, stage.Get<FPPlayer>("Player 1").health);
+		Assert.Equal(7f, stage.Get<FPPlayer>("Player 2").health);
+
+		// A left-facing beam grows leftward from its spawn point: Lilac left of it burns, a player right of it doesn't.
+		stage = StageRun.Load(withPlayer2(300) + "include bosses.stage\nspawn 20 Beam ChargeBeam 250 -560 direction=FACING_LEFT speed=10\n", 52);
+		Assert.Equal(6f, stage.Get<FPPlayer>("Player 1").health);
+		Assert.Equal(7f, stage.Get<FPPlayer>("Player 2").health);
+
+		// Lilac turns left and whips with a clip's forward box: the cannon on her left is hit, the one behind her isn't.
+		string cannon = " 260 -568\n+TowerCannon health=10 faction=\"Enemy\" shotsToFire=0 collisionSensors=[14] halfWidth=16 halfHeight=32 terrainCollision=true collisionLayer=512 hbWeakpoint.left=-16 hbWeakpoint.right=16 hbWeakpoint.top=32 hbWeakpoint.bottom=-32 hbWeakpoint.enabled=true debrisSprites=[4]\n+Animator\n+SpriteRenderer\n";
+		stage = StageRun.Load(Lilac + "object Ahead" + cannon.Replace("260", "150") + "object Behind" + cannon
+			+ "hold left 25\nhold attack 30\nat 33 \"Player 1\" FPPlayer hbAttack.enabled=true hbAttack.left=0 hbAttack.right=48 hbAttack.top=24 hbAttack.bottom=-24\n", 34);
+		Assert.Equal(7f, stage.Get<TowerCannon>("Ahead").health);
+		Assert.Equal(10f, stage.Get<TowerCannon>("Behind").health);
+	}
+
 	[Fact]
 	public void MeteorRollerFallsOntoItsSpotRollsAndDies()
 	{
