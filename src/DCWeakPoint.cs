@@ -2,10 +2,10 @@ using UnityEngine;
 
 /// <summary>
 /// A point that holds DrakeCoccoon up. While it is intact it keeps resetting the boss's releaseTimer,
-/// which would otherwise send the boss into its death; Action_Fall (the boss's death sweep, or a clip
-/// event) lets it drop off the stage.
+/// which would otherwise send the boss into its death. Players' attacks hurt it through DamageCheck; a
+/// kill, or the boss's death sweep, calls Action_Fall, which lets it drop off the stage.
 /// </summary>
-public class DCWeakPoint : FPBaseObject
+public class DCWeakPoint : FPBaseEnemy
 {
 	public static int classID = -1;
 	public DrakeCoccoon parentObject;
@@ -31,6 +31,10 @@ public class DCWeakPoint : FPBaseObject
 		{
 			if (parentObject != null)
 				parentObject.releaseTimer = 0;
+			if (invincibility > 0)
+				invincibility -= FPStage.deltaTime;
+			if (DamageCheck() == KILLED)
+				Action_Fall();
 			return;
 		}
 

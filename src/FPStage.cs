@@ -13,6 +13,8 @@ public class FPStage : MonoBehaviour {
 	public static FPStageState state;
 	// True once the objects placed in the stage have started and registered.
 	public static bool objectsRegistered;
+	// The stage's time in seconds; it runs while timeEnabled (a clear or a last-life KO stops it).
+	public static float time;
 	public static bool timeEnabled = true;
 
 	public static bool checkpointEnabled;
@@ -45,6 +47,8 @@ public class FPStage : MonoBehaviour {
 		objectTypeIDs = new Dictionary<string, int>();
 		liveObjects = new HashSet<FPBaseObject>();
 		objectsRegistered = false;
+		time = 0f;
+		timeEnabled = true;
 		state = FPStageState.STATE_RUNNING;
 		gameSpeed = 1f;
 		UpdateDeltaTime();
@@ -67,10 +71,18 @@ public class FPStage : MonoBehaviour {
 					}
 				}
 			}
+			RestoreCheckpoint();
 		}
 
 		UpdateActivation();
 		GivePlayerInput();
+	}
+
+	// After every object's Update, so the frame that stops the time does not count.
+	void LateUpdate () {
+		if (timeEnabled) {
+			time += deltaTime / 60f;
+		}
 	}
 
 	static void UpdateDeltaTime () {
@@ -100,11 +112,27 @@ public class FPStage : MonoBehaviour {
 		}
 	}
 
-	static void GivePlayerInput () {
+	static FPPlayer FindPlayer1 () {
 		GameObject playerObject = GameObject.Find("Player 1");
-		FPPlayer player = (playerObject != null) ? playerObject.GetComponent<FPPlayer>() : null;
+		return (playerObject != null) ? playerObject.GetComponent<FPPlayer>() : null;
+	}
+
+	static void GivePlayerInput () {
+		FPPlayer player = FindPlayer1();
 		if (player != null && player.inputMethod == null) {
 			player.inputMethod = player.GetInputFromPlayer1;
+		}
+	}
+
+	// A stage started from a checkpoint gives Player 1, once, what was recorded there; her Start has
+	// skipped the crystal and life powerups, and her first state puts her on the checkpoint.
+	static void RestoreCheckpoint () {
+		FPPlayer player = FindPlayer1();
+		if (checkpointEnabled && player != null) {
+			player.crystals = checkpointCrystals;
+			player.totalCrystals = checkpointTotalCrystals;
+			player.lives = checkpointLives;
+			player.hasSpecialItem = checkpointHasSpecialItem;
 		}
 	}
 

@@ -1,11 +1,28 @@
 using UnityEngine;
 
 /// <summary>
-/// The surface of a body of water; objects crossing it make splashes.
+/// The surface of a body of water; objects crossing it make splashes. Players crossing it downward enter
+/// the water and upward leave it.
 /// </summary>
 public class FPWaterSurface : MonoBehaviour
 {
 	public AudioClip sfxSplash;
+
+	void Update()
+	{
+		FPBaseObject obj = null;
+		while (FPStage.ForEach(FPPlayer.classID, ref obj))
+		{
+			FPPlayer player = (FPPlayer)obj;
+			bool below = player.position.y < transform.position.y;
+			if (below != player.inWater)
+			{
+				player.Action_SetWaterFlag(below);
+				CreateSplash(player.position.x, below ? 24 : -24);
+				FPAudio.PlaySfx(sfxSplash);
+			}
+		}
+	}
 
 	// Spawns a splash of droplets at x on the surface line. Callers pass +24 or -24: the size sets how many
 	// droplets there are and how high they are thrown.

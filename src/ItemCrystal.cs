@@ -3,12 +3,13 @@ using UnityEngine;
 /// <summary>
 /// Collectible crystal. Spawners set one of its released states right after creating it: State_Released
 /// throws it out with the velocity they give and lets it fall until it lands; State_ReleasedInAir leaves it
-/// hovering where it was placed.
+/// hovering where it was placed. A player touching its hbTouch collects it.
 /// </summary>
 public class ItemCrystal : FPBaseObject
 {
 	public static int classID = -1;
 	public FPObjectState state;
+	public FPHitBox hbTouch;
 
 	void Start()
 	{
@@ -30,6 +31,19 @@ public class ItemCrystal : FPBaseObject
 		if (state != null)
 		{
 			state();
+		}
+
+		FPBaseObject obj = null;
+		while (FPStage.ForEach(FPPlayer.classID, ref obj))
+		{
+			FPPlayer player = (FPPlayer)obj;
+			if (FPCollision.CheckOOBB(this, hbTouch, obj, player.hbTouch))
+			{
+				player.crystals++;
+				player.totalCrystals++;
+				FPStage.DestroyStageObject(this);
+				return;
+			}
 		}
 	}
 

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// A plain shot: it flies by its velocity (pulled by gravityStrength), hurts players outside its faction,
-/// and explodes on terrain, when something it hit marks a collision, or when explodeTimer runs out
+/// is turned back by Milla's shield, and explodes on terrain, when something it hit marks a collision, or when explodeTimer runs out
 /// (-1 means no countdown). Exploding spawns the effect of explodeType.
 /// </summary>
 public class ProjectileBasic : FPBaseObject
@@ -55,6 +55,23 @@ public class ProjectileBasic : FPBaseObject
 		velocity.y += gravityStrength * FPStage.deltaTime;
 		position.x += velocity.x * FPStage.deltaTime;
 		position.y += velocity.y * FPStage.deltaTime;
+
+		// A raised MillaShield of another faction turns the shot back; taking its owner's faction, the shot
+		// is turned back once per shield and no longer hurts that side.
+		FPBaseObject shieldObject = null;
+		while (FPStage.ForEach(MillaShield.classID, ref shieldObject))
+		{
+			MillaShield shield = (MillaShield)shieldObject;
+			if (FPCollision.CheckOOBB(this, hbTouch, shieldObject, shield.hbBlock) && faction != shield.parentObject.faction)
+			{
+				FPAudio.PlaySfx(shield.sfxBlock);
+				velocity.x = -velocity.x;
+				velocity.y = -velocity.y;
+				parentObject = shield.parentObject;
+				faction = shield.parentObject.faction;
+				FPStage.CreateStageObject(HitBlock.classID, (shield.position.x + position.x) / 2 + Random.Range(-10f, 10f), (shield.position.y + position.y) / 2 + Random.Range(-10f, 10f));
+			}
+		}
 
 		FPBaseObject target = null;
 		while (FPStage.ForEach(FPPlayer.classID, ref target))

@@ -128,8 +128,11 @@ public class BossTests
 		stage.RunTo(158);                                        // the first already burst
 		Assert.Equal(1, stage.Count("DelaySpark"));
 		Assert.True(boss.health < 40);                          // Player 1's attack box hurt it
-		stage.RunTo(200);
+		stage.RunTo(202);
 		Assert.Equal("State_Shooting", State(boss.state)); // the weak point keeps it alive
+		DCWeakPoint point = stage.Get<DCWeakPoint>("DC Point");
+		stage.Step();                                           // until Lilac's whip kills it: it falls
+		Assert.True(point.health <= 0 && point.falling);
 		stage.RunTo(230);
 		Assert.Equal("State_Death", State(boss.state));
 		Assert.Equal(0, stage.Count("DCWeb"));

@@ -117,6 +117,21 @@ public class EnemyTests
 	}
 
 	[Fact]
+	public void MillasShieldTurnsBackACannonShot()
+	{
+		// The cannon turns toward Milla at frame 50 and fires; her shield is up from frame 5.
+		Stage stage = StageRun.Load("include base.stage\ninclude milla.stage\ninclude effects.stage\ninclude enemies.stage\nhold special 5 100\n"
+			+ "object TowerCannon 400 -568\n+TowerCannon faction=\"Enemy\" direction=FACING_RIGHT shotVelocityX=7 shotsToFire=3 collisionSensors=[14] halfWidth=16 halfHeight=32 terrainCollision=true collisionLayer=512 debrisSprites=[4]\n+Animator\n+SpriteRenderer\n", 80);
+		ProjectileBasic shot = stage.Get<ProjectileBasic>("ProjectileBasic(Clone)");
+		Assert.Equal(new Vector2(-7, 0), shot.velocity);
+		stage.RunTo(84);
+		Assert.Equal(new Vector2(7, 0), shot.velocity);
+		Assert.Equal("Player", shot.faction);
+		stage.RunTo(100);
+		Assert.Equal(7f, stage.Get<FPPlayer>("Player 1").health);
+	}
+
+	[Fact]
 	public void MeteorRollerFallsOntoItsSpotRollsAndDies()
 	{
 		Stage stage = Run("meteorroller", 2);
@@ -268,7 +283,7 @@ public class EnemyTests
 	[Fact]
 	public void WarningFollowsItsParentForItsDurationAndSplashesRiseFromTheSurface()
 	{
-		Stage stage = StageRun.Load(Lilac + "object Water 0 -500\n+FPWaterSurface\n" +
+		Stage stage = StageRun.Load(Lilac + "object Water 0 -650\n+FPWaterSurface\n" +
 			"spawn 2 W Warning 0 0 duration=5 snapToParent=true parentObject=@\"Player 1\" parentOffset=0,40\n", 3);
 		Assert.Equal(stage.Get<FPPlayer>("Player 1").position + new Vector2(0, 40), stage.Get<Warning>("W").position);
 		stage.RunTo(7);
@@ -278,6 +293,6 @@ public class EnemyTests
 		FPBaseObject obj = null;
 		while (FPStage.ForEach(TinySplash.classID, ref obj))
 			if (obj.name != "TinySplash")
-				Assert.True(obj.position.y == -500 && obj.velocity.y > 0);
+				Assert.True(obj.position.y == -650 && obj.velocity.y > 0);
 	}
 }

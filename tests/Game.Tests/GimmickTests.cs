@@ -275,17 +275,14 @@ public class GimmickTests
 		stage.RunTo(80);
 		Assert.True(FPStage.checkpointEnabled);
 		Assert.Equal(new Vector2(400, -568), FPStage.checkpointPos);
-		Assert.Equal(30, FPStage.checkpointCrystals);
+		Assert.Equal(3, FPStage.checkpointCrystals);          // the crystals she ran through
 		Assert.Equal(2, FPStage.checkpointLives);
 
-		// A restart keeps FPStage's checkpoint statics; the host resets them on every load, so they
-		// are carried over by hand here.
-		Vector2 pos = FPStage.checkpointPos;
-		stage = Run("checkpoint");
-		FPStage.checkpointEnabled = true;
-		FPStage.checkpointPos = pos;
-		stage.Step();
-		Assert.Equal(new Vector2(400, -568), stage.Get<FPPlayer>("Player 1").position);
+		// A stage started from a recorded checkpoint puts Player 1 there with what was recorded.
+		FPPlayer p = Run("checkpoint-restart", 2).Get<FPPlayer>("Player 1");
+		Assert.Equal(new Vector2(400, -568), p.position);
+		Assert.Equal(30, p.crystals);
+		Assert.Equal(4, p.lives);
 	}
 
 	[Fact]

@@ -158,23 +158,26 @@ public class PlayerTests
 	}
 
 	[Fact]
-	public void SwimmingThroughTheWaterFlag()
+	public void SwimmingThroughTheWaterSurface()
 	{
 		Stage stage = Load("player-swim.stage");
 		FPPlayer p = stage.Get<FPPlayer>("Player 1");
-		stage.RunTo(35);
+		while (!p.inWater)                                   // runs off the bank and falls in
+			stage.Step();
+		Assert.True(p.position.y < -450 && p.position.y > -470);
 		Assert.Equal(6f, p.topSpeed);
-		Assert.Equal(3.875f, p.velocity.y);
-		stage.RunTo(53);
-		Assert.Equal("State_Swimming", StateName(p));
-		stage.RunTo(68);
-		Assert.Equal(4f, p.velocity.y);
+		Assert.Equal(1 + 6, stage.Count("TinySplash"));
 		stage.RunTo(99);
-		Assert.InRange(p.velocity.y, -3f, -0.5f);
-		stage.RunTo(100);
-		Assert.Equal("State_InAir", StateName(p));
-		Assert.Equal(9f + p.gravityStrength, p.velocity.y);
+		Assert.Equal("State_Swimming", StateName(p));
+		Assert.Equal(-3f, p.velocity.y);                      // sinking
+		stage.RunTo(115);
+		Assert.Equal(4f, p.velocity.y);                       // rising with up held
+		while (p.inWater)
+			stage.Step();
+		Assert.Equal("State_InAir", StateName(p));            // out through the surface, launched
+		Assert.Equal(9f, p.velocity.y);
 		Assert.Equal(10.5f, p.jumpStrength);
+		Assert.Equal(1 + 12, stage.Count("TinySplash"));
 	}
 
 	[Fact]
@@ -276,14 +279,18 @@ public class PlayerTests
 		ItemStarCard card = stage.Get<ItemStarCard>("Star Card");
 		stage.RunTo(37);
 		Assert.True(FPStage.timeEnabled);
+		Assert.Equal(37 / 60f, FPStage.time, 4);              // a 60th of a second each frame of play
+		float time = FPStage.time;
 		stage.RunTo(38);
 		Assert.Equal("State_Victory", StateName(p));
 		Assert.False(FPStage.timeEnabled);
+		Assert.Equal(time, FPStage.time);                     // stopped on the frame the card is touched
 		Assert.Equal(2, hud.state);
 		Assert.Equal("Results Menu(Clone)", card.resultsMenu.name);
 		Assert.Same(hud, card.resultsMenu.stageHud);
 		stage.RunTo(42);
 		Assert.Equal("Victory", p.currentAnimation);
+		Assert.Equal(time, FPStage.time);
 		Assert.Equal(0f, p.groundVel);
 	}
 }
