@@ -119,6 +119,7 @@ public class CharacterTests
 		stage.RunTo(140);
 		Assert.Equal(bike.State_KO, bike.state);
 		Assert.Equal(FPCharacterID.CAROL, bike.characterID);
+		Assert.Equal("Carol Animator", bike.animator.runtimeAnimatorController.name);
 		Assert.Equal(8f, bike.topSpeed);
 		Assert.Equal(9.5f, bike.jumpStrength);
 		Assert.False(bike.hasSpecialItem);
@@ -198,11 +199,12 @@ public class CharacterTests
 	}
 
 	[Fact]
-	public void J19_NeeraSpearAndShardBreakABlockAndHerFreezeOrbFreezesTheNext()
+	public void J19_NeeraSpearAndShardBreakABlockAndHerFreezeOrbFreezesACannon()
 	{
 		Stage stage = Run("neera-attack-jobs.stage", 32);
 		FPPlayer neera = stage.Get<FPPlayer>("Player 1");
-		PlantBlock a = stage.Get<PlantBlock>("BlockA"), b = stage.Get<PlantBlock>("BlockB");
+		PlantBlock a = stage.Get<PlantBlock>("BlockA");
+		TowerCannon cannon = stage.Get<TowerCannon>("Cannon");
 		Assert.Equal(1f, a.health);                              // NeeraNeutral power 4
 		stage.RunTo(40);
 		Assert.Equal("AttackNeutral_Loop", neera.currentAnimation);   // attack held: it loops
@@ -217,8 +219,11 @@ public class CharacterTests
 		Assert.Equal(8f, orb.velocity.x);
 		Assert.Equal(119f, orb.explodeTimer);                    // 120, one frame spent
 		stage.RunTo(118);
-		Assert.Equal(180f, b.freezeTimer);
-		Assert.Equal(5f, b.health);
+		Assert.Equal(180f, cannon.freezeTimer);
+		Assert.Equal("State_Frozen", cannon.state.Method.Name);
+		Assert.Equal(1f, cannon.health);                         // frozen with one health left
+		stage.Step();
+		Assert.True(cannon.frozen && cannon.iceBlock != null);   // inside its ice block
 		orb.animationFinished = true;                            // as the Freeze clip would
 		stage.Step();
 		Assert.Equal(1, stage.Count("NeeraFreeze"));

@@ -219,6 +219,11 @@ public class PlayerTests
 		stage.RunTo(136);
 		Assert.Equal("State_InAir", StateName(p));
 		Assert.Equal(3, stage.Count("ProjectileBasic"));
+		// The two shock waves play the BigWave controller that FPResources loaded.
+		FPBaseObject wave = null;
+		while (FPStage.ForEach(ProjectileBasic.classID, ref wave))
+			if (wave.name != "ProjectileBasic")
+				Assert.Equal("BigWave", wave.GetComponent<Animator>().runtimeAnimatorController.name);
 	}
 
 	[Fact]
