@@ -15,10 +15,10 @@ public class EnemyTests
 
 	const string Lilac = StageRun.Lilac + "include enemies.stage\n";
 
-	// A Turretus (FPBaseEnemy) right of Lilac, and her attack box switched on at frame 5.
+	// A Turretus (FPBaseEnemy) right of Lilac, and her hair whip (power 3) pressed at frame 30, its clip opening the box at 33.
 	const string Target = Lilac +
 		"object T 260 -568\n+Turretus health=5 faction=\"Enemy\" debrisSprites=[4] hbWeakpoint.left=-16 hbWeakpoint.right=16 hbWeakpoint.top=32 hbWeakpoint.bottom=-32 hbWeakpoint.enabled=true\n+Animator\n+SpriteRenderer\n";
-	const string Attack = "at 5 \"Player 1\" FPPlayer hbAttack.enabled=true hbAttack.left=0 hbAttack.right=96 hbAttack.top=32 hbAttack.bottom=-32 attackPower=2 attackEnemyInvTime=5 attackHitstun=4\n";
+	const string Attack = "hold attack 30\nat 33 \"Player 1\" FPPlayer hbAttack.enabled=true hbAttack.left=0 hbAttack.right=48 hbAttack.top=24 hbAttack.bottom=-24\n";
 
 	[Fact]
 	public void KeonBurstsOutChasesHurtsAndDies()
@@ -27,15 +27,15 @@ public class EnemyTests
 		Keon keon = stage.Get<Keon>("Keon");
 		Assert.Equal("State_Land", keon.state.Method.Name);
 		Assert.Equal(2, stage.Count("WhiteBurst"));
-		stage.RunTo(84);
-		Assert.Equal(1f, keon.health);
-		Assert.Equal(-5f, keon.groundVel);
-		Assert.Equal(3, stage.Count("HitSpark"));
-		stage.RunTo(90);
+		stage.RunTo(60);
+		Assert.Equal(2f, keon.health);
+		Assert.Equal(-1.5f, keon.groundVel);
+		Assert.Equal(2, stage.Count("HitSpark"));
+		stage.RunTo(62);
 		Assert.Equal("State_Death", keon.state.Method.Name);
 		Assert.Equal(-8f, (float)stage.GetValue("Keon", "Keon", "deathSpinSpeed"));
 		Assert.Equal(FPActivationMode.ALWAYS_ACTIVE, keon.activationMode);
-		stage.RunTo(125);
+		stage.RunTo(95);
 		Assert.Equal(0, stage.Count("Keon"));
 		Assert.Equal(5, stage.Count("Debris"));
 		Assert.Equal(2, stage.Count("Shade"));
@@ -49,7 +49,7 @@ public class EnemyTests
 		TowerCannon cannon = stage.Get<TowerCannon>("TowerCannon");
 		Assert.Equal(FPDirection.FACING_LEFT, cannon.direction);
 		Assert.Equal(6f, stage.Get<FPPlayer>("Player 1").health);
-		stage.RunTo(184);
+		stage.RunTo(170);
 		Assert.Equal(0, stage.Count("TowerCannon"));
 		Assert.Equal(4, stage.Count("ItemCrystal"));
 		Assert.Equal(5, stage.Count("Debris"));
@@ -61,12 +61,19 @@ public class EnemyTests
 		Stage stage = Run("turretus", 90);
 		Assert.Equal(2, stage.Count("ProjectileBasic"));
 		Turretus turret = stage.Get<Turretus>("Turretus");
-		stage.RunTo(122);
+		stage.RunTo(112);
+		Assert.Equal(2f, turret.health);
+		stage.RunTo(124);
 		Assert.Equal("State_Death", turret.state.Method.Name);
 		stage.RunTo(160);
 		Assert.Equal(0, stage.Count("Turretus"));
 		Assert.Equal(4, stage.Count("ItemCrystal"));
 		Assert.Equal(2, stage.Count("Explosion"));
+		stage.RunTo(185);
+		FPPlayer lilac = stage.Get<FPPlayer>("Player 1");
+		Assert.Equal(3, lilac.crystals);
+		Assert.Equal(3, lilac.totalCrystals);
+		Assert.Equal(1, stage.Count("ItemCrystal"));
 	}
 
 	[Fact]
@@ -150,12 +157,19 @@ public class EnemyTests
 	{
 		Stage stage = Run("peller", 98);
 		Assert.Equal(6, stage.Count("PellerBomb"));
+		// The first bomb of the volley falls (velocity.y < 0), touches the floor and bounces up at 5.
+		PellerBomb bomb = stage.Get<PellerBomb>("PellerBomb(Clone)");
+		Assert.True(bomb.velocity.y < 0);
+		stage.RunTo(99);
+		Assert.Equal(5f, bomb.velocity.y);
 		Peller peller = stage.Get<Peller>("Peller");
-		stage.RunTo(164);
+		stage.RunTo(152);
+		Assert.Equal(2f, peller.health);
+		stage.RunTo(167);
 		Assert.Equal("State_Death", peller.state.Method.Name);
 		stage.RunTo(210);
 		Assert.Equal(0, stage.Count("Peller"));
-		Assert.Equal(4, stage.Count("PellerBomb"));
+		Assert.Equal(7, stage.Count("PellerBomb"));
 	}
 
 	[Fact]
@@ -180,6 +194,10 @@ public class EnemyTests
 		Traumagotcha eye = stage.Get<Traumagotcha>("Traumagotcha");
 		Assert.True(eye.hbLaser[0].enabled);
 		Assert.Equal(6f, stage.Get<FPPlayer>("Player 1").health);
+		stage.RunTo(163);
+		Assert.Equal(2f, eye.health);
+		stage.RunTo(178);
+		Assert.Equal("State_Death", eye.state.Method.Name);
 		stage.RunTo(230);
 		Assert.Equal(0, stage.Count("Traumagotcha"));
 		Assert.Equal(4, stage.Count("ItemCrystal"));
@@ -208,7 +226,7 @@ public class EnemyTests
 		Assert.Equal(-504.9f, block.position.y, 3);
 		stage.RunTo(30);
 		Assert.Equal(-568f, block.position.y);
-		stage.RunTo(62);
+		stage.RunTo(34);
 		Assert.False(block.GetComponent<BoxCollider2D>().enabled);
 		Assert.Equal(5, stage.Count("Glass"));
 		Assert.Equal(18, stage.Count("FallingLeaf"));
@@ -240,19 +258,19 @@ public class EnemyTests
 	public void FPBaseEnemyHitsBlocksAndKills()
 	{
 		// hbBlock only: the attack is blocked (HitBlock, invincibility), no damage.
-		Stage stage = StageRun.Load(Target + "at 1 T Turretus hbWeakpoint.enabled=false hbBlock.left=-16 hbBlock.right=16 hbBlock.top=32 hbBlock.bottom=-32 hbBlock.enabled=true\n" + Attack, 5);
+		Stage stage = StageRun.Load(Target + "at 1 T Turretus hbWeakpoint.enabled=false hbBlock.left=-16 hbBlock.right=16 hbBlock.top=32 hbBlock.bottom=-32 hbBlock.enabled=true\n" + Attack, 33);
 		Turretus t = stage.Get<Turretus>("T");
 		Assert.Equal(5f, t.health);
 		Assert.Equal(2, stage.Count("HitBlock"));
 		Assert.Equal(5f, t.invincibility);
 		Assert.Equal(4f, stage.Get<FPPlayer>("Player 1").hitStun);
 
-		// Weakpoint: 2 a hit, 5 frames apart, the third one kills.
-		stage = StageRun.Load(Target + Attack, 15);
+		// Weakpoint: 3 a hit, 5 frames apart, the second one kills.
+		stage = StageRun.Load(Target + Attack, 38);
 		t = stage.Get<Turretus>("T");
 		Assert.Equal(-1f, t.health);
 		Assert.Equal("State_Death", t.state.Method.Name);
-		Assert.Equal(4, stage.Count("HitSpark"));
+		Assert.Equal(3, stage.Count("HitSpark"));
 	}
 
 	[Fact]
@@ -274,7 +292,9 @@ public class EnemyTests
 		Assert.True(t.frozen && t.iceBlock != null);
 		Assert.Equal(180f, t.freezeTimer);
 		Assert.Equal(1f, t.health);
-		stage.RunTo(110);
+		stage.RunTo(131);
+		Assert.True(t.frozen);
+		stage.RunTo(132);
 		Assert.Equal("State_Death", t.state.Method.Name);
 		Assert.True(t.cannotBeFrozen && t.iceBlock == null);
 		Assert.Equal(9, stage.Count("Glass"));
