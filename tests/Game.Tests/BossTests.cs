@@ -39,7 +39,7 @@ public class BossTests
 		float y = boss.position.y;
 		stage.Step();
 		Assert.Equal(y + 16f, boss.position.y);
-		int maxBombs = 0, maxPlayerHealth = 0;
+		int maxBombs = 0;
 		bool ballSpeed = false, flinched = false, clawed = false;
 		float eyeHits = 0, healthBefore = boss.health;
 		while (stage.Frame < 2000 && boss != null)
