@@ -91,6 +91,25 @@ public class CharacterTests
 	}
 
 	[Fact]
+	public void J14_CarolCallsHerBikeByWarpingToTheDiscAndAKnockoutTurnsHerBack()
+	{
+		Stage stage = Run("carol-bike-jobs.stage", 71);
+		FPPlayer carol = stage.Get<FPPlayer>("Player 1");
+		Assert.Equal(carol.State_Carol_JumpDiscWarp, carol.state);   // guard held while the disc is out
+		Assert.Equal(FPCharacterID.CAROL, carol.characterID);
+		stage.RunTo(72);
+		Assert.Equal(FPCharacterID.BIKECAROL, carol.characterID);    // the warp ends in the swap
+		Assert.Equal(10f, carol.topSpeed);
+		Assert.Equal("Carol Bike Animator", carol.animator.runtimeAnimatorController.name);
+		stage.RunTo(195);
+		Assert.Equal(carol.State_KO, carol.state);
+		Assert.Equal(FPCharacterID.CAROL, carol.characterID);
+		Assert.Equal(8f, carol.topSpeed);
+		Assert.Equal(9.5f, carol.jumpStrength);
+		Assert.Equal("Carol Animator", carol.animator.runtimeAnimatorController.name);
+	}
+
+	[Fact]
 	public void J15_BikeCarolPuffsExhaustBoostsOnGuardAndClimbsTheWall()
 	{
 		Stage stage = Run("bikecarol-jobs.stage", 39);
