@@ -248,11 +248,14 @@ public sealed class Stage
                         string tn = t[0].Substring(1);
                         Type ct = FindType(tn);
                         if (ct == null) throw Err(l, "unknown type '" + tn + "'");
-                        object comp, held = typeof(Component).IsAssignableFrom(ct) ? last.GetComponent(ct) : null;
-                        if (held != null && held.GetType() == ct) comp = held;   // a second line sets more of its fields
-                        else if (ct == typeof(Transform)) comp = last.transform;
+                        object comp;
+                        if (ct == typeof(Transform)) comp = last.transform;
                         else if (ct == typeof(GameObject)) comp = last;
-                        else if (typeof(Component).IsAssignableFrom(ct) && !ct.IsAbstract) comp = last.AddComponent(ct);
+                        else if (typeof(Component).IsAssignableFrom(ct) && !ct.IsAbstract)
+                        {
+                            Component held = last.GetComponent(ct);   // a second line sets more of its fields
+                            comp = held != null && held.GetType() == ct ? held : last.AddComponent(ct);
+                        }
                         else throw Err(l, "'" + tn + "' is not a component type");
                         if (comp == null) throw Err(l, "could not add " + tn);
                         pending.Add((l, comp, Assigns(l, t, 1)));
