@@ -6,11 +6,17 @@ using System.Reflection;
 
 namespace UnityEngine
 {
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message) { }
+    }
+
     public class Component : Object
     {
         internal GameObject m_GameObject;
 
-        public GameObject gameObject => m_GameObject;
+        // As in Unity, reading the GameObject of a destroyed component throws.
+        public GameObject gameObject => IsAlive ? m_GameObject : throw new MissingReferenceException("The " + GetType().Name + " has been destroyed but it is still being accessed.");
         public Transform transform => m_GameObject?.m_Transform;
         public string tag { get { return m_GameObject.m_Tag; } set { m_GameObject.m_Tag = value; } }
         public bool CompareTag(string t) => m_GameObject.m_Tag == t;
