@@ -73,18 +73,17 @@ public class DelaySpark : FPBaseObject
 		else
 		{
 			launchTimer += FPStage.deltaTime;
-			// Fires while the timer's remainder modulo 6 is under 1, usually once per 6 units; a
-			// large frame step could skip a shot or double one.
-			if (Mathf.Repeat(launchTimer, 6f) < 1f)
+			// Fires when the timer passes a multiple of 6, once per 6 units at any frame step.
+			if (Mathf.Repeat(launchTimer, 6f) < FPStage.deltaTime)
 			{
 				ProjectileBasic projectileBasic = (ProjectileBasic)FPStage.CreateStageObject(ProjectileBasic.classID, position.x, position.y);
 				projectileBasic.animatorController = childAnimator;
 				projectileBasic.animator = projectileBasic.GetComponent<Animator>();
 				projectileBasic.animator.runtimeAnimatorController = projectileBasic.animatorController;
-				// launchAngle is in radians, but the 80 is added without conversion, while each
-				// shot turns by 40 degrees.
-				projectileBasic.velocity.x = Mathf.Cos(launchAngle + 80f + MathF4.Deg2Rad * ((float)launchCount * -40f)) * launchSpeed;
-				projectileBasic.velocity.y = Mathf.Sin(launchAngle + 80f + MathF4.Deg2Rad * ((float)launchCount * -40f)) * launchSpeed;
+				// launchAngle is in radians; the fan starts 80 degrees off it and each shot turns by
+				// 40 degrees.
+				projectileBasic.velocity.x = Mathf.Cos(launchAngle + MathF4.Deg2Rad * (80f + (float)launchCount * -40f)) * launchSpeed;
+				projectileBasic.velocity.y = Mathf.Sin(launchAngle + MathF4.Deg2Rad * (80f + (float)launchCount * -40f)) * launchSpeed;
 				projectileBasic.explodeType = FPExplodeType.WHITEBURST;
 				projectileBasic.parentObject = this;
 				projectileBasic.faction = faction;

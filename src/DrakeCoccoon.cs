@@ -327,9 +327,9 @@ public class DrakeCoccoon : FPBaseEnemy {
 				web.activationMode = FPActivationMode.ALWAYS_ACTIVE;
 				if ((web.position.x > start.x - (genericTimer)) && (web.position.x < start.x + (genericTimer))) {
 					web.Action_Break();
-					// Random.Range with floats can return 2.0, so the index is 0 or 1 except at
-					// the very top; sfxExplode needs at least three entries.
-					FPAudio.PlayStaticSfx(sfxExplode[(int)Random.Range(0.0f, 2.0f)]);
+					// The int overload excludes its upper bound, so any of the three entries of
+					// sfxExplode is picked.
+					FPAudio.PlayStaticSfx(sfxExplode[Random.Range(0, 3)]);
 				}
 			}
 		}

@@ -331,7 +331,7 @@ public class Keon : FPBase360Enemy
                 }
                 position.y = start.y + 600;
                 activationMode = FPActivationMode.ALWAYS_ACTIVE;
-                WhiteBurst objSpawn = (WhiteBurst)FPStage.CreateStageObject(WhiteBurst.classID, position.x, position.y);
+                WhiteBurst objSpawn = (WhiteBurst)FPStage.CreateStageObject(WhiteBurst.classID, start.x, start.y);
                 objSpawn.scale.x = 1;
                 objSpawn.scale.y = 1;
                 hbWeakpoint.enabled = true;

@@ -1060,7 +1060,7 @@ public class PellerBomb : FPBase360
 			// If this object is in an attack style state, then get all player instances and check for collision 
 			// with the player hit box container
 			if (FPCollision.CheckOOBB(this, hbTouch, target, player.hbTouch) &&
-				player.invincibilityTime >= -5)
+				player.invincibilityTime <= 0)
 			{
 				player.healthDamage += 0.5f;
 				player.hurtKnockbackX = velocity.x * 0.6f;

@@ -480,6 +480,7 @@ public class MeteorRoller : FPBase360Enemy {
 				
 				position.x = start.x;
 				position.y = start.y;
+				inWater = false;
 				
 				direction = startDirection;
 				angle = 0;

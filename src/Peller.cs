@@ -150,10 +150,9 @@ public class Peller : FPBase360Enemy {
 		
 		// Shoot
 		shootTimer += FPStage.deltaTime;
-		// A bomb drops whenever the timer passes the start of a 5-unit window before 50. At
-		// deltaTime 1 that is about 10 bombs. explodeTimer grows with shootTimer, so later bombs
-		// explode later.
-		if (shootTimer < 50 && Mathf.Repeat(shootTimer,5) < 1) {
+		// A bomb drops whenever the timer passes the start of a 5-unit window before 50, once a
+		// window at any frame step. explodeTimer grows with shootTimer, so later bombs explode later.
+		if (shootTimer < 50 && Mathf.Repeat(shootTimer,5) < FPStage.deltaTime) {
 			PellerBomb pb = (PellerBomb)FPStage.CreateStageObject(PellerBomb.classID,position.x,position.y-10);
 			// Calculate Movement
 			pb.direction = direction;

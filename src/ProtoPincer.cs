@@ -190,6 +190,11 @@ public class ProtoPincer : FPBase360Enemy
 		case FPDamageResult.KILLING_BLOW:
 			flashTime = 2.0f;
 			FPAudio.PlaySfx(sfxKO);
+			// As below: the death sequence starts at 35 at a quarter speed, and the boss music stops.
+			genericTimer = 35.0f;
+			if (bgmBoss != null)
+				FPAudio.StopMusic();
+			FPStage.SetGameSpeed(0.25f);
 			state = new FPObjectState(State_Death);
 			activationMode = FPActivationMode.ALWAYS_ACTIVE;
 			if (FPSaveManager.previousBoss == "ProtoPincer")
@@ -584,8 +589,8 @@ public class ProtoPincer : FPBase360Enemy
 
 				animator.speed = 1.0f;
 
-				// Over one cycle the order is claw, claw, slam, claw, kick. Only the kick resets
-				// the counter, and each finished attack adds one.
+				// Over one cycle the order is claw, claw, slam, claw, kick. Each finished attack adds
+				// one; the kick resets the counter, and its end starts the next cycle at 0.
 				switch (nextAction)
 				{
 				case 0:
@@ -687,7 +692,7 @@ public class ProtoPincer : FPBase360Enemy
 			if (animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1.0f)
 			{
 				state = new FPObjectState(State_Walking);
-				nextAction++;
+				nextAction = 0;
 				genericTimer = 0.0f;
 			}
 		}
@@ -801,7 +806,7 @@ public class ProtoPincer : FPBase360Enemy
 			}
 
 			if (Mathf.Repeat(genericTimer, 4.0f) < 0.25f)
-				FPAudio.PlaySfx(sfxExplode[Random.Range(0, 2)]);
+				FPAudio.PlaySfx(sfxExplode[Random.Range(0, 3)]);
 		}
 		else if ((genericTimer >= 70.0f && genericTimer < 280.0f) ||
 				 (genericTimer >= 280.0f && (!colliderGround || !positionCheck)))

@@ -197,7 +197,7 @@ public class Traumagotcha : FPBaseEnemy
 				{
 					// Unity's overloaded equality treats a destroyed object as null, so lasers
 					// that are already gone are skipped.
-					if (childLaser[j].gameObject != null)
+					if (childLaser[j] != null)
 						Destroy(childLaser[j].gameObject);
 				}
 

@@ -361,9 +361,8 @@ public class TriggerJoy : FPBase360Enemy
 				{
 					nextAction = 4;
 				}
-				// Without parentheses, the second clause applies for any nextAction, so facing
-				// right near the left edge forces the forward shot even from 1.
-				if ((nextAction == 2 && direction == FPDirection.FACING_LEFT && position.x > rightBoundary - 200f) || (direction == FPDirection.FACING_RIGHT && position.x < leftBoundary + 200f))
+				// A planned action 2 turns into the forward shot near the boundary behind the boss.
+				if (nextAction == 2 && ((direction == FPDirection.FACING_LEFT && position.x > rightBoundary - 200f) || (direction == FPDirection.FACING_RIGHT && position.x < leftBoundary + 200f)))
 				{
 					nextAction = 4;
 				}
@@ -523,10 +522,9 @@ public class TriggerJoy : FPBase360Enemy
 			projectileBasic.direction = direction;
 			if (direction == FPDirection.FACING_RIGHT)
 			{
-				// Here 90 is added after the degree-to-radian conversion, so it is an offset in
-				// radians, unlike the left-facing branch which subtracts 90 degrees.
-				projectileBasic.velocity.x = Mathf.Cos(Mathf.Deg2Rad * childCannon.transform.rotation.eulerAngles.z + 90f) * Random.Range(6f, 8f);
-				projectileBasic.velocity.y = Mathf.Sin(Mathf.Deg2Rad * childCannon.transform.rotation.eulerAngles.z + 90f) * Random.Range(6f, 8f) + 4f;
+				// The cases leave 90 degrees off the barrel, as in the left-facing branch.
+				projectileBasic.velocity.x = Mathf.Cos(Mathf.Deg2Rad * (childCannon.transform.rotation.eulerAngles.z + 90f)) * Random.Range(6f, 8f);
+				projectileBasic.velocity.y = Mathf.Sin(Mathf.Deg2Rad * (childCannon.transform.rotation.eulerAngles.z + 90f)) * Random.Range(6f, 8f) + 4f;
 				projectileBasic.angle = childCannon.transform.rotation.eulerAngles.z;
 			}
 			else
@@ -844,9 +842,9 @@ public class TriggerJoy : FPBase360Enemy
 			}
 			if (Mathf.Repeat(genericTimer, 4f) < 0.25f)
 			{
-				// The int overload of Random.Range excludes its upper bound, so only the first two
-				// of the three clips are chosen.
-				FPAudio.PlaySfx(sfxExplode[Random.Range(0, 2)]);
+				// The int overload of Random.Range excludes its upper bound, so 3 picks any of the
+				// three clips.
+				FPAudio.PlaySfx(sfxExplode[Random.Range(0, 3)]);
 			}
 		}
 		else if (genericTimer >= 70f && genericTimer < 130f)

@@ -133,8 +133,10 @@ public class WoodHopper : FPBase360Enemy
 			flashTime = 2f;
 			FPAudio.PlaySfx(sfxKO);
 			animator.Play("Destroyed");
-			// The tongue copy is destroyed here, so State_Death must never reach tongueSprite.
-			UnityEngine.Object.Destroy(tongueSprite.gameObject);
+			// The tongue copy is destroyed here, so State_Death must never reach tongueSprite; a
+			// second kill (after a freeze) finds it already gone.
+			if (tongueSprite != null)
+				UnityEngine.Object.Destroy(tongueSprite.gameObject);
 			// Leaves the ground so State_Death does not break apart at once on its onGround check.
 			onGround = false;
 			state = State_Death;

@@ -72,6 +72,23 @@ public class BossTests
 		Assert.True(stage.Find("Boss") == null);  // destroyed at the end of its death sequence
 		Assert.Equal(2, stage.Count("ItemStarCard"));
 		Assert.Equal(2, stage.Count("Shade"));
+
+		// A killing blow on its body while it walks, its walk timer well past 35, starts the death
+		// sequence at 35 at a quarter speed and stops the boss music.
+		stage = BossWithoutAttackLines("bosses-protopincer.stage");
+		boss = stage.Get<ProtoPincer>("Boss");
+		player = stage.Get<FPPlayer>("Player 1");
+		while (State(boss.state) != "State_Walking" || (float)stage.GetValue("Boss", "ProtoPincer", "genericTimer") < 70)
+			stage.Step();
+		boss.health = 1;
+		boss.hbWeakpoint = new FPHitBox { left = -64, right = 64, top = 64, bottom = -64, enabled = true };
+		AimAttack(player, boss.position);
+		stage.Step();
+		Assert.Equal("State_Death", State(boss.state));
+		Assert.Null(FPAudio.music);
+		stage.Step();
+		Assert.Equal(0.25f, FPStage.deltaTime);
+		Assert.Equal(35.25f, (float)stage.GetValue("Boss", "ProtoPincer", "genericTimer"));
 	}
 
 	[Fact]
@@ -124,8 +141,8 @@ public class BossTests
 		stage.RunTo(73);
 		Assert.Equal(1 + 1, stage.Count("DelaySpark"));
 		stage.RunTo(151);
-		Assert.Equal(1 + 8, stage.Count("ProjectileBasic"));   // the spark's fan: 9 shots 6 frames apart,
-		stage.RunTo(158);                                        // the first already burst
+		Assert.Equal(1 + 5, stage.Count("ProjectileBasic"));   // the spark's fan: 9 shots 6 frames apart around
+		stage.RunTo(158);                                        // the aim, those toward the floor already burst
 		Assert.Equal(1, stage.Count("DelaySpark"));
 		Assert.True(boss.health < 40);                          // Player 1's attack box hurt it
 		stage.RunTo(202);

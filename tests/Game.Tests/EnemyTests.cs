@@ -88,6 +88,10 @@ public class EnemyTests
 		stage.RunTo(170);
 		Assert.Equal(0, stage.Count("WoodHopper"));
 		Assert.Equal(2, stage.Count("Explosion"));
+
+		// Frozen as it falls, then killed again: its tongue went with the first kill, and it dies once more.
+		stage = StageRun.Load(File.ReadAllText(Path.Combine(StageRun.StagesDir, "enemies-woodhopper.stage")) + Frozen(164, "292,-554", 181, "370,-745"), 181);
+		Assert.Equal("State_Death", stage.Get<WoodHopper>("WoodHopper").state.Method.Name);
 	}
 
 	// Hit boxes are given for one facing and mirrored with the object's flipped scale.
@@ -170,6 +174,11 @@ public class EnemyTests
 		stage.RunTo(210);
 		Assert.Equal(0, stage.Count("Peller"));
 		Assert.Equal(7, stage.Count("PellerBomb"));
+
+		// A bomb on a player who is still invincible after a hit passes her by.
+		stage = StageRun.Load(Lilac + "at 1 \"Player 1\" FPPlayer invincibilityTime=60\nspawn 10 B PellerBomb 200 -568\n", 12);
+		Assert.Equal(7f, stage.Get<FPPlayer>("Player 1").health);
+		Assert.Equal(2, stage.Count("PellerBomb"));
 	}
 
 	[Fact]
@@ -201,7 +210,20 @@ public class EnemyTests
 		stage.RunTo(230);
 		Assert.Equal(0, stage.Count("Traumagotcha"));
 		Assert.Equal(4, stage.Count("ItemCrystal"));
+
+		// Frozen by a freeze orb as it falls, then killed again by an item box: the lasers that went
+		// with the first kill are skipped, and it falls once more.
+		stage = StageRun.Load(File.ReadAllText(Path.Combine(StageRun.StagesDir, "enemies-traumagotcha.stage")) + Frozen(200, "345,-417", 215, "349,-417"), 216);
+		eye = stage.Get<Traumagotcha>("Traumagotcha");
+		Assert.Equal("State_Death", eye.state.Method.Name);
+		Assert.True(eye.health < 0);
 	}
+
+	// A freeze orb (as Neera throws it) spawned at frame f, and an item box put at boxAt at frame k.
+	static string Frozen(int f, string at, int k, string boxAt) =>
+		"object NeeraFreeze -5000 5000\n+NeeraFreeze faction=\"Player\" freezeTime=180 collisionSensors=[14] halfWidth=8 halfHeight=8 hbTouch.left=-12 hbTouch.right=12 hbTouch.top=12 hbTouch.bottom=-12 hbTouch.enabled=true\n+Animator\n+SpriteRenderer\n"
+		+ "object Box -5000 5000\n+ItemBox hbAttack.left=-16 hbAttack.right=16 hbAttack.top=16 hbAttack.bottom=-16 hbAttack.enabled=true\n"
+		+ "spawn " + f + " Orb NeeraFreeze " + at.Replace(",", " ") + "\nat " + k + " Box ItemBox position=" + boxAt + "\n";
 
 	[Fact]
 	public void MacerBallBouncesIsReflectedByMillasShieldAndExplodes()
