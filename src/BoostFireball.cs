@@ -95,12 +95,14 @@ public class BoostFireball : FPBaseObject
 			if (velocity.x == 0f && velocity.y == 0f)
 			{
 				FPStage.DestroyStageObject(this);
+				return;
 			}
 			// Ends on terrain contact or after 60 time units in free flight.
 			if (FPCollision.CheckTerrainCircle(this, 12f) || decay > 60f)
 			{
 				FPStage.CreateStageObject(WhiteBurst.classID, position.x, position.y);
 				FPStage.DestroyStageObject(this);
+				return;
 			}
 		}
 		if (enemyCollision)

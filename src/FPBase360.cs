@@ -199,7 +199,7 @@ public class FPBase360 : FPBaseObject {
 					// fully vertical, so floors and ceilings are never taken as walls.
 					if (collisionSensors[i].result[0].collider.tag != "Terrain Platform" && Mathf.Abs(collisionSensors[i].result[0].normal.y) < 1) {
 						collisionSensors[i].collision = true;
-						tempTestDist = Mathf.Abs(Vector2.Distance(collisionSensors[i].result[0].point,collisionSensors[i].gripStart));
+						tempTestDist = Mathf.Abs(Vector2.Distance(collisionSensors[i].result[0].point,collisionSensors[i].start));
 						if (tempTestDist < closestDist) {
 							closestSensor = i;
 							closestDist = tempTestDist;
@@ -214,7 +214,7 @@ public class FPBase360 : FPBaseObject {
 					// 0.9 normal limit, so they only stop the character on other colliders.
 					if (collisionSensors[i].result[0].collider.tag != "Terrain Platform" && collisionSensors[i].result[0].collider.tag != "Terrain Solid" && Mathf.Abs(collisionSensors[i].result[0].normal.y) < 0.9f) {
 						collisionSensors[i].collision = true;
-						tempTestDist = Mathf.Abs(Vector2.Distance(collisionSensors[i].result[0].point,collisionSensors[i].gripStart));
+						tempTestDist = Mathf.Abs(Vector2.Distance(collisionSensors[i].result[0].point,collisionSensors[i].start));
 						if (tempTestDist < closestDist) {
 							closestSensor = i;
 							closestDist = tempTestDist;

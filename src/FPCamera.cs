@@ -468,8 +468,9 @@ public class FPCamera : MonoBehaviour
                 else if (layer.yMovePos < layer.ySize)
                     layer.yMovePos -= layer.ySize;
 
-                // ySize was negated in Start, so the vertical wrap works with negative sizes.
-                layer.ypos = Mathf.Repeat((camY * layer.yFactor) + layer.yMovePos, layer.ySize);
+                // ySize was negated in Start, so the vertical wrap is mirrored: it keeps the position
+                // within one tile height below 0.
+                layer.ypos = -Mathf.Repeat(-((camY * layer.yFactor) + layer.yMovePos), -layer.ySize);
             }
             else
                 layer.ypos = (camY * layer.yFactor) + layer.yMovePos;

@@ -488,9 +488,9 @@ public partial class FPPlayer : FPBase360
 		}
 		else
 		{
-			velocity.x = (sin * -jumpStrength) + (cos * velocity.x);
-			// This reads velocity.x after the line above has already overwritten it.
-			velocity.y = (cos * jumpStrength) + (sin * velocity.x);
+			float velocityX = velocity.x;
+			velocity.x = (sin * -jumpStrength) + (cos * velocityX);
+			velocity.y = (cos * jumpStrength) + (sin * velocityX);
 		}
 		
 		// After an uppercut the player keeps at least 3 of forward speed, and the jump sound is

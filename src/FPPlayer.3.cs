@@ -740,6 +740,7 @@ public partial class FPPlayer : FPBase360 {
             if (input.down) {
                 velocity.y = 0;
                 SetPlayerAnimation("Jumping", 0.5f, 0.5f);
+                state = new FPObjectState(State_InAir);
                 State_InAir();
             } else {
                 velocity.y = 0;

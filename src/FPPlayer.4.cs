@@ -31,7 +31,7 @@ public partial class FPPlayer : FPBase360
 				this.state = new FPObjectState(this.State_Ground);
 				// A character of id MILLA who is still at running speed goes straight into the
 				// running loop, so a guard mid-run needs no restart animation.
-				if (this.characterID == FPCharacterID.MILLA && this.groundVel >= this.runThreshold)
+				if (this.characterID == FPCharacterID.MILLA && Mathf.Abs(this.groundVel) >= this.runThreshold)
 				{
 					SetPlayerAnimation("Running", 0f, 0f);
 					this.animator.Play("Running_Loop");

@@ -603,7 +603,6 @@ public partial class FPPlayer : FPBase360
 	public void Action_Carol_GroundMoves()
 	{
 		// Warps to the first thrown disc within 320 units that has not been used for a warp yet.
-		// Later discs in the loop also match and overwrite the start and end points.
 		if (hasSpecialItem == true && input.guardHold == true) /// WARPING WITH JUMPDISCS
 		{
 			FPBaseObject target = null;
@@ -633,6 +632,7 @@ public partial class FPPlayer : FPBase360
 					state = State_Carol_JumpDiscWarp;
 					useSpecialItem = true;
 					audioChannel[0].PlayOneShot(vaSpecialB[UnityEngine.Random.Range(0, vaSpecialB.Length)]);
+					break;
 				}
 			}
 		}

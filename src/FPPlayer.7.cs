@@ -79,9 +79,9 @@ public partial class FPPlayer : FPBase360
 		}
         else if(animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 0.35f && currentAnimation == "AirAttackForward" && velocity.y < 0)
         {
-            // Late in the air attack, falling speed is reduced by 0.4 per frame up to zero, so a
-            // fall of -3 becomes -2.6 and the hero hangs briefly.
-            velocity.y = Mathf.Min(velocity.y + 0.4f, 0);
+            // Late in the air attack, falling speed is reduced by 0.4 per time unit up to zero, so
+            // a fall of -3 becomes -2.6 and the hero hangs briefly.
+            velocity.y = Mathf.Min(velocity.y + 0.4f * FPStage.deltaTime, 0);
         }
 		else if(animator.GetCurrentAnimatorStateInfo(0).normalizedTime < 0.35f && currentAnimation == "AirAttackForward" && onGround)
 		{

@@ -498,13 +498,12 @@ public partial class FPPlayer : FPBase360
 						}
 						break;
 						
-					// This case applies the same -50 to extraLifeCost and crystals as
-					// CHEAPER_STOCKS.
+					// The opposite of CHEAPER_STOCKS: +50 to extraLifeCost and crystals.
 					case FPPowerup.PRICY_STOCKS:
-						extraLifeCost -= 50;
+						extraLifeCost += 50;
 						if(FPStage.checkpointEnabled == false)
 						{
-							crystals -= 50;
+							crystals += 50;
 						}
 						break;
 						

@@ -78,6 +78,7 @@ public partial class FPPlayer : FPBase360
 					// special-button path below sets this false and keeps the current character.
 					useSpecialItem = true;
 					audioChannel[0].PlayOneShot(vaSpecialB[Random.Range(0, vaSpecialB.Length)]);
+					break;
 				}
 			}
 		}
@@ -93,6 +94,7 @@ public partial class FPPlayer : FPBase360
 				else if (direction == FPDirection.FACING_LEFT)
 					velocity.x = Mathf.Min(velocity.x, Mathf.Max(velocity.x - 6, -12));
 				velocity.y = Mathf.Max(velocity.y, 3);
+				state = State_InAir;
 			}
 			else if (characterID == FPCharacterID.BIKECAROL)
 			{
@@ -103,9 +105,6 @@ public partial class FPPlayer : FPBase360
 				combo = false;
 				velocity.y = Mathf.Max(jumpStrength * 0.75f, velocity.y);
 			}
-			// This overrides the punch state set just above, so BIKECAROL's air claw plays as an
-			// animation while the player stays in the normal air state.
-			state = State_InAir;
 			jumpAbilityFlag = true;
 			Action_PlaySoundUninterruptable(sfxPounce);
 		}

@@ -96,6 +96,7 @@ public class ShieldOrb : FPBaseObject {
 				burst.scale.x = 1;
 				burst.scale.y = 1;
 				FPStage.DestroyStageObject(this);
+				return;
 			}
 
             // Destroy this orb if another orb belongs to the same player
@@ -114,6 +115,7 @@ public class ShieldOrb : FPBaseObject {
                             burst.scale.x = 1;
                             burst.scale.y = 1;
                             FPStage.DestroyStageObject(this);
+                            break;
                         }
                 }
             }

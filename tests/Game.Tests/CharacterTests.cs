@@ -107,6 +107,17 @@ public class CharacterTests
 		Assert.Equal(8f, carol.topSpeed);
 		Assert.Equal(9.5f, carol.jumpStrength);
 		Assert.Equal("Carol Animator", carol.animator.runtimeAnimatorController.name);
+
+		// With two of her discs in range she warps to one of them only.
+		stage = StageRun.Load("include carol-bike-jobs.stage\nspawn 50 D2 CarolJumpDisc 300 -568 parentObject=@\"Player 1\"\n", 55);
+		int spins = stage.Count("CarolSpin");
+		stage.RunTo(56);
+		Assert.Equal(spins + 1, stage.Count("CarolSpin"));
+		int warped = 0;
+		FPBaseObject obj = null;
+		while (FPStage.ForEach(CarolJumpDisc.classID, ref obj))
+			if (((CarolJumpDisc)obj).parentHasWarped) warped++;
+		Assert.Equal(1, warped);
 	}
 
 	[Fact]
@@ -126,6 +137,12 @@ public class CharacterTests
 		stage.RunTo(122);
 		Assert.Equal(12f, bike.velocity.y);                      // wall guard launches at 12
 		Assert.True(vy < 12);
+
+		// A jump press in the air swings the air claw.
+		stage = StageRun.Load("include base.stage\ninclude bikecarol.stage\ninclude effects.stage\nhold jump 20 21\nhold jump 30\n", 30);
+		bike = stage.Get<FPPlayer>("Player 1");
+		Assert.Equal(bike.State_Carol_Punch, bike.state);
+		Assert.Equal("WildClawAir", bike.currentAnimation);
 	}
 
 	[Fact]

@@ -325,5 +325,12 @@ public class GimmickTests
 		Assert.Equal(x + 6, ship.position.x);
 		stage.RunTo(280);
 		Assert.Equal(0, stage.Count("BackgroundShip"));
+
+		// A layer that wraps vertically scrolls by its yMoveSpeed within one tile height below 0.
+		stage = StageRun.Load(File.ReadAllText(Path.Combine(StageRun.StagesDir, "gimmicks-parallax.stage")) + "at 1 Camera FPCamera parallaxLayers[1].wrapY=true parallaxLayers[1].yMoveSpeed=2\n", 10);
+		float y = FPCamera.stageCamera.parallaxLayers[1].ypos;
+		stage.Step();
+		Assert.Equal(y + 2, FPCamera.stageCamera.parallaxLayers[1].ypos, 3);
+		Assert.InRange(y, -360f, 0f);
 	}
 }

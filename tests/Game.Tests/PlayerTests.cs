@@ -155,6 +155,22 @@ public class PlayerTests
 		Assert.Equal("State_Guard", StateName(p));
 		Assert.Equal(7f, p.health);
 		Assert.Equal(29f, p.guardTime);
+
+		// PRICY_STOCKS makes an extra life cost 50 crystals more.
+		stage = StageRun.Load(StageRun.Lilac + "at 1 \"Player 1\" FPPlayer powerups=PRICY_STOCKS\n", 2);
+		Assert.Equal(150, stage.Get<FPPlayer>("Player 1").extraLifeCost);
+	}
+
+	[Fact]
+	public void JumpWithDownHeldLetsGoOfALadder()
+	{
+		// No class of the game puts a player on a ladder; the test does, in the air, her air jump spent.
+		Stage stage = StageRun.Load(StageRun.Lilac + "at 30 \"Player 1\" FPPlayer position=200,-400 onGround=false\nhold down 30 32\nhold jump 31\n", 30);
+		FPPlayer p = stage.Get<FPPlayer>("Player 1");
+		p.state = p.State_LadderClimb;
+		p.jumpAbilityFlag = true;
+		stage.RunTo(31);
+		Assert.Equal("State_InAir", StateName(p));
 	}
 
 	[Fact]
