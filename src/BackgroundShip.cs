@@ -41,7 +41,7 @@ public class BackgroundShip : FPBaseObject {
 				// its background layer.
 				this.position = new Vector2 ((targetCamera.left - 100) * scrollFactor,originYPosition);
 			}
-		} else {
+		} else if (isFlying) {
 			this.position.x += flightSpeed;
 			if (position.x > targetCamera.right) {
 				FPStage.DestroyStageObject (this);

@@ -121,7 +121,7 @@ public class DrawbridgeLever : FPBaseObject
                 {
                     if (player.position.x > this.position.x + barDimensions.right || player.position.x < this.position.x + barDimensions.left)
                     {
-                        player.state = player.State_Hanging;
+                        player.state = player.State_InAir;
                         player.genericTimer = 0;
                     }
                 }

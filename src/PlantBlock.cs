@@ -135,6 +135,7 @@ public class PlantBlock : FPBaseEnemy
                 if (FPCollision.CheckOOBB(this, hbWeakpoint, currentObject, cutter.hbAttack))
                 {
                     FPAudio.PlayStaticSfx(sfxHit);
+                    transform.position = new Vector3(transform.position.x, transform.position.y, transform.position.z + 0.1f);
                     state = State_Death;
                 }
             }
@@ -262,11 +263,13 @@ public class PlantBlock : FPBaseEnemy
                     leaf.duration = UnityEngine.Random.Range(50f, 100f);
 
                     isFalling = false;
-                    // A block broken mid-fall stays non-solid.
+                    // A block broken mid-fall stays non-solid and always active, so its inactive
+                    // state can still respawn it.
                     if (state != State_Death && state != State_Inactive)
+                    {
                         GetComponent<BoxCollider2D>().enabled = true;
-
-                    activationMode = FPActivationMode.XY_RANGE;
+                        activationMode = FPActivationMode.XY_RANGE;
+                    }
 
                     // A player under the block when it lands is caught by the weakpoint test, and
                     // the block breaks.
@@ -277,6 +280,7 @@ public class PlantBlock : FPBaseEnemy
                         if (FPCollision.CheckOOBB(this, hbWeakpoint, currentObject, player.hbTouch))
                         {
                             FPAudio.PlaySfx(sfxHit);
+                            transform.position = new Vector3(transform.position.x, transform.position.y, transform.position.z + 0.1f);
                             state = State_Death;
                             GetComponent<BoxCollider2D>().enabled = false;
                         }

@@ -57,7 +57,7 @@ public class PlantBlockFallTrigger : FPBaseObject
                 FPPlayer player = (FPPlayer)currentObject;
 
                 // Strict bounds, so a player exactly on an edge does not trigger it.
-                if (player.position.x > edgeLeft && player.position.x < edgeRight && player.position.y > edgeBottom && player.position.y < edgeTop)
+                if (!active && player.position.x > edgeLeft && player.position.x < edgeRight && player.position.y > edgeBottom && player.position.y < edgeTop)
                 {
                     active = true;
                     shakeTimer = 60;
@@ -69,7 +69,7 @@ public class PlantBlockFallTrigger : FPBaseObject
             while (FPStage.ForEach(ProtoPincerBall.classID, ref currentObject))
             {
                 ProtoPincerBall proto = (ProtoPincerBall)currentObject;
-                if (proto.position.x > edgeLeft && proto.position.x < edgeRight && proto.position.y > edgeBottom && proto.position.y < edgeTop)
+                if (!active && proto.position.x > edgeLeft && proto.position.x < edgeRight && proto.position.y > edgeBottom && proto.position.y < edgeTop)
                 {
                     active = true;
                     shakeTimer = 60;

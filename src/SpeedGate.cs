@@ -94,9 +94,10 @@ public class SpeedGate : FPBaseObject
 			// Sorting order runs 0 to 4 with the same cosine, so nearer orbs draw over farther
 			// ones.
 			component.sortingOrder = (int)(Mathf.Cos(MathF4.Deg2Rad * (spinTimer + 360f / (float)childOrbs.Length * (float)i)) * 2f + 2f);
-			// Overwrites any flash sprite every frame, and orbSprites must be at least as long as
+			// The flash sprite set on collection stays; orbSprites must be at least as long as
 			// childOrbs.
-			component.sprite = orbSprites[i];
+			if (state != State_Collected)
+				component.sprite = orbSprites[i];
 		}
 		// Two degrees per time unit; subtracting 360 keeps the angle bounded without losing the
 		// remainder.

@@ -252,6 +252,12 @@ public class EnemyTests
 		Assert.False(block.GetComponent<BoxCollider2D>().enabled);
 		Assert.Equal(5, stage.Count("Glass"));
 		Assert.Equal(18, stage.Count("FallingLeaf"));
+
+		// Broken while it falls, it lands still always active, so it can respawn once off screen.
+		stage = StageRun.Load(File.ReadAllText(Path.Combine(StageRun.StagesDir, "enemies-plantblock.stage")).Replace("attack 30\nat 33", "attack 10\nat 13").Replace("at 36", "at 16"), 30);
+		block = stage.Get<PlantBlock>("PlantBlock");
+		Assert.Equal(-568f, block.position.y);
+		Assert.Equal(FPActivationMode.ALWAYS_ACTIVE, block.activationMode);
 	}
 
 	[Fact]

@@ -87,6 +87,10 @@ public class GimmickTests
 		Assert.Equal(lever.startY, lever.position.y);
 		stage.RunTo(170);
 		Assert.Equal(0f, bridge.angle);
+
+		// Carried past the end of the bar while her bar timer runs, she lets go of it.
+		stage = StageRun.Load(File.ReadAllText(Path.Combine(StageRun.StagesDir, "gimmicks-drawbridge.stage")) + "at 60 \"Player 1\" FPPlayer barTimer=30 gimmickOffset.x=40\n", 61);
+		Assert.Equal("State_InAir", stage.Get<FPPlayer>("Player 1").state.Method.Name);
 	}
 
 	[Fact]
