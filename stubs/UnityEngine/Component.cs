@@ -15,8 +15,12 @@ namespace UnityEngine
     {
         internal GameObject m_GameObject;
 
-        // As in Unity, reading the GameObject of a destroyed component throws.
-        public GameObject gameObject => IsAlive ? m_GameObject : throw new MissingReferenceException("The " + GetType().Name + " has been destroyed but it is still being accessed.");
+        // As in Unity, reading the GameObject of a destroyed component (or switching a destroyed renderer) throws.
+        public GameObject gameObject { get { ThrowIfDestroyed(); return m_GameObject; } }
+        internal void ThrowIfDestroyed()
+        {
+            if (!IsAlive) throw new MissingReferenceException("The " + GetType().Name + " has been destroyed but it is still being accessed.");
+        }
         public Transform transform => m_GameObject?.m_Transform;
         public string tag { get { return m_GameObject.m_Tag; } set { m_GameObject.m_Tag = value; } }
         public bool CompareTag(string t) => m_GameObject.m_Tag == t;

@@ -21,7 +21,7 @@ namespace UnityEngine
         bool m_Enabled = true;
         Material m_Material;
         int m_SortingOrder;
-        public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
+        public bool enabled { get { return m_Enabled; } set { ThrowIfDestroyed(); m_Enabled = value; } }
         public Material material { get { return m_Material; } set { m_Material = value; } }
         public Material sharedMaterial { get { return m_Material; } set { m_Material = value; } }
         public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
