@@ -504,8 +504,11 @@ public class MeteorRoller : FPBase360Enemy {
 			frozen = true;
 		}
 		
-		flameSpriteA.childSprite.enabled = false;
-		flameSpriteB.childSprite.enabled = false;
+		// A meteor killed while rolling has lost its flames.
+		if (flameSpriteA != null) {
+			flameSpriteA.childSprite.enabled = false;
+			flameSpriteB.childSprite.enabled = false;
+		}
 		
 		InteractWithObjects();
 		ShaderUpdate();

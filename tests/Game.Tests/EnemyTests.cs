@@ -154,6 +154,10 @@ public class EnemyTests
 		Assert.Equal(1, stage.Count("Warning"));
 		stage.RunTo(180);
 		Assert.Equal(0, stage.Count("MeteorRoller"));
+
+		// Killed while rolling, frozen as it falls, then killed again: its flames went with the first kill.
+		stage = StageRun.Load(File.ReadAllText(Path.Combine(StageRun.StagesDir, "enemies-meteorroller.stage")) + Frozen(147, "365,-549", 163, "367,-550"), 163);
+		Assert.Equal("State_Death", stage.Get<MeteorRoller>("MeteorRoller").state.Method.Name);
 	}
 
 	[Fact]
@@ -219,11 +223,13 @@ public class EnemyTests
 		Assert.True(eye.health < 0);
 	}
 
-	// A freeze orb (as Neera throws it) spawned at frame f, and an item box put at boxAt at frame k.
+	// A freeze orb (as Neera throws it) spawned at frame f and gone the next frame (its clip ends), and an
+	// item box put at boxAt at frame k.
 	static string Frozen(int f, string at, int k, string boxAt) =>
 		"object NeeraFreeze -5000 5000\n+NeeraFreeze faction=\"Player\" freezeTime=180 collisionSensors=[14] halfWidth=8 halfHeight=8 hbTouch.left=-12 hbTouch.right=12 hbTouch.top=12 hbTouch.bottom=-12 hbTouch.enabled=true\n+Animator\n+SpriteRenderer\n"
 		+ "object Box -5000 5000\n+ItemBox hbAttack.left=-16 hbAttack.right=16 hbAttack.top=16 hbAttack.bottom=-16 hbAttack.enabled=true\n"
-		+ "spawn " + f + " Orb NeeraFreeze " + at.Replace(",", " ") + "\nat " + k + " Box ItemBox position=" + boxAt + "\n";
+		+ "spawn " + f + " Orb NeeraFreeze " + at.Replace(",", " ") + "\nat " + (f + 1) + " Orb NeeraFreeze animationFinished=true\n"
+		+ "at " + k + " Box ItemBox position=" + boxAt + "\n";
 
 	[Fact]
 	public void MacerBallBouncesIsReflectedByMillasShieldAndExplodes()
