@@ -269,10 +269,9 @@ public class TowerCannon : FPBase360Enemy
 		shootTimer += FPStage.deltaTime;
 		if (shotsFired < shotsToFire)
 		{
-			// After a 15-unit wind-up, fires whenever the timer sits in the first unit of each
-			// 6-unit window, e.g. near 18, 24, 30. A frame step over 1 can skip a window, and a
-			// small step can fire twice in one window.
-			if (shootTimer > 15 && (Mathf.Repeat(shootTimer, 6) < 1))
+			// After a 15-unit wind-up, fires whenever the timer passes a multiple of 6, e.g. 18,
+			// 24, 30: once per 6-unit window at any frame step.
+			if (shootTimer > 15 && (Mathf.Repeat(shootTimer, 6) < FPStage.deltaTime))
 			{
 				// Spawns 16 units above the cannon's origin, then moves 40 units forward along the
 				// facing.
