@@ -90,7 +90,7 @@ public class EnemyTests
 		Assert.Equal(2, stage.Count("Explosion"));
 
 		// Frozen as it falls, then killed again: its tongue went with the first kill, and it dies once more.
-		stage = StageRun.Load(File.ReadAllText(Path.Combine(StageRun.StagesDir, "enemies-woodhopper.stage")) + Frozen(164, "292,-554", 181, "370,-745"), 181);
+		stage = StageRun.Load("include enemies-woodhopper.stage\n" + Frozen(164, "292,-554", 181, "370,-745"), 181);
 		Assert.Equal("State_Death", stage.Get<WoodHopper>("WoodHopper").state.Method.Name);
 	}
 
@@ -156,7 +156,7 @@ public class EnemyTests
 		Assert.Equal(0, stage.Count("MeteorRoller"));
 
 		// Killed while rolling, frozen as it falls, then killed again: its flames went with the first kill.
-		stage = StageRun.Load(File.ReadAllText(Path.Combine(StageRun.StagesDir, "enemies-meteorroller.stage")) + Frozen(147, "365,-549", 163, "367,-550"), 163);
+		stage = StageRun.Load("include enemies-meteorroller.stage\n" + Frozen(147, "365,-549", 163, "367,-550"), 163);
 		Assert.Equal("State_Death", stage.Get<MeteorRoller>("MeteorRoller").state.Method.Name);
 	}
 
@@ -217,7 +217,7 @@ public class EnemyTests
 
 		// Frozen by a freeze orb as it falls, then killed again by an item box: the lasers that went
 		// with the first kill are skipped, and it falls once more.
-		stage = StageRun.Load(File.ReadAllText(Path.Combine(StageRun.StagesDir, "enemies-traumagotcha.stage")) + Frozen(200, "345,-417", 215, "349,-417"), 216);
+		stage = StageRun.Load("include enemies-traumagotcha.stage\n" + Frozen(200, "345,-417", 215, "349,-417"), 216);
 		eye = stage.Get<Traumagotcha>("Traumagotcha");
 		Assert.Equal("State_Death", eye.state.Method.Name);
 		Assert.True(eye.health < 0);

@@ -89,7 +89,7 @@ public class GimmickTests
 		Assert.Equal(0f, bridge.angle);
 
 		// Carried past the end of the bar while her bar timer runs, she lets go of it.
-		stage = StageRun.Load(File.ReadAllText(Path.Combine(StageRun.StagesDir, "gimmicks-drawbridge.stage")) + "at 60 \"Player 1\" FPPlayer barTimer=30 gimmickOffset.x=40\n", 61);
+		stage = StageRun.Load("include gimmicks-drawbridge.stage\nat 60 \"Player 1\" FPPlayer barTimer=30 gimmickOffset.x=40\n", 61);
 		Assert.Equal("State_InAir", stage.Get<FPPlayer>("Player 1").state.Method.Name);
 	}
 
@@ -331,7 +331,7 @@ public class GimmickTests
 		Assert.Equal(0, stage.Count("BackgroundShip"));
 
 		// A layer that wraps vertically scrolls by its yMoveSpeed within one tile height below 0.
-		stage = StageRun.Load(File.ReadAllText(Path.Combine(StageRun.StagesDir, "gimmicks-parallax.stage")) + "at 1 Camera FPCamera parallaxLayers[1].wrapY=true parallaxLayers[1].yMoveSpeed=2\n", 10);
+		stage = StageRun.Load("include gimmicks-parallax.stage\nat 1 Camera FPCamera parallaxLayers[1].wrapY=true parallaxLayers[1].yMoveSpeed=2\n", 10);
 		float y = FPCamera.stageCamera.parallaxLayers[1].ypos;
 		stage.Step();
 		Assert.Equal(y + 2, FPCamera.stageCamera.parallaxLayers[1].ypos, 3);
