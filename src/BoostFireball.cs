@@ -74,7 +74,7 @@ public class BoostFireball : FPBaseObject
 		{
 			waveOffset += 360f;
 		}
-		yOffset = Mathf.Sin(MathF4.Deg2Rad * waveOffset) * waveHeight;
+		yOffset = Mathf.Sin(Mathf.Deg2Rad * waveOffset) * waveHeight;
 		if (parentObject != null)
 		{
 			FPPlayer fPPlayer = (FPPlayer)parentObject;

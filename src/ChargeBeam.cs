@@ -97,14 +97,14 @@ public class ChargeBeam : FPBaseObject
 		warning.parentOffset.y = 0f;
 		if (direction == FPDirection.FACING_RIGHT)
 		{
-			velocity.x = Mathf.Cos(MathF4.Deg2Rad * angle) * speed;
-			velocity.y = Mathf.Sin(MathF4.Deg2Rad * angle) * speed;
+			velocity.x = Mathf.Cos(Mathf.Deg2Rad * angle) * speed;
+			velocity.y = Mathf.Sin(Mathf.Deg2Rad * angle) * speed;
 			warning.left = true;
 		}
 		else
 		{
-			velocity.x = Mathf.Cos(MathF4.Deg2Rad * (angle + 180f)) * speed;
-			velocity.y = Mathf.Sin(MathF4.Deg2Rad * (angle + 180f)) * speed;
+			velocity.x = Mathf.Cos(Mathf.Deg2Rad * (angle + 180f)) * speed;
+			velocity.y = Mathf.Sin(Mathf.Deg2Rad * (angle + 180f)) * speed;
 			warning.right = true;
 		}
 		FPAudio.PlaySfx(sfxBeam);

@@ -775,14 +775,14 @@ public class FPBase360Enemy : FPBase360
 			{
 				// The constant converts degrees to radians; each piece starts 10 units out along
 				// its angle, so i = 2 (90 degrees) places it 10 units above position.
-				temp = (Glass)FPStage.CreateStageObject (Glass.classID, position.x + UnityEngine.Mathf.Cos (i * 45 * 0.01745329251994329500f) * 10, position.y + UnityEngine.Mathf.Sin (i * 45 * 0.01745329251994329500f) * 10);		// create debris
+				temp = (Glass)FPStage.CreateStageObject (Glass.classID, position.x + UnityEngine.Mathf.Cos (i * 45 * Mathf.Deg2Rad) * 10, position.y + UnityEngine.Mathf.Sin (i * 45 * Mathf.Deg2Rad) * 10);		// create debris
 
 				// Each piece moves outward at speed 8 with up to 5 units of random sideways
 				// change, and the enemy's velocity is not added.
-				temp.velocity.x = UnityEngine.Mathf.Cos (i * 45 * 0.01745329251994329500f) * 8 + UnityEngine.Random.Range (-5f, 5f);			// move debris while NOT inheriting enemy's momentum
+				temp.velocity.x = UnityEngine.Mathf.Cos (i * 45 * Mathf.Deg2Rad) * 8 + UnityEngine.Random.Range (-5f, 5f);			// move debris while NOT inheriting enemy's momentum
 				// The vertical speed also gets an added upward push of 3 to 6, so for i = 2 it
 				// starts between 11 and 14.
-				temp.velocity.y = UnityEngine.Mathf.Sin (i * 45 * 0.01745329251994329500f) * 8 + UnityEngine.Random.Range (3f, 6f);
+				temp.velocity.y = UnityEngine.Mathf.Sin (i * 45 * Mathf.Deg2Rad) * 8 + UnityEngine.Random.Range (3f, 6f);
 				temp.gravityStrength = -0.7f;
 				temp.debrisSprite = Resources.Load<Sprite> ("IceBlockDebris");
 

@@ -282,12 +282,12 @@ public class FPCamera : MonoBehaviour
                     if (targetPlayer.groundVel < 0)
                     {
                         lookOffsetX = -lookAheadSize;
-                        lookOffsetY = Mathf.Sin(0.017453292F * targetPlayer.groundAngle) * lookAheadSize * -0.5F;
+                        lookOffsetY = Mathf.Sin(Mathf.Deg2Rad * targetPlayer.groundAngle) * lookAheadSize * -0.5F;
                     }
                     else
                     {
                         lookOffsetX = lookAheadSize;
-                        lookOffsetY = Mathf.Sin(0.017453292F * targetPlayer.groundAngle) * lookAheadSize * 0.5F;
+                        lookOffsetY = Mathf.Sin(Mathf.Deg2Rad * targetPlayer.groundAngle) * lookAheadSize * 0.5F;
                     }
                 }
                 else

@@ -1,5 +1,3 @@
-using System;
-
 // The game's shared enumerations and constants.
 
 public enum FPDirection { FACING_LEFT, FACING_RIGHT }
@@ -39,7 +37,3 @@ public enum FPChildSprites { ICE_BLOCK = FPResources.CHILDSPRITE_ICEBLOCK, ICE_B
 
 // Layer masks of the stage's drawing planes.
 public enum StageLayerIDs { FG_PLANE = 1 << 8 }
-
-public static class MathF4 {
-	public const float Deg2Rad = (float)(Math.PI / 180.0);
-}

@@ -961,24 +961,23 @@ public partial class FPPlayer : FPBase360
 					bikeExhaustTimer = 0.0f;
 					if(direction == FPDirection.FACING_RIGHT)
 					{
-						// effectSpawnX/Y are rotated by the body angle; 0.017453292 is degrees to
-						// radians. When facing left the x offset is mirrored. The exhaust drifts
-						// opposite to the facing direction at 1.5 units.
-						Dust d = (Dust)FPStage.CreateStageObject(Dust.classID, position.x + (Mathf.Cos(0.017453292f * angle) * effectSpawnX) - (Mathf.Sin(0.017453292f * angle) * effectSpawnY), position.y + (Mathf.Sin(0.017453292f * angle) * effectSpawnX) + (Mathf.Cos(0.017453292f * angle) * effectSpawnY));
+						// effectSpawnX/Y are rotated by the body angle. When facing left the x offset is
+						// mirrored. The exhaust drifts opposite to the facing direction at 1.5 units.
+						Dust d = (Dust)FPStage.CreateStageObject(Dust.classID, position.x + (Mathf.Cos(Mathf.Deg2Rad * angle) * effectSpawnX) - (Mathf.Sin(Mathf.Deg2Rad * angle) * effectSpawnY), position.y + (Mathf.Sin(Mathf.Deg2Rad * angle) * effectSpawnX) + (Mathf.Cos(Mathf.Deg2Rad * angle) * effectSpawnY));
 						d.parentObject = this;
 						d.xOffset = 0.0f;
 						d.yOffset = 0.0f;
-						float angle1 = 0.017453292f * angle;
+						float angle1 = Mathf.Deg2Rad * angle;
 						d.velocity = new Vector2(Mathf.Cos(angle1) * -1.5f, Mathf.Sin(angle1) * -1.5f);
 						d.scale = new Vector3(0.5f, 0.5f, 1.0f);
 					}
 					else if(direction == FPDirection.FACING_LEFT)
 					{
-						Dust d = (Dust)FPStage.CreateStageObject(Dust.classID, position.x - (Mathf.Cos(0.017453292f * angle) * effectSpawnX) - (Mathf.Sin(0.017453292f * angle) * effectSpawnY), position.y - (Mathf.Sin(0.017453292f * angle) * effectSpawnX) + (Mathf.Cos(0.017453292f * angle) * effectSpawnY));
+						Dust d = (Dust)FPStage.CreateStageObject(Dust.classID, position.x - (Mathf.Cos(Mathf.Deg2Rad * angle) * effectSpawnX) - (Mathf.Sin(Mathf.Deg2Rad * angle) * effectSpawnY), position.y - (Mathf.Sin(Mathf.Deg2Rad * angle) * effectSpawnX) + (Mathf.Cos(Mathf.Deg2Rad * angle) * effectSpawnY));
 						d.parentObject = this;
 						d.xOffset = 0.0f;
 						d.yOffset = 0.0f;
-						float angle1 = 0.017453292f * angle;
+						float angle1 = Mathf.Deg2Rad * angle;
 						d.velocity = new Vector2(Mathf.Cos(angle1) * 1.5f, Mathf.Sin(angle1) * 1.5f);
 						d.scale = new Vector3(0.5f, 0.5f, 1.0f);
 					}
@@ -1008,7 +1007,7 @@ public partial class FPPlayer : FPBase360
 				// along the surface normal.
 				if(onGround == true && Mathf.Abs((float)groundVel) > 14.0f)
 				{
-					IceFloor ice = (IceFloor)FPStage.CreateStageObject(IceFloor.classID, this.position.x + (Mathf.Sin(0.017453292f * this.angle) * 32.0f), position.y + (Mathf.Cos(0.017453292f * this.angle) * -32.0f));
+					IceFloor ice = (IceFloor)FPStage.CreateStageObject(IceFloor.classID, this.position.x + (Mathf.Sin(Mathf.Deg2Rad * this.angle) * 32.0f), position.y + (Mathf.Cos(Mathf.Deg2Rad * this.angle) * -32.0f));
 					ice.angle = angle;
 					ice.parentSpeed = Mathf.Abs((float)groundVel);
 					ice.genericTimer = 0f;

@@ -25,13 +25,12 @@ public class PipeTunnel : FPBaseObject
         p1.y = transform.position.y;
         for (int i = 0; i < 16; i++)
         {
-            // 0.0174532925 converts degrees to radians; the loop draws 16 chords of 22.5 degrees
-            // each to preview the curve radius.
-            p1.x = Mathf.Cos(angle * 0.0174532925f) * curveRadius + transform.position.x;
-            p1.y = Mathf.Sin(angle * 0.0174532925f) * curveRadius + transform.position.y;
+            // The loop draws 16 chords of 22.5 degrees each to preview the curve radius.
+            p1.x = Mathf.Cos(angle * Mathf.Deg2Rad) * curveRadius + transform.position.x;
+            p1.y = Mathf.Sin(angle * Mathf.Deg2Rad) * curveRadius + transform.position.y;
             angle += 360f / 16;
-            p2.x = Mathf.Cos(angle * 0.0174532925f) * curveRadius + transform.position.x;
-            p2.y = Mathf.Sin(angle * 0.0174532925f) * curveRadius + transform.position.y;
+            p2.x = Mathf.Cos(angle * Mathf.Deg2Rad) * curveRadius + transform.position.x;
+            p2.y = Mathf.Sin(angle * Mathf.Deg2Rad) * curveRadius + transform.position.y;
 
             Gizmos.DrawLine(p1, p2);
         }
@@ -259,8 +258,8 @@ public class PipeTunnel : FPBaseObject
             targetPlayer.SetPlayerAnimation("Rolling");
             targetPlayer.jumpReleaseFlag = false;
             targetPlayer.jumpAbilityFlag = false;
-            targetPlayer.position.x += Mathf.Cos(0.0174532925f * currentMovementAngle) * 18.0f * FPStage.deltaTime;
-            targetPlayer.position.y += Mathf.Sin(0.0174532925f * currentMovementAngle) * 18.0f * FPStage.deltaTime;
+            targetPlayer.position.x += Mathf.Cos(Mathf.Deg2Rad * currentMovementAngle) * 18.0f * FPStage.deltaTime;
+            targetPlayer.position.y += Mathf.Sin(Mathf.Deg2Rad * currentMovementAngle) * 18.0f * FPStage.deltaTime;
 
             if (currentMovementAngle == 0 && targetPlayer.position.x > position.x ||
                 currentMovementAngle == 180 && targetPlayer.position.x < position.x)
@@ -270,12 +269,12 @@ public class PipeTunnel : FPBaseObject
                 // angle 270, so the angle grows toward 360 and beyond.
                 if (targetPlayer.position.y < position.y)
                 {
-                    movementVelocity = 15 * Mathf.Cos(0.0174532925f * currentMovementAngle);
+                    movementVelocity = 15 * Mathf.Cos(Mathf.Deg2Rad * currentMovementAngle);
                     currentMovementAngle = 270;
                 }
                 else
                 {
-                    movementVelocity = -15 * Mathf.Cos(0.0174532925f * currentMovementAngle);
+                    movementVelocity = -15 * Mathf.Cos(Mathf.Deg2Rad * currentMovementAngle);
                     currentMovementAngle = 90;
                 }
 
@@ -288,12 +287,12 @@ public class PipeTunnel : FPBaseObject
                 // 15*sin(90) = 15 and the start angle is 0.
                 if (targetPlayer.position.x < position.x)
                 {
-                    movementVelocity = -15 * Mathf.Sin(0.0174532925f * currentMovementAngle);
+                    movementVelocity = -15 * Mathf.Sin(Mathf.Deg2Rad * currentMovementAngle);
                     currentMovementAngle = 180;
                 }
                 else
                 {
-                    movementVelocity = 15 * Mathf.Sin(0.0174532925f * currentMovementAngle);
+                    movementVelocity = 15 * Mathf.Sin(Mathf.Deg2Rad * currentMovementAngle);
                     currentMovementAngle = 0;
                 }
 
@@ -316,10 +315,10 @@ public class PipeTunnel : FPBaseObject
     {
         if (targetPlayer != null)
         {
-            targetPlayer.position.x = position.x + Mathf.Cos(0.0174532925f * currentMovementAngle) * curveRadius;
+            targetPlayer.position.x = position.x + Mathf.Cos(Mathf.Deg2Rad * currentMovementAngle) * curveRadius;
             // The plus 4 matches the vertical offset used when snapping the player at the
             // horizontal openings.
-            targetPlayer.position.y = position.y + Mathf.Sin(0.0174532925f * currentMovementAngle) * curveRadius + 4;
+            targetPlayer.position.y = position.y + Mathf.Sin(Mathf.Deg2Rad * currentMovementAngle) * curveRadius + 4;
             currentMovementAngle += movementVelocity / (curveRadius * 0.01f) * FPStage.deltaTime;
 
             // Accumulates the absolute angular distance in degrees. curveLength is therefore an
@@ -374,8 +373,8 @@ public class PipeTunnel : FPBaseObject
     {
         if (targetPlayer != null)
         {
-            targetPlayer.position.x += Mathf.Cos(0.0174532925f * currentMovementAngle) * 20.0f * FPStage.deltaTime;
-            targetPlayer.position.y += Mathf.Sin(0.0174532925f * currentMovementAngle) * 20.0f * FPStage.deltaTime;
+            targetPlayer.position.x += Mathf.Cos(Mathf.Deg2Rad * currentMovementAngle) * 20.0f * FPStage.deltaTime;
+            targetPlayer.position.y += Mathf.Sin(Mathf.Deg2Rad * currentMovementAngle) * 20.0f * FPStage.deltaTime;
 
             FPHitBox hb;
             float ang;

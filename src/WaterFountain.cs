@@ -87,7 +87,7 @@ public class WaterFountain : FPBaseObject
 
         // The offset is wrapped at 360 degrees to keep the float small. Sin is periodic, so the
         // motion stays smooth.
-        position.y = startY + Mathf.Sin(0.0174532925f * hoverAngleOffset) * hoverHeight;
+        position.y = startY + Mathf.Sin(Mathf.Deg2Rad * hoverAngleOffset) * hoverHeight;
         hoverAngleOffset += hoverSpeed * FPStage.deltaTime;
         if (hoverAngleOffset >= 360)
             hoverAngleOffset -= 360;
