@@ -227,8 +227,8 @@ public class ProtoPincerBall : FPBase360
 
 	void State_Wire ()
 	{
-		position.x = wireAnchorPoint.x + (Mathf.Cos(Mathf.PI / 180 * wireAngle) * 160.0f);
-		position.y = wireAnchorPoint.y + (Mathf.Sin(Mathf.PI / 180 * wireAngle) * 160.0f);
+		position.x = wireAnchorPoint.x + (Mathf.Cos(Mathf.Deg2Rad * wireAngle) * 160.0f);
+		position.y = wireAnchorPoint.y + (Mathf.Sin(Mathf.Deg2Rad * wireAngle) * 160.0f);
 
 		for (int i = 0; i < wireSegment.Length; i++)
 		{
@@ -255,7 +255,7 @@ public class ProtoPincerBall : FPBase360
 
 		// The sine term slows the swing on the rising half. The constant 5 per frame keeps it
 		// moving, so the angle always increases and the swing always ends.
-		wireAngle += (Mathf.Sin(Mathf.PI / 180 * wireAngle) * -3 * FPStage.deltaTime) + ((5 * FPStage.deltaTime));
+		wireAngle += (Mathf.Sin(Mathf.Deg2Rad * wireAngle) * -3 * FPStage.deltaTime) + ((5 * FPStage.deltaTime));
 
 		// This is 630 = 270 + 360, so the ball makes one full loop and comes back to the bottom of
 		// the wire before it is released.

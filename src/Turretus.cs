@@ -305,8 +305,8 @@ public class Turretus : FPBaseEnemy
 		{
 			ItemCrystal itemCrystal = (ItemCrystal)FPStage.CreateStageObject(ItemCrystal.classID, position.x, position.y);
 			itemCrystal.state = itemCrystal.State_Released;
-			itemCrystal.velocity.x = Mathf.Cos(num * ((float)Math.PI / 180f)) * 5f;
-			itemCrystal.velocity.y = Mathf.Sin(num * ((float)Math.PI / 180f)) * 5f;
+			itemCrystal.velocity.x = Mathf.Cos(num * Mathf.Deg2Rad) * 5f;
+			itemCrystal.velocity.y = Mathf.Sin(num * Mathf.Deg2Rad) * 5f;
 		}
 	}
 

@@ -173,10 +173,10 @@ public class WireTree : FPBaseObject
 
 			// The swing radius grows with the segment count and the horizontal speed. For example,
 			// width 32, 3 segments and speed 4 give 32 + 3·20 = 92.
-			targetPlayer.position.x = position.x + (Mathf.Sin(Mathf.PI / 180 * swingAngle) * (width + (wireSprites.Length * (16 + Mathf.Abs(swingSpeed.x)))));
+			targetPlayer.position.x = position.x + (Mathf.Sin(Mathf.Deg2Rad * swingAngle) * (width + (wireSprites.Length * (16 + Mathf.Abs(swingSpeed.x)))));
 			// The sort order runs from 1 at the front (angle 0) to -5 at the back (angle 180), so
 			// the player passes behind the tree.
-			targetPlayer.GetComponent<SpriteRenderer>().sortingOrder = (int)(Mathf.Cos(Mathf.PI / 180 * swingAngle) * 3) - 2;
+			targetPlayer.GetComponent<SpriteRenderer>().sortingOrder = (int)(Mathf.Cos(Mathf.Deg2Rad * swingAngle) * 3) - 2;
 
 			if (targetPlayer.childSprite != null)
 				targetPlayer.childSprite.childSprite.sortingOrder = targetPlayer.GetComponent<SpriteRenderer>().sortingOrder;
@@ -201,14 +201,14 @@ public class WireTree : FPBaseObject
 			//launch player off
 			if (targetPlayer.state == targetPlayer.State_Hurt || targetPlayer.state == targetPlayer.State_KO)
 			{
-				targetPlayer.velocity.x = Mathf.Sin(Mathf.PI / 180 * swingAngle) * Mathf.Abs(swingSpeed.x);
+				targetPlayer.velocity.x = Mathf.Sin(Mathf.Deg2Rad * swingAngle) * Mathf.Abs(swingSpeed.x);
 
 				Action_Dismount();
 			}
 			else if (targetPlayer.input.jumpPress == true || swingSpeed.x == 0)
 			{
 				targetPlayer.Action_Jump();
-				targetPlayer.velocity.x = Mathf.Sin(Mathf.PI / 180 * swingAngle) * Mathf.Abs(swingSpeed.x);
+				targetPlayer.velocity.x = Mathf.Sin(Mathf.Deg2Rad * swingAngle) * Mathf.Abs(swingSpeed.x);
 
 				Action_Dismount();
 			}
@@ -220,7 +220,7 @@ public class WireTree : FPBaseObject
 				{
 					targetPlayer.onGround = true;
 					targetPlayer.state = targetPlayer.State_Ground;
-					targetPlayer.groundVel = Mathf.Sin(Mathf.PI / 180 * swingAngle) * Mathf.Abs(swingSpeed.x);
+					targetPlayer.groundVel = Mathf.Sin(Mathf.Deg2Rad * swingAngle) * Mathf.Abs(swingSpeed.x);
 
 					Action_Dismount();
 				}
@@ -266,11 +266,11 @@ public class WireTree : FPBaseObject
 			float destX, destY, destZ;
 			float length = wireSprites.Length;
 
-			destX = position.x + (Mathf.Sin(Mathf.PI / 180 * swingAngle) * (width + (i * (16 + Mathf.Abs(swingSpeed.x)))));
+			destX = position.x + (Mathf.Sin(Mathf.Deg2Rad * swingAngle) * (width + (i * (16 + Mathf.Abs(swingSpeed.x)))));
 			// Segments climb from playerY, and the step shrinks as speed grows. Above speed 24 the
 			// step turns negative.
 			destY = playerY - (i * (24 - Mathf.Abs(swingSpeed.x))) + ((length) * (24 - Mathf.Abs(swingSpeed.x)));
-			destZ = (Mathf.Cos(Mathf.PI / 180 * swingAngle) * (-(i + 1)));
+			destZ = (Mathf.Cos(Mathf.Deg2Rad * swingAngle) * (-(i + 1)));
 
 			wireSprites[i].transform.position = new Vector3(destX, destY, destZ);
 		}
@@ -292,7 +292,7 @@ public class WireTree : FPBaseObject
 		if (targetPlayer != null)
 		{
 			targetPlayer.Action_Jump();
-			targetPlayer.velocity.x = Mathf.Sin(Mathf.PI / 180 * swingAngle) * Mathf.Abs(swingSpeed.x);
+			targetPlayer.velocity.x = Mathf.Sin(Mathf.Deg2Rad * swingAngle) * Mathf.Abs(swingSpeed.x);
 
 			Action_Dismount();
 		}
@@ -304,10 +304,10 @@ public class WireTree : FPBaseObject
 			// Leaf speed rises from 2.0 to 3.75 around the ring.
 			for (int i = 0; i < 8; i++)
 			{
-				FallingLeaf newLeaf = (FallingLeaf)FPStage.CreateStageObject(FallingLeaf.classID, wireSprites[j].transform.position.x + (Mathf.Cos(Mathf.PI / 180 * (i * 45 + 22.5f)) * 12), wireSprites[j].transform.position.y + (Mathf.Sin(Mathf.PI / 180 * (i * 45 + 22.5f)) * 12));
+				FallingLeaf newLeaf = (FallingLeaf)FPStage.CreateStageObject(FallingLeaf.classID, wireSprites[j].transform.position.x + (Mathf.Cos(Mathf.Deg2Rad * (i * 45 + 22.5f)) * 12), wireSprites[j].transform.position.y + (Mathf.Sin(Mathf.Deg2Rad * (i * 45 + 22.5f)) * 12));
 
 				newLeaf.leafSprite = leafSprite;
-				newLeaf.floatingSpeed = new Vector2(Mathf.Cos(Mathf.PI / 180 * (i * 45 + 22.5f)) * (2.0f + i * 0.25f), Mathf.Sin(Mathf.PI / 180 * (i * 45 + 22.5f)) * (2.0f + i * 0.25f));
+				newLeaf.floatingSpeed = new Vector2(Mathf.Cos(Mathf.Deg2Rad * (i * 45 + 22.5f)) * (2.0f + i * 0.25f), Mathf.Sin(Mathf.Deg2Rad * (i * 45 + 22.5f)) * (2.0f + i * 0.25f));
 				newLeaf.duration = UnityEngine.Random.Range(50f, 100f);
 			}
 
