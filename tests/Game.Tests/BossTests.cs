@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Bosses (J33-J37) run from their stage files under host/stages (bosses-*.stage), which hold Player 1, the
+// Bosses run from their stage files under host/stages (bosses-*.stage), which hold Player 1, the
 // boss and the clip events and curves the boss's clips would give.
 public class BossTests
 {

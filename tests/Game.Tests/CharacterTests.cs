@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Jobs J12-J19: Carol, Bike Carol, Milla and Neera, each run from its host stage file (host/stages/*-jobs.stage).
+// Carol, Bike Carol, Milla and Neera, each run from its host stage file (host/stages/*-jobs.stage).
 public class CharacterTests
 {
 	static Stage Run(string jobs, int frames) => StageRun.Load("include " + jobs + "\n", frames);
@@ -16,7 +16,7 @@ public class CharacterTests
 	}
 
 	[Fact]
-	public void J12_CarolRollsPouncesClingsToTheWallAndWallJumps()
+	public void CarolRollsPouncesClingsToTheWallAndWallJumps()
 	{
 		Stage stage = Run("carol-moves-jobs.stage", 51);
 		FPPlayer carol = stage.Get<FPPlayer>("Player 1");
@@ -40,7 +40,7 @@ public class CharacterTests
 	}
 
 	[Fact]
-	public void J13_CarolPunchComboBreaksTheBlockAndTheRollAttackIsTheWildClaw()
+	public void CarolPunchComboBreaksTheBlockAndTheRollAttackIsTheWildClaw()
 	{
 		Stage stage = Run("carol-punch-jobs.stage", 32);
 		FPPlayer carol = stage.Get<FPPlayer>("Player 1");
@@ -63,7 +63,7 @@ public class CharacterTests
 	}
 
 	[Fact]
-	public void J14_CarolThrowsTheDiscWarpsToItAndTheDiscReturns()
+	public void CarolThrowsTheDiscWarpsToItAndTheDiscReturns()
 	{
 		Stage stage = Run("carol-disc-jobs.stage", 34);
 		FPPlayer carol = stage.Get<FPPlayer>("Player 1");
@@ -91,7 +91,7 @@ public class CharacterTests
 	}
 
 	[Fact]
-	public void J14_CarolCallsHerBikeByWarpingToTheDiscAndAKnockoutTurnsHerBack()
+	public void CarolCallsHerBikeByWarpingToTheDiscAndAKnockoutTurnsHerBack()
 	{
 		Stage stage = Run("carol-bike-jobs.stage", 71);
 		FPPlayer carol = stage.Get<FPPlayer>("Player 1");
@@ -121,7 +121,7 @@ public class CharacterTests
 	}
 
 	[Fact]
-	public void J15_BikeCarolPuffsExhaustBoostsOnGuardAndClimbsTheWall()
+	public void BikeCarolPuffsExhaustBoostsOnGuardAndClimbsTheWall()
 	{
 		Stage stage = Run("bikecarol-jobs.stage", 39);
 		FPPlayer bike = stage.Get<FPPlayer>("Player 1");
@@ -146,7 +146,7 @@ public class CharacterTests
 	}
 
 	[Fact]
-	public void J15_BikeCarolKnockedOutTurnsBackIntoCarolAndShedsTheBike()
+	public void BikeCarolKnockedOutTurnsBackIntoCarolAndShedsTheBike()
 	{
 		Stage stage = Run("bikecarol-ko-jobs.stage", 138);
 		FPPlayer bike = stage.Get<FPPlayer>("Player 1");
@@ -164,7 +164,7 @@ public class CharacterTests
 	}
 
 	[Fact]
-	public void J16_MillaFloatsWhileJumpIsHeldAndDigs()
+	public void MillaFloatsWhileJumpIsHeldAndDigs()
 	{
 		Stage stage = Run("milla-float-jobs.stage", 53);
 		FPPlayer milla = stage.Get<FPPlayer>("Player 1");
@@ -185,7 +185,7 @@ public class CharacterTests
 	}
 
 	[Fact]
-	public void J17_MillaGuardsForTheMasterCubeFiresACubeAndBurstsTheSuperShield()
+	public void MillaGuardsForTheMasterCubeFiresACubeAndBurstsTheSuperShield()
 	{
 		Stage stage = Run("milla-shield-jobs.stage", 25);
 		FPPlayer milla = stage.Get<FPPlayer>("Player 1");
@@ -212,7 +212,7 @@ public class CharacterTests
 	}
 
 	[Fact]
-	public void J18_NeeraDoubleJumpsOnceAndLeavesAnIceTrailAbove14()
+	public void NeeraDoubleJumpsOnceAndLeavesAnIceTrailAbove14()
 	{
 		Stage stage = Run("neera-jobs.stage", 41);
 		FPPlayer neera = stage.Get<FPPlayer>("Player 1");
@@ -235,7 +235,7 @@ public class CharacterTests
 	}
 
 	[Fact]
-	public void J19_NeeraSpearAndShardBreakABlockAndHerFreezeOrbFreezesACannon()
+	public void NeeraSpearAndShardBreakABlockAndHerFreezeOrbFreezesACannon()
 	{
 		Stage stage = Run("neera-attack-jobs.stage", 32);
 		FPPlayer neera = stage.Get<FPPlayer>("Player 1");

@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// J53-J58: effects, decorations, companions and HUD signs, each run from its stage file (host/stages/fx-*, decor).
+// Effects, decorations, companions and HUD signs, each run from its stage file (host/stages/fx-*, decor).
 public class EffectTests
 {
 	static Stage Load(string file, int frame)
@@ -26,7 +26,7 @@ public class EffectTests
 	static float Dist(Vector2 a, Vector2 b) => (a - b).magnitude;
 
 	[Fact]
-	public void J53_OneShotEffectsMoveUntilTheirClipEnds()
+	public void OneShotEffectsMoveUntilTheirClipEnds()
 	{
 		Stage stage = Load("fx-oneshot.stage", 11);
 		string[] types = { "HitSpark", "HitBlock", "GuardFlash", "ShieldHit", "Dust", "Explosion", "BoostExplosion", "Heart" };
@@ -49,7 +49,7 @@ public class EffectTests
 	}
 
 	[Fact]
-	public void J54_DebrisShardsAndParticlesLandFadeAndGo()
+	public void DebrisShardsAndParticlesLandFadeAndGo()
 	{
 		Stage stage = Load("fx-debris.stage", 2);
 		Debris fused = stage.Get<Debris>("Fused");
@@ -83,7 +83,7 @@ public class EffectTests
 	}
 
 	[Fact]
-	public void J55_BushFlowerFireflyAndIceBlockReact()
+	public void BushFlowerFireflyAndIceBlockReact()
 	{
 		Stage stage = Load("decor.stage", 1);
 		FPPlayer player = stage.Get<FPPlayer>("Player 1");
@@ -114,7 +114,7 @@ public class EffectTests
 	}
 
 	[Fact]
-	public void J55_IceBlockInViewSparklesEvery16FramesAlternatingSmall()
+	public void IceBlockInViewSparklesEvery16FramesAlternatingSmall()
 	{
 		// The camera's view is known from frame 2, so the block counts from then.
 		Stage stage = Load("decor.stage", 16);
@@ -129,7 +129,7 @@ public class EffectTests
 	}
 
 	[Fact]
-	public void J56_StarOrbAndSpinAccompanyThePlayerWhileTheirCauseLasts()
+	public void StarOrbAndSpinAccompanyThePlayerWhileTheirCauseLasts()
 	{
 		Stage stage = Load("fx-orbit.stage", 20);
 		FPPlayer carol = stage.Get<FPPlayer>("Player 1");
@@ -158,7 +158,7 @@ public class EffectTests
 	}
 
 	[Fact]
-	public void J56_ASecondShieldOrbOfOnePlayerBurstsAfterTheSpawnPhase()
+	public void ASecondShieldOrbOfOnePlayerBurstsAfterTheSpawnPhase()
 	{
 		Stage stage = StageRun.Load(StageRun.Lilac + "include fx-templates.stage\nat 2 \"Player 1\" FPPlayer shieldHealth=3\n" +
 			"spawn 2 A ShieldOrb 200 -560 parentObject=@\"Player 1\"\nspawn 2 B ShieldOrb 200 -560 parentObject=@\"Player 1\"\n", 30);
@@ -171,7 +171,7 @@ public class EffectTests
 	}
 
 	[Fact]
-	public void J57_LinePulseGrowsIntoARingOfHoveringCrystals()
+	public void LinePulseGrowsIntoARingOfHoveringCrystals()
 	{
 		Stage stage = Load("fx-pulse.stage", 21);
 		LinePulse pulse = stage.Get<LinePulse>("Pulse");
@@ -195,7 +195,7 @@ public class EffectTests
 	}
 
 	[Fact]
-	public void J57_LinePulseLeftOfTheStageIsDroppedWithoutCrystals()
+	public void LinePulseLeftOfTheStageIsDroppedWithoutCrystals()
 	{
 		Stage stage = Load("fx-pulse.stage", 2);
 		FPStage.CreateStageObject(LinePulse.classID, -10, -300);
@@ -206,7 +206,7 @@ public class EffectTests
 	}
 
 	[Fact]
-	public void J58_LabelSignsBannersAndCounterPopRunTheirCourse()
+	public void LabelSignsBannersAndCounterPopRunTheirCourse()
 	{
 		Stage stage = Load("fx-hud.stage", 1);
 		string Text() => (string)stage.GetValue("Label", "ItemLabel", "textMesh.text");

@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Enemies (J21-J32), each through its host/stages/enemies-*.stage file, and the shared damage rules.
+// Enemies, each through its host/stages/enemies-*.stage file, and the shared damage rules.
 // Counts include the one far-away template of each spawned type.
 public class EnemyTests
 {

@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Stage gimmicks and zone triggers (J38-J52), each through its host/stages/gimmicks-*.stage file.
+// Stage gimmicks and zone triggers, each through its host/stages/gimmicks-*.stage file.
 public class GimmickTests
 {
 	static Stage Run(string file, int frames = 0)

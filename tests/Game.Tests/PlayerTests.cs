@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Player jobs J5-J11 and J20, each through its stage file in host/stages and the real frame loop.
+// Player jobs, each through its stage file in host/stages and the real frame loop.
 public class PlayerTests
 {
 	static Stage Load(string file) => StageRun.Load("include " + file + "\n");
