@@ -135,7 +135,7 @@ public class FPCamera : MonoBehaviour
             parallaxLayers[i].ySize = -parallaxLayers[i].ySize;
         }
 
-        int bg0 = -1;
+        int bgLayer = -1;
         float bgDepth = -1F;
         // Only the deepest layer clears the target with a solid colour; the rest draw over it with
         // no clear.
@@ -144,11 +144,11 @@ public class FPCamera : MonoBehaviour
             if (parallaxLayers[i].layerDepth > bgDepth)
             {
                 bgDepth = parallaxLayers[i].layerDepth;
-                bg0 = i;
+                bgLayer = i;
             }
         }
-        if (bg0 > -1)
-            parallaxLayers[bg0].cam.clearFlags = CameraClearFlags.SolidColor;
+        if (bgLayer > -1)
+            parallaxLayers[bgLayer].cam.clearFlags = CameraClearFlags.SolidColor;
 
         GameObject newUICamObject = new GameObject();
         uiCam = newUICamObject.AddComponent<Camera>();
@@ -424,14 +424,14 @@ public class FPCamera : MonoBehaviour
         // A span clipped by the bounds shrinks the effective zoom, so the layers zoom in rather
         // than show space past the bounds.
         float zoomResult = zoom;
-        float tmp = (right - left) / xSize;
-        float tmp2 = (top - bottom) / ySize;
+        float xSpanZoom = (right - left) / xSize;
+        float ySpanZoom = (top - bottom) / ySize;
 
-        if (tmp < zoomResult)
-            zoomResult = tmp;
+        if (xSpanZoom < zoomResult)
+            zoomResult = xSpanZoom;
 
-        if (tmp2 < zoomResult)
-            zoomResult = tmp2;
+        if (ySpanZoom < zoomResult)
+            zoomResult = ySpanZoom;
 
         // camX and camY are the view centre minus the half-screen offsets; the layer loop adds
         // those offsets back after applying the factors.
