@@ -439,7 +439,7 @@ public class FPBase360 : FPBaseObject {
 			tempTestAngle = 0;
 			closestDist = 999999;
 			Vector2 surfaceNormal = new Vector2(0,0);
-			float numTotal = 0;
+			float normalCount = 0;
 			for (int i = 0; i < 5; i++) {
 				collisionSensors[i].gripStart.x += destination.x;
 				collisionSensors[i].gripStart.y += destination.y;
@@ -454,7 +454,7 @@ public class FPBase360 : FPBaseObject {
 						collisionSensors[i].collision = true;
 						//Add normals together to get average of surface normals
 						surfaceNormal += collisionSensors[i].result[0].normal;
-						numTotal++;
+						normalCount++;
 
 						tempTestDist = Mathf.Abs(Vector2.Distance(collisionSensors[i].result[0].point, collisionSensors[i].gripStart));
 						if (tempTestDist < closestDist) {
@@ -485,10 +485,10 @@ public class FPBase360 : FPBaseObject {
 					destination.x = collisionSensors[closestSensor].result[0].point.x - collisionSensors[closestSensor].start.x;
 					destination.y = collisionSensors[closestSensor].result[0].point.y - collisionSensors[closestSensor].start.y;
 				}
-				// numTotal is at least 1 here, because a closest sensor exists only where a normal
+				// normalCount is at least 1 here, because a closest sensor exists only where a normal
 				// was added.
-				surfaceNormal.x /= numTotal;
-				surfaceNormal.y /= numTotal;
+				surfaceNormal.x /= normalCount;
+				surfaceNormal.y /= normalCount;
 				groundAngle = Mathf.Atan2(surfaceNormal.x,surfaceNormal.y) * -Mathf.Rad2Deg;
 				groundAngle = Mathf.Repeat(groundAngle + 360, 360);
 				colliderGround = collisionSensors[closestSensor].result[0].collider;
