@@ -16,7 +16,7 @@ public class FPPusher : FPBaseObject
 		base.Start();
 		classID = FPStage.RegisterObjectType( gameObject, GetType().Name, 0 );
 		// All pushers share the registered type id.
-		objectID = (int)classID;
+		objectID = classID;
 	}
 
 	/// <summary>
