@@ -38,11 +38,11 @@ public class FPBreakable : FPBaseObject
 		if (scriptedBreakOnly)
 			return;
 
-		FPBaseObject obj = null;
-		while (FPStage.ForEach(FPPlayer.classID, ref obj))
+		FPBaseObject currentObject = null;
+		while (FPStage.ForEach(FPPlayer.classID, ref currentObject))
 		{
-			FPPlayer player = (FPPlayer)obj;
-			if (FPCollision.CheckOOBB(obj, player.hbAttack, this, hbSolid))
+			FPPlayer player = (FPPlayer)currentObject;
+			if (FPCollision.CheckOOBB(currentObject, player.hbAttack, this, hbSolid))
 			{
 				Hit();
 				return;

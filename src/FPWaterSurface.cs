@@ -10,10 +10,10 @@ public class FPWaterSurface : MonoBehaviour
 
 	void Update()
 	{
-		FPBaseObject obj = null;
-		while (FPStage.ForEach(FPPlayer.classID, ref obj))
+		FPBaseObject currentObject = null;
+		while (FPStage.ForEach(FPPlayer.classID, ref currentObject))
 		{
-			FPPlayer player = (FPPlayer)obj;
+			FPPlayer player = (FPPlayer)currentObject;
 			bool below = player.position.y < transform.position.y;
 			if (below != player.inWater)
 			{
@@ -33,10 +33,10 @@ public class FPWaterSurface : MonoBehaviour
 		while (i < size / 4)
 		{
 			float xSpawn = UnityEngine.Random.Range(-15f, 15f);
-			TinySplash obj = (TinySplash)FPStage.CreateStageObject(TinySplash.classID, x + xSpawn, transform.position.y);
-			obj.parentObject = null;
-			obj.velocity.x = xSpawn * 0.2f;
-			obj.velocity.y = UnityEngine.Random.Range(0.5f, 1f) * size * 0.25f;
+			TinySplash splash = (TinySplash)FPStage.CreateStageObject(TinySplash.classID, x + xSpawn, transform.position.y);
+			splash.parentObject = null;
+			splash.velocity.x = xSpawn * 0.2f;
+			splash.velocity.y = UnityEngine.Random.Range(0.5f, 1f) * size * 0.25f;
 			i++;
 		}
 	}
