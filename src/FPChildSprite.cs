@@ -36,16 +36,16 @@ public class FPChildSprite : MonoBehaviour
 			if (parentObject.useRotation && parentObject.angle != 0)
 			{
 				Quaternion offsetRot = Quaternion.Euler(0, 0, parentObject.angle);
-				Vector2 result = new Vector2
+				Vector2 rotatedOffset = new Vector2
 				{
 					x = xOffset,
 					y = yOffset,
 				};
-				result = offsetRot * result;
+				rotatedOffset = offsetRot * rotatedOffset;
 
 				// Floor keeps the child on whole units, matching the camera layer snapping.
-				newPos.x = Mathf.Floor(parentObject.position.x + result.x);
-				newPos.y = Mathf.Floor(parentObject.position.y + result.y);
+				newPos.x = Mathf.Floor(parentObject.position.x + rotatedOffset.x);
+				newPos.y = Mathf.Floor(parentObject.position.y + rotatedOffset.y);
 			}
 			else
 			{
