@@ -24,8 +24,8 @@ public class FPPusher : FPBaseObject
 	/// </summary>
 	void OnDrawGizmos()
 	{
-		Vector3 v, v2;
-		v.z = v2.z = 0;
+		Vector3 lineStart, lineEnd;
+		lineStart.z = lineEnd.z = 0;
 
 		if(hbTouch.visible)
 		{
@@ -34,25 +34,25 @@ public class FPPusher : FPBaseObject
 
 			Gizmos.color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
 
-			v.x = transform.position.x + hbTouch.left;
-			v2.x = transform.position.x + hbTouch.right;
-			v.y = v2.y = transform.position.y + hbTouch.top;
-			Gizmos.DrawLine(v, v2);
+			lineStart.x = transform.position.x + hbTouch.left;
+			lineEnd.x = transform.position.x + hbTouch.right;
+			lineStart.y = lineEnd.y = transform.position.y + hbTouch.top;
+			Gizmos.DrawLine(lineStart, lineEnd);
 
-			v.x = transform.position.x + hbTouch.left;
-			v2.x = transform.position.x + hbTouch.right;
-			v.y = v2.y = transform.position.y + hbTouch.bottom;
-			Gizmos.DrawLine(v, v2);
+			lineStart.x = transform.position.x + hbTouch.left;
+			lineEnd.x = transform.position.x + hbTouch.right;
+			lineStart.y = lineEnd.y = transform.position.y + hbTouch.bottom;
+			Gizmos.DrawLine(lineStart, lineEnd);
 
-			v.x = v2.x = transform.position.x + hbTouch.left;
-			v.y = transform.position.y + hbTouch.top;
-			v2.y = transform.position.y + hbTouch.bottom;
-			Gizmos.DrawLine(v, v2);
+			lineStart.x = lineEnd.x = transform.position.x + hbTouch.left;
+			lineStart.y = transform.position.y + hbTouch.top;
+			lineEnd.y = transform.position.y + hbTouch.bottom;
+			Gizmos.DrawLine(lineStart, lineEnd);
 
-			v.x = v2.x = transform.position.x + hbTouch.right;
-			v.y = transform.position.y + hbTouch.top;
-			v2.y = transform.position.y + hbTouch.bottom;
-			Gizmos.DrawLine(v, v2);
+			lineStart.x = lineEnd.x = transform.position.x + hbTouch.right;
+			lineStart.y = transform.position.y + hbTouch.top;
+			lineEnd.y = transform.position.y + hbTouch.bottom;
+			Gizmos.DrawLine(lineStart, lineEnd);
 		}
 	}
 
