@@ -24,7 +24,7 @@ namespace UnityEngine
 
         public static bool operator ==(Object a, Object b)
         {
-            bool an = (object)(object)a == null, bn = (object)b == null;
+            bool an = (object)a == null, bn = (object)b == null;
             if (an && bn) return true;
             if (an) return !b.IsAlive;
             if (bn) return !a.IsAlive;
