@@ -24,7 +24,7 @@ namespace UnityEngine
             Transform t = transform;
             Vector3 s = t.lossyScale;
             angle = t.worldAngle;
-            centre = (Vector2)(t.position + Transform.Rotate(new Vector3(offset.x * s.x, offset.y * s.y, 0f), angle));
+            centre = t.position + Transform.Rotate(new Vector3(offset.x * s.x, offset.y * s.y, 0f), angle);
             half = new Vector2(Math.Abs(size.x * s.x) * 0.5f, Math.Abs(size.y * s.y) * 0.5f);
         }
     }
@@ -100,9 +100,9 @@ namespace UnityEngine
             var order = new List<int>();
             for (int i = 0; i < hits.Count; i++) order.Add(i);
             order.Sort((i, j) => { int k = hits[i].fraction.CompareTo(hits[j].fraction); return k != 0 ? k : i.CompareTo(j); });
-            int n2 = results == null ? 0 : Math.Min(results.Length, hits.Count);
-            for (int i = 0; i < n2; i++) results[i] = hits[order[i]];
-            return n2;
+            int hitCount = results == null ? 0 : Math.Min(results.Length, hits.Count);
+            for (int i = 0; i < hitCount; i++) results[i] = hits[order[i]];
+            return hitCount;
         }
 
         // The first collider (creation order) that overlaps the circle, or null.
