@@ -447,7 +447,7 @@ public partial class FPPlayer : FPBase360 {
                                 // The threshold drops by 1 after running starts. This hysteresis
                                 // keeps the walk and run animations from flickering at the
                                 // boundary.
-                                runThreshold = topSpeed - (float)1;
+                                runThreshold = topSpeed - 1.0f;
                             } else {
                                 direction = FPDirection.FACING_RIGHT;
                             }
@@ -464,7 +464,7 @@ public partial class FPPlayer : FPBase360 {
                             SetPlayerAnimation("Running", 0, 0);
                             if (characterID != FPCharacterID.BIKECAROL)
                                 animator.speed = 1.0f + ((groundVel - topSpeed) * 0.125f);
-                            runThreshold = topSpeed - (float)1;
+                            runThreshold = topSpeed - 1.0f;
                         }
                     } else {
                         if (direction == FPDirection.FACING_RIGHT && input.left && !input.right) {
@@ -474,7 +474,7 @@ public partial class FPPlayer : FPBase360 {
                                 // This mirrors the rightward branch, with groundVel negated so the
                                 // formulas get a positive speed.
                                 animator.speed = (1.0f + ((-groundVel - topSpeed) * 0.125f));
-                                runThreshold = topSpeed - (float)1;
+                                runThreshold = topSpeed - 1.0f;
                             } else {
                                 direction = FPDirection.FACING_LEFT;
                             }
@@ -491,7 +491,7 @@ public partial class FPPlayer : FPBase360 {
                             SetPlayerAnimation("Running", 0, 0);
                             if (characterID != FPCharacterID.BIKECAROL)
                                 animator.speed = 1.0f + ((-groundVel - topSpeed) * 0.125f);
-                            runThreshold = topSpeed - (float)1;
+                            runThreshold = topSpeed - 1.0f;
                         }
                     }
                 }

@@ -358,7 +358,7 @@ public partial class FPPlayer : FPBase360
 				// Debris speeds are spread evenly across the whole set, with random jitter. With 4
 				// pieces the centre offsets are -6, -2, 2 and 6, before a random value from -8 to
 				// 8 is added.
-				debris.velocity.x = UnityEngine.Random.Range(-8f, 8f) - 8f + ((float)i + 0.5f) * (16f / (float)this.debrisSprites.Length);
+				debris.velocity.x = UnityEngine.Random.Range(-8f, 8f) - 8f + (i + 0.5f) * (16f / this.debrisSprites.Length);
 				debris.velocity.y = UnityEngine.Random.Range(8f, 20f) - Mathf.Abs(debris.velocity.x) * 0.75f;
 				debris.gravityStrength = -0.7f;
 				debris.debrisSprite = this.debrisSprites[i];
@@ -410,7 +410,7 @@ public partial class FPPlayer : FPBase360
 				{
 					Dust dust = (Dust)FPStage.CreateStageObject(Dust.classID, this.position.x, this.position.y);
 					dust.parentObject = this;
-					dust.xOffset = -24f + (float)j * 12f;
+					dust.xOffset = -24f + j * 12f;
 					dust.yOffset = -32f;
 					dust.velocity = new Vector2(0f, 0f);
 					dust.scale = new Vector3(1f, 1f, 1f);
@@ -602,7 +602,7 @@ public partial class FPPlayer : FPBase360
 			this.ApplyGravityForce();
 		}
 		this.genericTimer += FPStage.deltaTime;
-		if ((double)this.genericTimer > 110.0)
+		if (this.genericTimer > 110f)
 		{
 			this.genericTimer = 0f;
 			this.state = new FPObjectState(this.State_Ground);

@@ -635,7 +635,7 @@ public partial class FPPlayer : FPBase360
 				}
 				else
 				{
-					vel = Mathf.Abs((float)groundVel) / 10.0f;
+					vel = Mathf.Abs(groundVel) / 10.0f;
 				}
 				
 				// The camera eases toward a zoom of 2 by 1.25% of the gap per time step. It eases
@@ -672,14 +672,14 @@ public partial class FPPlayer : FPBase360
 				{
 					// The +1 means a player at rest on the ground still counts as speed 1 against
 					// the thresholds.
-					vel = Mathf.Abs((float)groundVel) + 1.0f;
+					vel = Mathf.Abs(groundVel) + 1.0f;
 				}
 				
 				// Legacy mode uses hysteresis with separate thresholds. It zooms out at 32 -
 				// 7*autoZoom and clears at 13 - 3*autoZoom. For example, with autoZoom 2 it zooms
 				// out at speed 18 and clears at 7. The step sizes here are per frame, not scaled
 				// by deltaTime.
-				if(vel >= (32.0f - ((float)FPSaveManager.autoZoom * 7.0f)))
+				if(vel >= (32.0f - (FPSaveManager.autoZoom * 7.0f)))
 				{
 					zoomOutFlag = true;
 				}
@@ -695,7 +695,7 @@ public partial class FPPlayer : FPBase360
 						FPCamera.stageCamera.zoom = 1.0f;
 					}
 				}
-				if(vel <= (13.0f - ((float)FPSaveManager.autoZoom * 3.0f)))
+				if(vel <= (13.0f - (FPSaveManager.autoZoom * 3.0f)))
 				{
 					zoomOutFlag = false;
 				}
@@ -919,17 +919,17 @@ public partial class FPPlayer : FPBase360
 				if(onGround == true)
 				{
 					// The ground stat is tallied into our ground speed.
-					speed = Mathf.Abs((float)groundVel);
+					speed = Mathf.Abs(groundVel);
 				}
 				else if(state == State_LadderClimb || state == State_Carol_Wall)
 				{
 					// Square root of (x^2 + y^2)
-					speed = Mathf.Abs((float)Mathf.Sqrt(Mathf.Pow(velocity.x, 2) + Mathf.Pow(velocity.y, 2)));
+					speed = Mathf.Abs(Mathf.Sqrt(Mathf.Pow(velocity.x, 2) + Mathf.Pow(velocity.y, 2)));
 				}
 				else
 				{
 					// Take the horizontal speed.
-					speed = Mathf.Abs((float)velocity.x);
+					speed = Mathf.Abs(velocity.x);
 				}
 				
 				// Change our RPM to be more gradual.
@@ -1005,11 +1005,11 @@ public partial class FPPlayer : FPBase360
 			case FPCharacterID.NEERA:
 				// Above ground speed 14, one ice segment is created every frame, 32 units below
 				// along the surface normal.
-				if(onGround == true && Mathf.Abs((float)groundVel) > 14.0f)
+				if(onGround == true && Mathf.Abs(groundVel) > 14.0f)
 				{
 					IceFloor ice = (IceFloor)FPStage.CreateStageObject(IceFloor.classID, this.position.x + (Mathf.Sin(Mathf.Deg2Rad * this.angle) * 32.0f), position.y + (Mathf.Cos(Mathf.Deg2Rad * this.angle) * -32.0f));
 					ice.angle = angle;
-					ice.parentSpeed = Mathf.Abs((float)groundVel);
+					ice.parentSpeed = Mathf.Abs(groundVel);
 					ice.genericTimer = 0f;
 				}
 				break;
