@@ -21,12 +21,12 @@ public partial class FPPlayer : FPBase360 {
             return;
 
         // Play the clip.
-        audioChannel[1].PlayOneShot(clips[randClip]);
+        audioChannel[CHANNEL_ATTACKSFX].PlayOneShot(clips[randClip]);
     }
 
     // Stop all sounds.
     public void Action_StopSound() {
-        audioChannel[1].Stop();
+        audioChannel[CHANNEL_ATTACKSFX].Stop();
     }
 
     // Play a voice clip.
@@ -39,9 +39,9 @@ public partial class FPPlayer : FPBase360 {
             return;
 
         // Stop playing the previous clip if it hasn't already.
-        audioChannel[0].Stop();
+        audioChannel[CHANNEL_VOICE].Stop();
         // Play the clip.
-        audioChannel[0].PlayOneShot(voiceClip);
+        audioChannel[CHANNEL_VOICE].PlayOneShot(voiceClip);
     }
 
     // Play a random voice clip from an array.
@@ -52,39 +52,39 @@ public partial class FPPlayer : FPBase360 {
         if (this == null)
             return;
 
-        audioChannel[0].Stop();
+        audioChannel[CHANNEL_VOICE].Stop();
 
         switch (voiceArray) {
             case "Attack":
                 int r = UnityEngine.Random.Range(0, vaAttack.Length);
-                audioChannel[0].PlayOneShot(vaAttack[r]);
+                audioChannel[CHANNEL_VOICE].PlayOneShot(vaAttack[r]);
                 break;
             case "HardAttack":
                 r = UnityEngine.Random.Range(0, vaHardAttack.Length);
-                audioChannel[0].PlayOneShot(vaHardAttack[r]);
+                audioChannel[CHANNEL_VOICE].PlayOneShot(vaHardAttack[r]);
                 break;
             case "SpecialA":
                 r = UnityEngine.Random.Range(0, vaSpecialA.Length);
-                audioChannel[0].PlayOneShot(vaSpecialA[r]);
+                audioChannel[CHANNEL_VOICE].PlayOneShot(vaSpecialA[r]);
                 break;
             case "SpecialB":
                 r = UnityEngine.Random.Range(0, vaSpecialB.Length);
-                audioChannel[0].PlayOneShot(vaSpecialB[r]);
+                audioChannel[CHANNEL_VOICE].PlayOneShot(vaSpecialB[r]);
                 break;
             case "Clear":
                 r = UnityEngine.Random.Range(0, vaClear.Length);
-                audioChannel[0].PlayOneShot(vaClear[r]);
+                audioChannel[CHANNEL_VOICE].PlayOneShot(vaClear[r]);
                 break;
             case "ItemGet":
                 r = UnityEngine.Random.Range(0, vaItemGet.Length);
-                audioChannel[0].PlayOneShot(vaItemGet[r]);
+                audioChannel[CHANNEL_VOICE].PlayOneShot(vaItemGet[r]);
                 break;
         }
     }
 
     // Stop voice audios.
     public void Action_StopVoice() {
-        audioChannel[0].Stop();
+        audioChannel[CHANNEL_VOICE].Stop();
     }
 
     /*

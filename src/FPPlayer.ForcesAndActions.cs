@@ -799,9 +799,9 @@ public partial class FPPlayer : FPBase360
 		if(sfxClip == null || this == null)
 			return;
 		
-		// Channel 1 is for regular sounds and channel 2 for uninterruptable ones; the this == null
-		// test catches a destroyed Unity object.
-		audioChannel[1].PlayOneShot(sfxClip);
+		// CHANNEL_ATTACKSFX is for regular sounds and CHANNEL_SFX for uninterruptable ones; the
+		// this == null test catches a destroyed Unity object.
+		audioChannel[CHANNEL_ATTACKSFX].PlayOneShot(sfxClip);
 	}
 	public void Action_PlaySoundUninterruptable(AudioClip sfxClip)
 	{
@@ -811,6 +811,6 @@ public partial class FPPlayer : FPBase360
 		if(this == null)
 			return;
 		
-		audioChannel[2].PlayOneShot(sfxClip);
+		audioChannel[CHANNEL_SFX].PlayOneShot(sfxClip);
 	}
 }

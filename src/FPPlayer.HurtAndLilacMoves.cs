@@ -263,7 +263,7 @@ public partial class FPPlayer : FPBase360
 			if (this.flashTime <= 0f)
 			{
 				this.Action_StopVoice();
-				this.audioChannel[0].PlayOneShot(this.vaHit[UnityEngine.Random.Range(0, this.vaHit.Length)]);
+				this.audioChannel[CHANNEL_VOICE].PlayOneShot(this.vaHit[UnityEngine.Random.Range(0, this.vaHit.Length)]);
 			}
 			this.invincibilityTime = Mathf.Max(this.invincibilityTime, 60f);
 			this.flashTime = 60f;
@@ -350,8 +350,8 @@ public partial class FPPlayer : FPBase360
 			{
 				this.childSprite.childSprite.enabled = true;
 			}
-			this.audioChannel[3].Stop();
-			this.audioChannel[4].Stop();
+			this.audioChannel[CHANNEL_BIKEIDLE].Stop();
+			this.audioChannel[CHANNEL_BIKEMOVE].Stop();
 			for (int i = 0; i < this.debrisSprites.Length; i++)
 			{
 				Debris debris = (Debris)FPStage.CreateStageObject(Debris.classID, this.position.x, this.position.y);
@@ -477,7 +477,7 @@ public partial class FPPlayer : FPBase360
 				GuardFlash guardFlash = (GuardFlash)FPStage.CreateStageObject(GuardFlash.classID, this.position.x, this.position.y);
 				guardFlash.parentObject = this;
 				this.state = new FPObjectState(this.State_KO_Recover);
-				this.audioChannel[0].PlayOneShot(this.vaRevive[UnityEngine.Random.Range(0, this.vaRevive.Length)]);
+				this.audioChannel[CHANNEL_VOICE].PlayOneShot(this.vaRevive[UnityEngine.Random.Range(0, this.vaRevive.Length)]);
 			}
 		}
 	}
@@ -514,8 +514,8 @@ public partial class FPPlayer : FPBase360
 			carolJumpDisc.velocity.y = 6f;
 			this.energy = 0f;
 			this.Action_PlaySoundUninterruptable(this.sfxBoostCharge);
-			this.audioChannel[3].Stop();
-			this.audioChannel[4].Stop();
+			this.audioChannel[CHANNEL_BIKEIDLE].Stop();
+			this.audioChannel[CHANNEL_BIKEMOVE].Stop();
 			this.characterID = this.swapCharacter.characterID;
 			this.topSpeed = this.swapCharacter.topSpeed;
 			this.acceleration = this.swapCharacter.acceleration;
