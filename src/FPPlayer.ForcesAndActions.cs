@@ -567,7 +567,7 @@ public partial class FPPlayer : FPBase360
 		ProjectileBasic proj1 = (ProjectileBasic)FPStage.CreateStageObject(ProjectileBasic.classID, position.x, position.y);
 		proj1.velocity.x = 0f;
 		proj1.velocity.y = 15f;
-		proj1.animatorController = FPResources.animator[2];
+		proj1.animatorController = FPResources.animator[FPResources.ANIMATOR_BIGWAVE];
 		proj1.animator = proj1.GetComponent<Animator>();
 		proj1.animator.runtimeAnimatorController = proj1.animatorController;
 		proj1.direction = direction;
@@ -580,7 +580,7 @@ public partial class FPPlayer : FPBase360
 		ProjectileBasic proj2 = (ProjectileBasic)FPStage.CreateStageObject(ProjectileBasic.classID, position.x, position.y);
 		proj2.velocity.x = 0f;
 		proj2.velocity.y = -15f;
-		proj2.animatorController = FPResources.animator[2];
+		proj2.animatorController = FPResources.animator[FPResources.ANIMATOR_BIGWAVE];
 		proj2.animator = proj2.GetComponent<Animator>();
 		proj2.animator.runtimeAnimatorController = proj2.animatorController;
 		proj2.direction = direction;

@@ -343,7 +343,7 @@ public partial class FPPlayer : FPBase360
 			this.sfxIdle = this.swapCharacter.sfxIdle;
 			this.sfxMove = this.swapCharacter.sfxMove;
 			this.swapCharacter = this.swapCharacter.swapCharacter;
-			this.animator.runtimeAnimatorController = FPResources.animator[0];
+			this.animator.runtimeAnimatorController = FPResources.animator[FPResources.ANIMATOR_CAROL];
 			this.hasSpecialItem = false;
 			this.hasSwitchedAnimators = true;
 			if (this.childSprite != null)
@@ -532,7 +532,7 @@ public partial class FPPlayer : FPBase360
 			this.sfxIdle = this.swapCharacter.sfxIdle;
 			this.sfxMove = this.swapCharacter.sfxMove;
 			this.swapCharacter = this.swapCharacter.swapCharacter;
-			this.animator.runtimeAnimatorController = FPResources.animator[0];
+			this.animator.runtimeAnimatorController = FPResources.animator[FPResources.ANIMATOR_CAROL];
 			this.hasSpecialItem = true;
 			this.hasSwitchedAnimators = true;
 			if (this.childSprite != null)

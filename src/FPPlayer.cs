@@ -851,31 +851,31 @@ public partial class FPPlayer : FPBase360
 		if(flashTime > 0.0f)
 		{
 			flashTime -= FPStage.deltaTime;
-			// The flash cycles over a 7.5 period. The remainder below 2.5 uses material 2, above
-			// 5.0 uses material 3, and otherwise uses the default material 0. For example,
+			// The flash cycles over a 7.5 period. The remainder below 2.5 uses MATERIAL_PLAYERHIT,
+			// above 5.0 uses MATERIAL_PLAYERHIT2, and otherwise uses MATERIAL_DEFAULT. For example,
 			// flashTime 12 gives remainder 4.5, which is the default. The first frame always shows
-			// material 2.
+			// MATERIAL_PLAYERHIT.
 			if(flashing == false)
 			{
-				render.material = FPResources.material[2];
+				render.material = FPResources.material[FPResources.MATERIAL_PLAYERHIT];
 				flashing = true;
 			}
 			else if(flashTime % 7.5f < 2.5f)
 			{
-				render.material = FPResources.material[2];
+				render.material = FPResources.material[FPResources.MATERIAL_PLAYERHIT];
 			}
 			else if(flashTime % 7.5f > 5.0f)
 			{
-				render.material = FPResources.material[3];
+				render.material = FPResources.material[FPResources.MATERIAL_PLAYERHIT2];
 			}
 			else
 			{
-				render.material = FPResources.material[0];
+				render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 			}
 		}
 		else if(flashing == true)
 		{
-			render.material = FPResources.material[0];
+			render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 			flashing = false;
 		}
 		
