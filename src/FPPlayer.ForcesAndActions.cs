@@ -86,7 +86,7 @@ public partial class FPPlayer : FPBase360
 					{
 						// The skid sound plays only when a skid starts (timer under 1); holding
 						// the skid keeps resetting the timer to 16 without replaying it.
-						if(quadrant == 0 && groundVel > skidThreshold)
+						if(quadrant == QUADRANT_FLOOR && groundVel > skidThreshold)
 						{
 							if(skidTimer < 1)
 								Action_PlaySoundUninterruptable(sfxSkid);
@@ -111,7 +111,7 @@ public partial class FPPlayer : FPBase360
 						
 						// On flat ground, speeds under 3 get nine times normal acceleration, so
 						// starting from rest feels immediate.
-						if(quadrant == 0 && groundVel > -3.0f)
+						if(quadrant == QUADRANT_FLOOR && groundVel > -3.0f)
 							groundVel -= (acceleration * 8) * FPStage.deltaTime;
 					}
 				}
@@ -127,7 +127,7 @@ public partial class FPPlayer : FPBase360
 				{
 					if(groundVel < 0.0f)
 					{
-						if(quadrant == 0 && groundVel < -skidThreshold)
+						if(quadrant == QUADRANT_FLOOR && groundVel < -skidThreshold)
 						{
 							if(skidTimer < 1)
 								Action_PlaySoundUninterruptable(sfxSkid);
@@ -147,7 +147,7 @@ public partial class FPPlayer : FPBase360
 						groundVel += acceleration * FPStage.deltaTime;
 						skidTimer = 0;
 						
-						if(quadrant == 0 && groundVel < 3.0f)
+						if(quadrant == QUADRANT_FLOOR && groundVel < 3.0f)
 							groundVel += (acceleration * 8) * FPStage.deltaTime;
 					}
 				}
@@ -201,7 +201,7 @@ public partial class FPPlayer : FPBase360
 				
 				// Flat ground uses four times the deceleration, plus two more once under 3; the
 				// clamps stop friction from pushing speed past zero into the other direction.
-				if(quadrant == 0)
+				if(quadrant == QUADRANT_FLOOR)
 				{
 					if(groundVel > 0)
 					{
