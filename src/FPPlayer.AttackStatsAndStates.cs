@@ -98,7 +98,7 @@ public partial class FPPlayer : FPBase360 {
         attackEnemyInvTime = 5.0f;
         attackKnockback.x = 0;
         attackKnockback.y = 0;
-        attackSfx = 5;
+        attackSfx = FPAudio.SFX_ENEMYHIT_BASIC;
     }
 
     // Lilac Hair Whip
@@ -110,7 +110,7 @@ public partial class FPPlayer : FPBase360 {
         if (direction == FPDirection.FACING_LEFT)
             attackKnockback.x = -attackKnockback.x;
         attackKnockback.y = velocity.y * 0.5f;
-        attackSfx = 5;
+        attackSfx = FPAudio.SFX_ENEMYHIT_BASIC;
     }
 
     // Lilac Cyclone
@@ -135,7 +135,7 @@ public partial class FPPlayer : FPBase360 {
         if (direction == FPDirection.FACING_LEFT)
             attackKnockback.x = -attackKnockback.x;
         attackKnockback.y = velocity.y * 0.5f;
-        attackSfx = 6;
+        attackSfx = FPAudio.SFX_ENEMYHIT_WHACK;
     }
 
     // Lilac Divekick
@@ -145,7 +145,7 @@ public partial class FPPlayer : FPBase360 {
         attackEnemyInvTime = 6.0f;
         attackKnockback.x = velocity.x * 0.5f;
         attackKnockback.y = velocity.y;
-        attackSfx = 5;
+        attackSfx = FPAudio.SFX_ENEMYHIT_BASIC;
     }
 
     // Carol Punch
@@ -157,7 +157,7 @@ public partial class FPPlayer : FPBase360 {
         if (direction == FPDirection.FACING_LEFT)
             attackKnockback.x = -attackKnockback.x;
         attackKnockback.y = velocity.y * 0.5f;
-        attackSfx = 5;
+        attackSfx = FPAudio.SFX_ENEMYHIT_BASIC;
     }
 
     // Carol Shadow Jump
@@ -169,7 +169,7 @@ public partial class FPPlayer : FPBase360 {
         if (direction == FPDirection.FACING_LEFT)
             attackKnockback.x = -attackKnockback.x;
         attackKnockback.y = velocity.y * 0.5f;
-        attackSfx = 5;
+        attackSfx = FPAudio.SFX_ENEMYHIT_BASIC;
     }
 
     // Carol Rolling Attack
@@ -193,7 +193,7 @@ public partial class FPPlayer : FPBase360 {
         if (direction == FPDirection.FACING_LEFT)
             attackKnockback.x = -attackKnockback.x;
         attackKnockback.y = velocity.y * 0.5f;
-        attackSfx = 5;
+        attackSfx = FPAudio.SFX_ENEMYHIT_BASIC;
     }
 
     // Milla Air Attack
@@ -217,7 +217,7 @@ public partial class FPPlayer : FPBase360 {
         if (direction == FPDirection.FACING_LEFT)
             attackKnockback.x = -attackKnockback.x;
         attackKnockback.y = velocity.y * 0.5f;
-        attackSfx = 5;
+        attackSfx = FPAudio.SFX_ENEMYHIT_BASIC;
     }
 
     // Neera Forward
@@ -229,7 +229,7 @@ public partial class FPPlayer : FPBase360 {
         if (direction == FPDirection.FACING_LEFT)
             attackKnockback.x = -attackKnockback.x;
         attackKnockback.y = velocity.y * 0.5f;
-        attackSfx = 5;
+        attackSfx = FPAudio.SFX_ENEMYHIT_BASIC;
     }
 
     // Neera Up
@@ -253,7 +253,7 @@ public partial class FPPlayer : FPBase360 {
         if (direction == FPDirection.FACING_LEFT)
             attackKnockback.x = -attackKnockback.x;
         attackKnockback.y = (velocity.y * 0.5f) - 10.0f;
-        attackSfx = 6;
+        attackSfx = FPAudio.SFX_ENEMYHIT_WHACK;
     }
 
     /*
