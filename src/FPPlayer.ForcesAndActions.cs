@@ -675,11 +675,11 @@ public partial class FPPlayer : FPBase360
 		
 		FPStage.CreateStageObject(Sparkle.classID, position.x + UnityEngine.Random.Range(-60f, 60f), position.y + UnityEngine.Random.Range(-60f, 60f));
 		float sparkPosX = UnityEngine.Random.Range(-60f, -30f);
-		float sparkerPower = UnityEngine.Random.Range(10f, 30f);
+		float sparkSpeed = UnityEngine.Random.Range(10f, 30f);
 		// Each spark's launch angle is offset by a quarter of its side offset, so the two sparks
 		// spread apart on opposite sides of the ray.
-		float sparkVelX = Mathf.Sin(Mathf.Deg2Rad * (angle - (sparkPosX * 0.25f))) * -sparkerPower;
-		float sparkVelY = Mathf.Cos(Mathf.Deg2Rad * (angle - (sparkPosX * 0.25f))) * sparkerPower;
+		float sparkVelX = Mathf.Sin(Mathf.Deg2Rad * (angle - (sparkPosX * 0.25f))) * -sparkSpeed;
+		float sparkVelY = Mathf.Cos(Mathf.Deg2Rad * (angle - (sparkPosX * 0.25f))) * sparkSpeed;
 		Spark spark0 = (Spark)FPStage.CreateStageObject(Spark.classID, position.x + (Mathf.Cos(Mathf.Deg2Rad * angle) * sparkPosX) + sparkVelX, position.y + (Mathf.Sin(Mathf.Deg2Rad * angle) * sparkPosX) + sparkVelY);
 		spark0.velocity.x = sparkVelX;
 		spark0.velocity.y = sparkVelY;
@@ -687,8 +687,8 @@ public partial class FPPlayer : FPBase360
 		spark0.scale.y = 0.5f;
 		
 		sparkPosX *= -1;
-		sparkVelX = Mathf.Sin(Mathf.Deg2Rad * (angle - (sparkPosX * 0.25f))) * -sparkerPower;
-		sparkVelY = Mathf.Cos(Mathf.Deg2Rad * (angle - (sparkPosX * 0.25f))) * sparkerPower;
+		sparkVelX = Mathf.Sin(Mathf.Deg2Rad * (angle - (sparkPosX * 0.25f))) * -sparkSpeed;
+		sparkVelY = Mathf.Cos(Mathf.Deg2Rad * (angle - (sparkPosX * 0.25f))) * sparkSpeed;
 		Spark spark1 = (Spark)FPStage.CreateStageObject(Spark.classID, position.x + (Mathf.Cos(Mathf.Deg2Rad * angle) * sparkPosX) + sparkVelX, position.y + (Mathf.Sin(Mathf.Deg2Rad * angle) * sparkPosX) + sparkVelY);
 		spark1.velocity.x = sparkVelX;
 		spark1.velocity.y = sparkVelY;

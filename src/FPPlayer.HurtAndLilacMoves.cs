@@ -142,48 +142,48 @@ public partial class FPPlayer : FPBase360
 			this.healthDamage = 0f;
 			if (!this.onGround)
 			{
-				FPCharacterID fpcharacterID = this.characterID;
-				if (fpcharacterID == FPCharacterID.LILAC)
+				FPCharacterID character = this.characterID;
+				if (character == FPCharacterID.LILAC)
 				{
 					this.Action_Lilac_AirMoves();
 				}
-				if (fpcharacterID == FPCharacterID.CAROL)
+				if (character == FPCharacterID.CAROL)
 				{
 					this.Action_Carol_AirMoves();
 				}
-				if (fpcharacterID == FPCharacterID.BIKECAROL)
+				if (character == FPCharacterID.BIKECAROL)
 				{
 					this.Action_Carol_AirMoves();
 				}
-				if (fpcharacterID == FPCharacterID.MILLA)
+				if (character == FPCharacterID.MILLA)
 				{
 					this.Action_Milla_AirMoves();
 				}
-				if (fpcharacterID == FPCharacterID.NEERA)
+				if (character == FPCharacterID.NEERA)
 				{
 					this.Action_Neera_AirMoves();
 				}
 			}
 			else
 			{
-				FPCharacterID fpcharacterID = this.characterID;
-				if (fpcharacterID == FPCharacterID.LILAC)
+				FPCharacterID character = this.characterID;
+				if (character == FPCharacterID.LILAC)
 				{
 					this.Action_Lilac_GroundMoves();
 				}
-				if (fpcharacterID == FPCharacterID.CAROL)
+				if (character == FPCharacterID.CAROL)
 				{
 					this.Action_Carol_GroundMoves();
 				}
-				if (fpcharacterID == FPCharacterID.BIKECAROL)
+				if (character == FPCharacterID.BIKECAROL)
 				{
 					this.Action_Carol_GroundMoves();
 				}
-				if (fpcharacterID == FPCharacterID.MILLA)
+				if (character == FPCharacterID.MILLA)
 				{
 					this.Action_Milla_GroundMoves();
 				}
-				if (fpcharacterID == FPCharacterID.NEERA)
+				if (character == FPCharacterID.NEERA)
 				{
 					this.Action_Neera_GroundMoves();
 				}

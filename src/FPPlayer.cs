@@ -967,8 +967,8 @@ public partial class FPPlayer : FPBase360
 						d.parentObject = this;
 						d.xOffset = 0.0f;
 						d.yOffset = 0.0f;
-						float angle1 = Mathf.Deg2Rad * angle;
-						d.velocity = new Vector2(Mathf.Cos(angle1) * -1.5f, Mathf.Sin(angle1) * -1.5f);
+						float angleRad = Mathf.Deg2Rad * angle;
+						d.velocity = new Vector2(Mathf.Cos(angleRad) * -1.5f, Mathf.Sin(angleRad) * -1.5f);
 						d.scale = new Vector3(0.5f, 0.5f, 1.0f);
 					}
 					else if(direction == FPDirection.FACING_LEFT)
@@ -977,8 +977,8 @@ public partial class FPPlayer : FPBase360
 						d.parentObject = this;
 						d.xOffset = 0.0f;
 						d.yOffset = 0.0f;
-						float angle1 = Mathf.Deg2Rad * angle;
-						d.velocity = new Vector2(Mathf.Cos(angle1) * 1.5f, Mathf.Sin(angle1) * 1.5f);
+						float angleRad = Mathf.Deg2Rad * angle;
+						d.velocity = new Vector2(Mathf.Cos(angleRad) * 1.5f, Mathf.Sin(angleRad) * 1.5f);
 						d.scale = new Vector3(0.5f, 0.5f, 1.0f);
 					}
 				}
