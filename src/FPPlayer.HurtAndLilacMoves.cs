@@ -798,8 +798,7 @@ public partial class FPPlayer : FPBase360
 			this.velocity.y = this.velocity.y * 0.25f;
 			this.genericTimer = 0f;
 			this.specialAttackDirection = 2;
-			int num = this.boostCount;
-			this.boostCount = num + 1;
+			this.boostCount++;
 			this.state = new FPObjectState(this.State_Lilac_DragonBoostPt1);
 			this.Action_PlaySoundUninterruptable(this.sfxBoostCharge);
 			return;
