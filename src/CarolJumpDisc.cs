@@ -94,14 +94,14 @@ public class CarolJumpDisc : FPBase360
 		}
 		if (parentObject != null)
 		{
-			FPBaseObject obj = null;
-			while (FPStage.ForEach(FPPlayer.classID, ref obj))
+			FPBaseObject playerObject = null;
+			while (FPStage.ForEach(FPPlayer.classID, ref playerObject))
 			{
-				FPPlayer fPPlayer = (FPPlayer)obj;
-				if (parentObject == fPPlayer)
+				FPPlayer player = (FPPlayer)playerObject;
+				if (parentObject == player)
 				{
 					// Being hurt clears the warp flag; nothing shown here reads it.
-					if (fPPlayer.state == fPPlayer.State_Hurt)
+					if (player.state == player.State_Hurt)
 					{
 						parentHasWarped = false;
 					}
@@ -179,25 +179,25 @@ public class CarolJumpDisc : FPBase360
 
 	public void State_Return()
 	{
-		FPBaseObject obj = null;
-		while (FPStage.ForEach(FPPlayer.classID, ref obj))
+		FPBaseObject playerObject = null;
+		while (FPStage.ForEach(FPPlayer.classID, ref playerObject))
 		{
-			FPPlayer fPPlayer = (FPPlayer)obj;
-			float num = 320f;
+			FPPlayer player = (FPPlayer)playerObject;
+			float maxDistance = 320f;
 			// Distance from the return start to the player, capped at 320.
-			float num2 = Mathf.Min(num, Mathf.Abs(Mathf.Sqrt(Mathf.Pow(fPPlayer.position.x - startPoint.x, 2f) + Mathf.Pow(fPPlayer.position.y - startPoint.y, 2f))));
+			float playerDistance = Mathf.Min(maxDistance, Mathf.Abs(Mathf.Sqrt(Mathf.Pow(player.position.x - startPoint.x, 2f) + Mathf.Pow(player.position.y - startPoint.y, 2f))));
 			if (hitStun <= attackHitStun * 0.5f)
 			{
 				// Rate 0.04 plus up to 0.125: a player back at the start point gives about 0.165
 				// per unit, about 6 units to return; at 320 or more away, 25 units.
-				genericTimer += FPStage.deltaTime * (0.04f + (num - num2) / (num * 8f));
+				genericTimer += FPStage.deltaTime * (0.04f + (maxDistance - playerDistance) / (maxDistance * 8f));
 			}
-			if (parentObject == fPPlayer && hitStun <= 0f)
+			if (parentObject == player && hitStun <= 0f)
 			{
 				// Linear interpolation from startPoint to the player's current position, so it
 				// tracks a moving owner.
-				position.x = startPoint.x * (1f - genericTimer) + fPPlayer.position.x * genericTimer;
-				position.y = startPoint.y * (1f - genericTimer) + fPPlayer.position.y * genericTimer;
+				position.x = startPoint.x * (1f - genericTimer) + player.position.x * genericTimer;
+				position.y = startPoint.y * (1f - genericTimer) + player.position.y * genericTimer;
 			}
 		}
 		// Also ends if the owner is lost, which prevents an endless return.
