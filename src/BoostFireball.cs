@@ -77,10 +77,10 @@ public class BoostFireball : FPBaseObject
 		yOffset = Mathf.Sin(Mathf.Deg2Rad * waveOffset) * waveHeight;
 		if (parentObject != null)
 		{
-			FPPlayer fPPlayer = (FPPlayer)parentObject;
+			FPPlayer parentPlayer = (FPPlayer)parentObject;
 			// Detaches as soon as the owner leaves the boost state; from then on it moves on its
 			// own.
-			if (fPPlayer.state != fPPlayer.State_Lilac_DragonBoostPt2)
+			if (parentPlayer.state != parentPlayer.State_Lilac_DragonBoostPt2)
 			{
 				parentObject = null;
 			}
@@ -129,20 +129,20 @@ public class BoostFireball : FPBaseObject
 		{
 			if (parentObject.useRotation && parentObject.angle != 0f)
 			{
-				Quaternion quaternion = Quaternion.Euler(0f, 0f, parentObject.angle);
-				Vector2 vector = default(Vector2);
-				vector.x = xOffset;
-				vector.y = yOffset;
-				vector = (Vector2)(quaternion * (Vector3)vector);
-				position.x = Mathf.Floor(parentObject.position.x + vector.x);
-				position.y = Mathf.Floor(parentObject.position.y + vector.y);
-				vector.x = xOffset;
-				vector.y = 0f;
-				vector = (Vector2)(quaternion * (Vector3)vector);
+				Quaternion rotation = Quaternion.Euler(0f, 0f, parentObject.angle);
+				Vector2 offset = default(Vector2);
+				offset.x = xOffset;
+				offset.y = yOffset;
+				offset = (Vector2)(rotation * (Vector3)offset);
+				position.x = Mathf.Floor(parentObject.position.x + offset.x);
+				position.y = Mathf.Floor(parentObject.position.y + offset.y);
+				offset.x = xOffset;
+				offset.y = 0f;
+				offset = (Vector2)(rotation * (Vector3)offset);
 				// The orbit centre excludes the bob offset, so after release the wave continues
 				// around that centre.
-				orphanedPosition.x = Mathf.Floor(parentObject.position.x + vector.x);
-				orphanedPosition.y = Mathf.Floor(parentObject.position.y + vector.y);
+				orphanedPosition.x = Mathf.Floor(parentObject.position.x + offset.x);
+				orphanedPosition.y = Mathf.Floor(parentObject.position.y + offset.y);
 			}
 			else
 			{
@@ -178,13 +178,13 @@ public class BoostFireball : FPBaseObject
 		{
 			if (angle != 0f)
 			{
-				Quaternion quaternion2 = Quaternion.Euler(0f, 0f, angle);
-				Vector2 vector2 = default(Vector2);
-				vector2.x = xOffset;
-				vector2.y = yOffset;
-				vector2 = (Vector2)(quaternion2 * (Vector3)vector2);
-				position.x = Mathf.Floor(orphanedPosition.x + vector2.x);
-				position.y = Mathf.Floor(orphanedPosition.y + vector2.y);
+				Quaternion rotation = Quaternion.Euler(0f, 0f, angle);
+				Vector2 offset = default(Vector2);
+				offset.x = xOffset;
+				offset.y = yOffset;
+				offset = (Vector2)(rotation * (Vector3)offset);
+				position.x = Mathf.Floor(orphanedPosition.x + offset.x);
+				position.y = Mathf.Floor(orphanedPosition.y + offset.y);
 			}
 			else
 			{
