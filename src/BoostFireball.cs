@@ -133,12 +133,12 @@ public class BoostFireball : FPBaseObject
 				Vector2 offset = default(Vector2);
 				offset.x = xOffset;
 				offset.y = yOffset;
-				offset = (Vector2)(rotation * (Vector3)offset);
+				offset = rotation * offset;
 				position.x = Mathf.Floor(parentObject.position.x + offset.x);
 				position.y = Mathf.Floor(parentObject.position.y + offset.y);
 				offset.x = xOffset;
 				offset.y = 0f;
-				offset = (Vector2)(rotation * (Vector3)offset);
+				offset = rotation * offset;
 				// The orbit centre excludes the bob offset, so after release the wave continues
 				// around that centre.
 				orphanedPosition.x = Mathf.Floor(parentObject.position.x + offset.x);
@@ -182,7 +182,7 @@ public class BoostFireball : FPBaseObject
 				Vector2 offset = default(Vector2);
 				offset.x = xOffset;
 				offset.y = yOffset;
-				offset = (Vector2)(rotation * (Vector3)offset);
+				offset = rotation * offset;
 				position.x = Mathf.Floor(orphanedPosition.x + offset.x);
 				position.y = Mathf.Floor(orphanedPosition.y + offset.y);
 			}

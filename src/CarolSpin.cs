@@ -60,7 +60,7 @@ public class CarolSpin : FPBaseObject {
 			if (parentObject.useRotation && parentObject.angle != 0) { // Modify XY position to be relative to player's angle
 				Quaternion q = Quaternion.Euler (0, 0, parentObject.angle);
 				Vector2 pos2 = new Vector2 (relativeX, yOffset);
-				pos2 = (Vector2)(q * pos2);
+				pos2 = q * pos2;
 				//Round down
 				pos.x = Mathf.Floor (parentObject.position.x + pos2.x);
 				pos.y = Mathf.Floor (parentObject.position.y + pos2.y);
