@@ -76,11 +76,11 @@ public class BoostFlame : FPBaseObject {
 			// offset (48, 0) becomes about (0, 48).
 			if (parentObject.useRotation && parentObject.angle != 0) { // Modify XY position to be relative to player's angle
 				Quaternion q = Quaternion.Euler (0, 0, parentObject.angle);
-				Vector2 pos2 = new Vector2 (relativeX, yOffset);
-				pos2 = q * pos2;
+				Vector2 offset = new Vector2 (relativeX, yOffset);
+				offset = q * offset;
 				//Round down
-				pos.x = Mathf.Floor (parentObject.position.x + pos2.x);
-				pos.y = Mathf.Floor (parentObject.position.y + pos2.y);
+				pos.x = Mathf.Floor (parentObject.position.x + offset.x);
+				pos.y = Mathf.Floor (parentObject.position.y + offset.y);
 			} else {
 				//Round down
 				pos.x = Mathf.Floor (parentObject.position.x + relativeX);

@@ -59,11 +59,11 @@ public class CarolSpin : FPBaseObject {
 			// player's body.
 			if (parentObject.useRotation && parentObject.angle != 0) { // Modify XY position to be relative to player's angle
 				Quaternion q = Quaternion.Euler (0, 0, parentObject.angle);
-				Vector2 pos2 = new Vector2 (relativeX, yOffset);
-				pos2 = q * pos2;
+				Vector2 offset = new Vector2 (relativeX, yOffset);
+				offset = q * offset;
 				//Round down
-				pos.x = Mathf.Floor (parentObject.position.x + pos2.x);
-				pos.y = Mathf.Floor (parentObject.position.y + pos2.y);
+				pos.x = Mathf.Floor (parentObject.position.x + offset.x);
+				pos.y = Mathf.Floor (parentObject.position.y + offset.y);
 			} else {
 				//Round down
 				pos.x = Mathf.Floor (parentObject.position.x + relativeX);

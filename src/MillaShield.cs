@@ -120,12 +120,12 @@ public class MillaShield : FPBaseObject {
 		if(parentObject.useRotation) {
 			Quaternion rotation = Quaternion.Euler(0f, 0f, originAngle);
 
-			Vector2 offsetVectors = new Vector2();
-			offsetVectors.x = xOffset;
-			offsetVectors.y = yOffset;
-			offsetVectors = rotation * offsetVectors;
-			newPos.x = Mathf.Floor(origin.x + offsetVectors.x);
-			newPos.y = Mathf.Floor(origin.y + offsetVectors.y);
+			Vector2 offset = new Vector2();
+			offset.x = xOffset;
+			offset.y = yOffset;
+			offset = rotation * offset;
+			newPos.x = Mathf.Floor(origin.x + offset.x);
+			newPos.y = Mathf.Floor(origin.y + offset.y);
 		}else{
 			newPos.x = Mathf.Floor(origin.x + xOffset);
 			newPos.y = Mathf.Floor(origin.y + yOffset);
