@@ -511,13 +511,13 @@ public partial class FPPlayer : FPBase360
 				// The current name is saved and then cleared, so the following SetPlayerAnimation
 				// call sees a different name and the held shield pose restarts from its first
 				// frame as the shot fires.
-				string suskyAnimationIsCheeseAndHasOwnDevelopment = currentAnimation;
+				string shieldAnimation = currentAnimation;
 
 				// This must stay between saving the name and replaying it; clearing it first would
 				// lose the pose to replay.
 				currentAnimation = string.Empty;
-				animator.Play(suskyAnimationIsCheeseAndHasOwnDevelopment, -1, 0.0f);
-				SetPlayerAnimation(suskyAnimationIsCheeseAndHasOwnDevelopment, 0, 0);
+				animator.Play(shieldAnimation, -1, 0.0f);
+				SetPlayerAnimation(shieldAnimation, 0, 0);
 			}
 			directionLock = true;
 			state = State_Milla_ShieldRelease;
