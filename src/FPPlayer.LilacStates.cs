@@ -330,23 +330,23 @@ public partial class FPPlayer : FPBase360
 					if (genericTimer < 2.5f)
 					{
 						// wave bursts
-						BoostFireball boostFirebore = (BoostFireball)FPStage.CreateStageObject(BoostFireball.classID, -100f, -100f);
-						boostFirebore.parentObject = this;
-						boostFirebore.waveOffset = 0f + (genericTimer * 2) * 20f;
-						boostFirebore.direction = direction;
-						BoostFireball boostFirebore2 = (BoostFireball)FPStage.CreateStageObject(BoostFireball.classID, -100f, -100f);
-						boostFirebore2.parentObject = this;
-						boostFirebore2.waveOffset = 180f + (genericTimer * 2) * 20f;
-						boostFirebore2.direction = direction;
+						BoostFireball firstFireball = (BoostFireball)FPStage.CreateStageObject(BoostFireball.classID, -100f, -100f);
+						firstFireball.parentObject = this;
+						firstFireball.waveOffset = 0f + (genericTimer * 2) * 20f;
+						firstFireball.direction = direction;
+						BoostFireball secondFireball = (BoostFireball)FPStage.CreateStageObject(BoostFireball.classID, -100f, -100f);
+						secondFireball.parentObject = this;
+						secondFireball.waveOffset = 180f + (genericTimer * 2) * 20f;
+						secondFireball.direction = direction;
 						if (direction == FPDirection.FACING_LEFT)
 						{
-							boostFirebore.xOffset = (genericTimer * 2) * 15f - 16f;
-							boostFirebore2.xOffset = (genericTimer * 2) * 15f - 10f;
+							firstFireball.xOffset = (genericTimer * 2) * 15f - 16f;
+							secondFireball.xOffset = (genericTimer * 2) * 15f - 10f;
 						}
 						else
 						{
-							boostFirebore.xOffset = (genericTimer * 2) * -15f + 16f;
-							boostFirebore2.xOffset = (genericTimer * 2) * -15f + 10f;
+							firstFireball.xOffset = (genericTimer * 2) * -15f + 16f;
+							secondFireball.xOffset = (genericTimer * 2) * -15f + 10f;
 						}
 					}
 				}
@@ -609,10 +609,9 @@ public partial class FPPlayer : FPBase360
 			while (FPStage.ForEach(CarolJumpDisc.classID, ref target) == true)
 			{
 				CarolJumpDisc carolJumpDisc = (CarolJumpDisc)target;
-				// Despite the name, this holds the straight-line distance, not its square.
-				float squareDistance = Mathf.Sqrt(Mathf.Pow(carolJumpDisc.position.x - position.x, 2) + Mathf.Pow(carolJumpDisc.position.y - position.y, 2));
+				float dist = Mathf.Sqrt(Mathf.Pow(carolJumpDisc.position.x - position.x, 2) + Mathf.Pow(carolJumpDisc.position.y - position.y, 2));
 				if (carolJumpDisc.parentObject == this
-				&& Mathf.Abs(squareDistance) < (10*32)
+				&& Mathf.Abs(dist) < (10*32)
 				&& carolJumpDisc.parentHasWarped == false)
 				{
 					// Let the disc know it will be hanging.
@@ -821,9 +820,9 @@ public partial class FPPlayer : FPBase360
 				while (FPStage.ForEach(CarolJumpDisc.classID, ref target) == true)
 				{
 					CarolJumpDisc carolJumpDisc = (CarolJumpDisc)target;
-					float squareDistance = Mathf.Sqrt(Mathf.Pow(carolJumpDisc.position.x - position.x, 2) + Mathf.Pow(carolJumpDisc.position.y - position.y, 2));
+					float dist = Mathf.Sqrt(Mathf.Pow(carolJumpDisc.position.x - position.x, 2) + Mathf.Pow(carolJumpDisc.position.y - position.y, 2));
 					if (carolJumpDisc.parentObject == this
-					&& Mathf.Abs(squareDistance) < (10*32)
+					&& Mathf.Abs(dist) < (10*32)
 					&& carolJumpDisc.parentHasWarped == false)
 					{
 						// Let the disc know it will be hanging.
