@@ -102,12 +102,12 @@ public class ShieldOrb : FPBaseObject {
             // Destroy this orb if another orb belongs to the same player
             if (returnTimer <= 0)
             {
-                FPBaseObject obj = null;
+                FPBaseObject orbObject = null;
                 // Both duplicates see each other, so two orbs of one player past their spawn phase
                 // can both be destroyed in the same frame.
-                while (FPStage.ForEach(classID, ref obj))
+                while (FPStage.ForEach(classID, ref orbObject))
                 {
-                    ShieldOrb orb = (ShieldOrb)obj;
+                    ShieldOrb orb = (ShieldOrb)orbObject;
                     if (orb != this)
                         if (orb.parentObject == parentObject)
                         {
