@@ -55,7 +55,7 @@ public partial class FPPlayer : FPBase360
 		velocity.y += gravityStrength * FPStage.deltaTime * 0.5f;
 		if (velocity.y < -24f) velocity.y = -24f;
 
-		quadrant = 0;
+		quadrant = QUADRANT_FLOOR;
 		if (onGround == true)
 		{
 			jumpAbilityFlag = false;
@@ -574,7 +574,7 @@ public partial class FPPlayer : FPBase360
 		}
 		if (velocity.y < -24f) velocity.y = -24f;
 
-		quadrant = 0;
+		quadrant = QUADRANT_FLOOR;
 		if (onGround == false && input.up == true && velocity.y < -3f) velocity.y = -3f;
 		if (genericTimer < 80f)
 		{			
@@ -630,7 +630,7 @@ public partial class FPPlayer : FPBase360
 					jumpDiscEnd = new Vector2(carolJumpDisc.position.x, carolJumpDisc.position.y);
 					state = State_Carol_JumpDiscWarp;
 					useSpecialItem = true;
-					audioChannel[0].PlayOneShot(vaSpecialB[UnityEngine.Random.Range(0, vaSpecialB.Length)]);
+					audioChannel[CHANNEL_VOICE].PlayOneShot(vaSpecialB[UnityEngine.Random.Range(0, vaSpecialB.Length)]);
 					break;
 				}
 			}
@@ -841,7 +841,7 @@ public partial class FPPlayer : FPBase360
 						jumpDiscEnd = new Vector2(carolJumpDisc.position.x, carolJumpDisc.position.y);
 						state = State_Carol_JumpDiscWarp;
 						Action_PlaySoundUninterruptable(sfxPounce);
-						audioChannel[0].PlayOneShot(vaSpecialB[UnityEngine.Random.Range(0, vaSpecialB.Length)]);
+						audioChannel[CHANNEL_VOICE].PlayOneShot(vaSpecialB[UnityEngine.Random.Range(0, vaSpecialB.Length)]);
 					}
 				}
 			}

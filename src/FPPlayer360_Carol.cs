@@ -77,7 +77,7 @@ public partial class FPPlayer : FPBase360
 					// Holding guard with the special item warps and swaps character, while the
 					// special-button path below sets this false and keeps the current character.
 					useSpecialItem = true;
-					audioChannel[0].PlayOneShot(vaSpecialB[Random.Range(0, vaSpecialB.Length)]);
+					audioChannel[CHANNEL_VOICE].PlayOneShot(vaSpecialB[Random.Range(0, vaSpecialB.Length)]);
 					break;
 				}
 			}
@@ -255,7 +255,7 @@ public partial class FPPlayer : FPBase360
 						state = State_Carol_JumpDiscWarp;
 						useSpecialItem = false;
 						Action_PlaySoundUninterruptable(sfxPounce);
-						audioChannel[0].PlayOneShot(vaSpecialB[Random.Range(0, vaSpecialB.Length)]);
+						audioChannel[CHANNEL_VOICE].PlayOneShot(vaSpecialB[Random.Range(0, vaSpecialB.Length)]);
 					}
 				}
 			}
@@ -422,7 +422,7 @@ public partial class FPPlayer : FPBase360
 				genericTimer = 0;
 				state = State_InAir;
 				SetPlayerAnimation("Jumping");
-				audioChannel[0].PlayOneShot(vaSpecialA[Random.Range(0, vaSpecialA.Length)]);
+				audioChannel[CHANNEL_VOICE].PlayOneShot(vaSpecialA[Random.Range(0, vaSpecialA.Length)]);
 			}
 			else if (onGround)
 			{
@@ -540,7 +540,7 @@ public partial class FPPlayer : FPBase360
 				sfxIdle = swapCharacter.sfxIdle;
 				sfxMove = swapCharacter.sfxMove;
 				swapCharacter = swapCharacter.swapCharacter;
-				animator.runtimeAnimatorController = FPResources.animator[0];
+				animator.runtimeAnimatorController = FPResources.animator[FPResources.ANIMATOR_CAROL];
 				hasSpecialItem = true;
 				hasSwitchedAnimators = true;
 				if(childSprite != null)
@@ -570,9 +570,9 @@ public partial class FPPlayer : FPBase360
 
 		Action_PlaySoundUninterruptable(sfxRolling);
 
-		// Stop the sounds on audio channels 3 and 4.
-		audioChannel[3].Stop();
-		audioChannel[4].Stop();
+		// Stop the bike idle and bike move sounds.
+		audioChannel[CHANNEL_BIKEIDLE].Stop();
+		audioChannel[CHANNEL_BIKEMOVE].Stop();
 	}
 
 	public void State_Carol_JumpDiscWarp()
@@ -630,7 +630,7 @@ public partial class FPPlayer : FPBase360
 						{
 							enemyObj.health -= 5;
 							velocity.y = 8;
-							FPAudio.PlaySfx(6);
+							FPAudio.PlaySfx(FPAudio.SFX_ENEMYHIT_WHACK);
 						}
 					}
 					else if (discObject.targetEnemy is FPBase360Enemy)
@@ -640,7 +640,7 @@ public partial class FPPlayer : FPBase360
 						{
 							enemyObj.health -= 5;
 							velocity.y = 8;
-							FPAudio.PlaySfx(6);
+							FPAudio.PlaySfx(FPAudio.SFX_ENEMYHIT_WHACK);
 						}
 					}
 				}
@@ -676,7 +676,7 @@ public partial class FPPlayer : FPBase360
 				sfxIdle = swapCharacter.sfxIdle;
 				sfxMove = swapCharacter.sfxMove;
 				swapCharacter = swapCharacter.swapCharacter;
-				animator.runtimeAnimatorController = FPResources.animator[1];
+				animator.runtimeAnimatorController = FPResources.animator[FPResources.ANIMATOR_BIKECAROL];
 				hasSwitchedAnimators = true;
 				if (childSprite != null)
 					childSprite.childSprite.enabled = false;
