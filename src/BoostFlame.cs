@@ -53,8 +53,7 @@ public class BoostFlame : FPBaseObject {
 
 		if (parentObject != null) {
 			if (parentObject.useRotation) {
-				Quaternion q = Quaternion.Euler (0, 0, parentObject.angle + angle);
-				this.transform.rotation = q;
+				this.transform.rotation = Quaternion.Euler (0, 0, parentObject.angle + angle);
 			}
 
 			// spriteScale loops from 0 up to 10, giving a pulse where x widens from 0.5 to 1.5 and

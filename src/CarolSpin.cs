@@ -50,8 +50,7 @@ public class CarolSpin : FPBaseObject {
 			}
 
 			if (parentObject.useRotation) {
-				Quaternion q = Quaternion.Euler (0, 0, parentObject.angle + angle);
-				this.transform.rotation = q;
+				this.transform.rotation = Quaternion.Euler (0, 0, parentObject.angle + angle);
 			}
 
 			Vector3 pos;
