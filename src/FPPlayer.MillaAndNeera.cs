@@ -779,9 +779,9 @@ public partial class FPPlayer : FPBase360
 			Action_PlaySoundUninterruptable(sfxJump);
 
 			//Spawn a jump burst
-			WhiteBurst jump = (WhiteBurst)FPStage.CreateStageObject(WhiteBurst.classID, position.x, position.y - 24);
-			jump.scale.x = 1.5f;
-			jump.scale.y = 0.3f;
+			WhiteBurst jumpBurst = (WhiteBurst)FPStage.CreateStageObject(WhiteBurst.classID, position.x, position.y - 24);
+			jumpBurst.scale.x = 1.5f;
+			jumpBurst.scale.y = 0.3f;
 
 		}
 		else if (guardTime <= 0 && input.guardPress)
