@@ -104,8 +104,8 @@ public class MacerBall : FPBase360Enemy
 		}
 		// Get the damage parameter of the object
 		int damageResult = DamageCheck();
-		// If the object's damage result is equal to 3, play the object's block sfx
-		if (damageResult == 3)
+		// If the attack was blocked, play the object's block sfx
+		if (damageResult == BLOCKED)
 		{
 			FPAudio.PlaySfx(sfxBlock);
 		}
