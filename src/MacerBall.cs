@@ -260,11 +260,11 @@ public class MacerBall : FPBase360Enemy
 			}
 		}
 		// Get all millashield instances and check for collision with this object's hit block
-		FPBaseObject target2 = null;
-		while (FPStage.ForEach(MillaShield.classID, ref target2))
+		FPBaseObject shieldTarget = null;
+		while (FPStage.ForEach(MillaShield.classID, ref shieldTarget))
 		{
-			MillaShield shield = (MillaShield)target2;
-			if (FPCollision.CheckOOBB(this, hbBlock, target2, shield.hbBlock) &&
+			MillaShield shield = (MillaShield)shieldTarget;
+			if (FPCollision.CheckOOBB(this, hbBlock, shieldTarget, shield.hbBlock) &&
 				faction != shield.parentObject.faction)
 			{
 				FPAudio.PlaySfx(shield.sfxBlock);
@@ -1072,11 +1072,11 @@ public class PellerBomb : FPBase360
 			}
 		}
 		// Get all millashield instances and check for collision with this object's hit block
-		FPBaseObject target2 = null;
-        while (FPStage.ForEach(MillaShield.classID, ref target2))
+		FPBaseObject shieldTarget = null;
+        while (FPStage.ForEach(MillaShield.classID, ref shieldTarget))
         {
-			MillaShield shield = (MillaShield)target2;
-			if (FPCollision.CheckOOBB(this, hbTouch, target2, shield.hbBlock) &&
+			MillaShield shield = (MillaShield)shieldTarget;
+			if (FPCollision.CheckOOBB(this, hbTouch, shieldTarget, shield.hbBlock) &&
 				faction != shield.parentObject.faction)
 			{
 				FPAudio.PlaySfx(shield.sfxBlock);
