@@ -248,10 +248,10 @@ public class DrakeCoccoon : FPBaseEnemy {
 			activationMode = FPActivationMode.ALWAYS_ACTIVE;
 		}
 		int damageResult = DamageCheck();
-		// Result 1 is a hit (flash), 3 is a block (sound), 2 is a kill.
-		if (damageResult == 1) flashTime = 2;
-		if (damageResult == 3) FPAudio.PlaySfx(sfxBlock);
-		if (damageResult == 2) {
+		// A hit flashes, a block plays a sound, a kill starts the death.
+		if (damageResult == DAMAGED) flashTime = 2;
+		if (damageResult == BLOCKED) FPAudio.PlaySfx(sfxBlock);
+		if (damageResult == KILLED) {
 			flashTime = 2;
 			FPAudio.PlaySfx(sfxKO);
 			genericTimer = 0;
