@@ -82,7 +82,7 @@ public class ChargeBeam : FPBaseObject
 		// Horizontal scale stays 0 and regrows in State_Fire as the beam extends.
 		scale.y = 1f;
 		chargeTime = 0f;
-		render.material = FPResources.material[0];
+		render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 		Warning warning = (Warning)FPStage.CreateStageObject(Warning.classID, position.x, position.y);
 		warning.parentObject = this;
 		warning.warningBoxSize.x = 64f;

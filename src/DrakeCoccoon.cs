@@ -269,13 +269,13 @@ public class DrakeCoccoon : FPBaseEnemy {
 			if ((flashTime > 0) && (GetComponentInParent<Renderer> () != null)) {
 				flashTime -= FPStage.deltaTime;
 				if (flashing == false) {
-					render.material = FPResources.material[1];
+					render.material = FPResources.material[FPResources.MATERIAL_FLASH];
 					flashing = true;
 				}
 			}
 			else {
 				if ((flashing == true) && (GetComponentInParent<Renderer> () != null)) {
-					render.material = FPResources.material[0];
+					render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 					flashing = false;
 				}
 			}

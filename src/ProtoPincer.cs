@@ -276,14 +276,14 @@ public class ProtoPincer : FPBase360Enemy
 					// and goes back to the normal material when it ends. The flag keeps the
 					// material from being set again on every frame.
 					for (int i = 0; i < GetComponentsInChildren<Renderer>().Length; i++)
-						GetComponentsInChildren<Renderer>()[i].material = FPResources.material[1];
+						GetComponentsInChildren<Renderer>()[i].material = FPResources.material[FPResources.MATERIAL_FLASH];
 					flashing = true;
 				}
 			}
 			else if (flashing)
 			{
 				for (int i = 0; i < GetComponentsInChildren<Renderer>().Length; i++)
-					GetComponentsInChildren<Renderer>()[i].material = FPResources.material[0];
+					GetComponentsInChildren<Renderer>()[i].material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 				flashing = false;
 			}
 		}

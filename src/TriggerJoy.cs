@@ -234,15 +234,15 @@ public class TriggerJoy : FPBase360Enemy
 				// Materials are swapped only on the edge into or out of flashing, not every frame.
 				if (!flashing)
 				{
-					childCannonBase.GetComponentInParent<Renderer>().material = FPResources.material[1];
-					childTorso.GetComponentInParent<Renderer>().material = FPResources.material[1];
+					childCannonBase.GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_FLASH];
+					childTorso.GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_FLASH];
 					flashing = true;
 				}
 			}
 			else if (flashing)
 			{
-				childCannonBase.GetComponentInParent<Renderer>().material = FPResources.material[0];
-				childTorso.GetComponentInParent<Renderer>().material = FPResources.material[0];
+				childCannonBase.GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_DEFAULT];
+				childTorso.GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 				flashing = false;
 			}
 		}
