@@ -320,9 +320,9 @@ public class DrakeCoccoon : FPBaseEnemy {
 		// The break radius grows by 3 per time unit from the start x, so webs and weak points
 		// break outward from the centre.
 		genericTimer += FPStage.deltaTime * 3;
-		FPBaseObject obj = null;
-		while (FPStage.ForEach(DCWeb.classID, ref obj)) {
-			DCWeb web = (DCWeb)obj;
+		FPBaseObject checkObject = null;
+		while (FPStage.ForEach(DCWeb.classID, ref checkObject)) {
+			DCWeb web = (DCWeb)checkObject;
 			if (web.parentObject == this) {
 				web.activationMode = FPActivationMode.ALWAYS_ACTIVE;
 				if ((web.position.x > start.x - (genericTimer)) && (web.position.x < start.x + (genericTimer))) {
@@ -333,9 +333,9 @@ public class DrakeCoccoon : FPBaseEnemy {
 				}
 			}
 		}
-		obj = null;
-		while (FPStage.ForEach(DCWeakPoint.classID, ref obj)) {
-			DCWeakPoint point = (DCWeakPoint)obj;
+		checkObject = null;
+		while (FPStage.ForEach(DCWeakPoint.classID, ref checkObject)) {
+			DCWeakPoint point = (DCWeakPoint)checkObject;
 			if (point.parentObject == this) {
 				point.activationMode = FPActivationMode.ALWAYS_ACTIVE;
 				if ((point.position.x > start.x - (genericTimer)) && (point.position.x < start.x + (genericTimer))) {
@@ -352,9 +352,9 @@ public class DrakeCoccoon : FPBaseEnemy {
 			// breakTimer grows only after the first floor hit sets it to 1, spreading breakage
 			// sideways from the impact.
 			if (breakTimer > 0) breakTimer += FPStage.deltaTime * 6;
-			obj = null;
-			while (FPStage.ForEach(FPBreakable.classID, ref obj)) {
-				FPBreakable breakable = (FPBreakable)obj;
+			checkObject = null;
+			while (FPStage.ForEach(FPBreakable.classID, ref checkObject)) {
+				FPBreakable breakable = (FPBreakable)checkObject;
 				// Only scripted-only breakables within walkRange.x plus 240 of the start are
 				// affected.
 				if ((breakable.scriptedBreakOnly) && (breakable.position.x < start.x + walkRange.x + 240) && (breakable.position.x > start.x - walkRange.x - 240)) {
@@ -362,7 +362,7 @@ public class DrakeCoccoon : FPBaseEnemy {
 					if ((breakable.position.x > position.x - breakTimer) && (breakable.position.x < position.x + breakTimer) && (breakable.position.y > lastFloorHitY - 100)) {
 						breakable.Hit();
 					}
-					if (FPCollision.CheckOOBB (this, hbHitGround, obj, breakable.hbSolid)) {
+					if (FPCollision.CheckOOBB (this, hbHitGround, checkObject, breakable.hbSolid)) {
 						// Hitting a floor bounces the boss up by 4 and records the height, so
 						// breakables up to 100 below are hit as well.
 						velocity.y = 4;
@@ -482,10 +482,10 @@ public class DrakeCoccoon : FPBaseEnemy {
 	void Action_ReleaseCrystals () {
 		// Spawns five crystals at 50, 70, 90, 110 and 130 degrees, speed 5, fanning upward.
 		for (int i = 0; i <= (130 - 50) / 20; i++) {
-			ItemCrystal emerald = FPStage.CreateStageObject(ItemCrystal.classID, position.x, position.y + 30) as ItemCrystal;
-			emerald.state = emerald.State_Released;
-			emerald.velocity.x = Mathf.Cos(((i * 20) + 50) * Mathf.Deg2Rad) * 5;
-			emerald.velocity.y = Mathf.Sin(((i * 20) + 50) * Mathf.Deg2Rad) * 5;
+			ItemCrystal crystal = FPStage.CreateStageObject(ItemCrystal.classID, position.x, position.y + 30) as ItemCrystal;
+			crystal.state = crystal.State_Released;
+			crystal.velocity.x = Mathf.Cos(((i * 20) + 50) * Mathf.Deg2Rad) * 5;
+			crystal.velocity.y = Mathf.Sin(((i * 20) + 50) * Mathf.Deg2Rad) * 5;
 		}
 	}
 	void Action_Debris (int sprite, FPChildSprite parent) {
