@@ -160,47 +160,47 @@ public class DrakeCoccoon : FPBaseEnemy {
 		flip.x = -1;
 		flip.y = 1;
 		flip.z = 1;
-		body = Instantiate(body) as FPChildSprite;
+		body = Instantiate(body);
 		body.parentObject = this;
-		butt = Instantiate(butt) as FPChildSprite;
+		butt = Instantiate(butt);
 		butt.parentObject = this;
-		neck = Instantiate(neck) as FPChildSprite;
+		neck = Instantiate(neck);
 		neck.parentObject = this;
-		head = Instantiate(head) as FPChildSprite;
+		head = Instantiate(head);
 		head.parentObject = this;
-		frontLeftKnee = Instantiate(frontLeftKnee) as FPChildSprite;
+		frontLeftKnee = Instantiate(frontLeftKnee);
 		frontLeftKnee.parentObject = this;
 		// Left-side parts are mirrored with an x scale of -1; the same flip carries into their
 		// debris scale.
 		frontLeftKnee.transform.localScale = flip;
-		frontRightKnee = Instantiate(frontRightKnee) as FPChildSprite;
+		frontRightKnee = Instantiate(frontRightKnee);
 		frontRightKnee.parentObject = this;
-		backLeftKnee = Instantiate(backLeftKnee) as FPChildSprite;
+		backLeftKnee = Instantiate(backLeftKnee);
 		backLeftKnee.parentObject = this;
 		backLeftKnee.transform.localScale = flip;
-		backRightKnee = Instantiate(backRightKnee) as FPChildSprite;
+		backRightKnee = Instantiate(backRightKnee);
 		backRightKnee.parentObject = this;
-		frontLeftLeg = Instantiate(frontLeftLeg) as FPChildSprite;
+		frontLeftLeg = Instantiate(frontLeftLeg);
 		frontLeftLeg.parentObject = this;
 		frontLeftLeg.transform.localScale = flip;
-		frontRightLeg = Instantiate(frontRightLeg) as FPChildSprite;
+		frontRightLeg = Instantiate(frontRightLeg);
 		frontRightLeg.parentObject = this;
-		backLeftLeg = Instantiate(backLeftLeg) as FPChildSprite;
+		backLeftLeg = Instantiate(backLeftLeg);
 		backLeftLeg.parentObject = this;
 		backLeftLeg.transform.localScale = flip;
 		backLeftLeg.childSprite = backLeftLeg.GetComponent<SpriteRenderer>();
 		// Back legs draw behind the body; their debris copies this sorting order.
 		backLeftLeg.childSprite.sortingOrder = -4;
-		backRightLeg = Instantiate(backRightLeg) as FPChildSprite;
+		backRightLeg = Instantiate(backRightLeg);
 		backRightLeg.parentObject = this;
 		backRightLeg.childSprite = backRightLeg.GetComponent<SpriteRenderer>();
 		backRightLeg.childSprite.sortingOrder = -4;
 		// Ear arrays must hold at least three entries or this loop throws.
 		for (int i = 0; i < 3; i++) {
-			leftEar[i] = Instantiate(leftEar[i]) as FPChildSprite;
+			leftEar[i] = Instantiate(leftEar[i]);
 			leftEar[i].parentObject = this;
 			leftEar[i].transform.localScale = flip;
-			rightEar[i] = Instantiate(rightEar[i]) as FPChildSprite;
+			rightEar[i] = Instantiate(rightEar[i]);
 			rightEar[i].parentObject = this;
 			if (i == 0) {
 				leftEar[i].xOffset = -26;

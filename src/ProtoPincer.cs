@@ -893,7 +893,7 @@ public class ProtoPincer : FPBase360Enemy
 
 				// The field is overwritten with the new instance, so the prefab reference no
 				// longer exists after this point.
-				deathExplosion = Instantiate(deathExplosion) as GameObject;
+				deathExplosion = Instantiate(deathExplosion);
 				deathExplosion.transform.position = transform.position;
 				FPAudio.PlaySfx(sfxBossExplode);
 				
