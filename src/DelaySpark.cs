@@ -82,8 +82,8 @@ public class DelaySpark : FPBaseObject
 				projectileBasic.animator.runtimeAnimatorController = projectileBasic.animatorController;
 				// launchAngle is in radians; the fan starts 80 degrees off it and each shot turns by
 				// 40 degrees.
-				projectileBasic.velocity.x = Mathf.Cos(launchAngle + Mathf.Deg2Rad * (80f + (float)launchCount * -40f)) * launchSpeed;
-				projectileBasic.velocity.y = Mathf.Sin(launchAngle + Mathf.Deg2Rad * (80f + (float)launchCount * -40f)) * launchSpeed;
+				projectileBasic.velocity.x = Mathf.Cos(launchAngle + Mathf.Deg2Rad * (80f + launchCount * -40f)) * launchSpeed;
+				projectileBasic.velocity.y = Mathf.Sin(launchAngle + Mathf.Deg2Rad * (80f + launchCount * -40f)) * launchSpeed;
 				projectileBasic.explodeType = FPExplodeType.WHITEBURST;
 				projectileBasic.parentObject = this;
 				projectileBasic.faction = faction;

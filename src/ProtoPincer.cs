@@ -1009,7 +1009,7 @@ public class ProtoPincer : FPBase360Enemy
 
 		// Each sprite index aims at its own horizontal band. With 4 sprites, sprite 0 centres on
 		// -6 and sprite 3 on 6, with 8 units of spread on either side.
-		debris.velocity.x = Random.Range(-8.0f, 8.0f) - 8.0f + ((float)sprite + 0.5f) * (16.0f / (float)debrisSprites.Length);
+		debris.velocity.x = Random.Range(-8.0f, 8.0f) - 8.0f + (sprite + 0.5f) * (16.0f / debrisSprites.Length);
 		// Fast sideways debris is thrown lower so the pieces arc out in a fan.
 		debris.velocity.y = Random.Range(8.0f, 20.0f) - Mathf.Abs(debris.velocity.x) * 0.75f;
 		debris.gravityStrength = -0.7f;

@@ -636,18 +636,18 @@ public class TriggerJoy : FPBase360Enemy
 					for (int i = 0; i < 7; i++)
 					{
 						ProjectileBasic projectileBasic2 = (ProjectileBasic)FPStage.CreateStageObject(ProjectileBasic.classID, position.x + vector2.x, position.y + vector2.y);
-						projectileBasic2.velocity.x = Mathf.Cos(Mathf.Deg2Rad * ((float)i * 8f + 30f)) * 10f;
-						projectileBasic2.velocity.y = Mathf.Sin(Mathf.Deg2Rad * ((float)i * 8f + 30f)) * 20f;
+						projectileBasic2.velocity.x = Mathf.Cos(Mathf.Deg2Rad * (i * 8f + 30f)) * 10f;
+						projectileBasic2.velocity.y = Mathf.Sin(Mathf.Deg2Rad * (i * 8f + 30f)) * 20f;
 						if (direction == FPDirection.FACING_RIGHT)
 						{
 							projectileBasic2.velocity.x = 0f - projectileBasic2.velocity.x;
 							projectileBasic2.direction = FPDirection.FACING_LEFT;
-							projectileBasic2.angle = Mathf.Cos(Mathf.Deg2Rad * ((float)i * 8f + 210f)) * 57.29578f;
+							projectileBasic2.angle = Mathf.Cos(Mathf.Deg2Rad * (i * 8f + 210f)) * 57.29578f;
 						}
 						else
 						{
 							projectileBasic2.direction = FPDirection.FACING_RIGHT;
-							projectileBasic2.angle = Mathf.Cos(Mathf.Deg2Rad * ((float)i * 8f + 30f)) * 57.29578f;
+							projectileBasic2.angle = Mathf.Cos(Mathf.Deg2Rad * (i * 8f + 30f)) * 57.29578f;
 						}
 						projectileBasic2.animatorController = laserAnimator;
 						projectileBasic2.animator = projectileBasic2.GetComponent<Animator>();
@@ -666,7 +666,7 @@ public class TriggerJoy : FPBase360Enemy
 						warning.right = true;
 						warning.bottom = true;
 						// Warnings last 50, 60 ... 110, one per laser, staggered by index.
-						warning.duration = 50f + (float)i * 10f;
+						warning.duration = 50f + i * 10f;
 						warning.snapToParent = true;
 						warning.parentOffset.x = 0f;
 						warning.parentOffset.y = 0f;
@@ -998,7 +998,7 @@ public class TriggerJoy : FPBase360Enemy
 		FPCamera.stageCamera.targetPlayer.screenShake = Mathf.Max(FPCamera.stageCamera.targetPlayer.screenShake, 10f);
 		// Spreads debris across -8 to 8 by slot: with 4 sprites the base is -6, -2, 2, 6, each
 		// plus a random -8 to 8.
-		debris.velocity.x = Random.Range(-8f, 8f) - 8f + ((float)sprite + 0.5f) * (16f / (float)debrisSprites.Length);
+		debris.velocity.x = Random.Range(-8f, 8f) - 8f + (sprite + 0.5f) * (16f / debrisSprites.Length);
 		// Wider pieces fly lower; horizontal speed takes off 0.75 of its size from the upward
 		// speed.
 		debris.velocity.y = Random.Range(8f, 20f) - Mathf.Abs(debris.velocity.x) * 0.75f;
