@@ -642,12 +642,12 @@ public class TriggerJoy : FPBase360Enemy
 						{
 							projectileBasic2.velocity.x = 0f - projectileBasic2.velocity.x;
 							projectileBasic2.direction = FPDirection.FACING_LEFT;
-							projectileBasic2.angle = Mathf.Cos(Mathf.Deg2Rad * (i * 8f + 210f)) * 57.29578f;
+							projectileBasic2.angle = Mathf.Cos(Mathf.Deg2Rad * (i * 8f + 210f)) * Mathf.Rad2Deg;
 						}
 						else
 						{
 							projectileBasic2.direction = FPDirection.FACING_RIGHT;
-							projectileBasic2.angle = Mathf.Cos(Mathf.Deg2Rad * (i * 8f + 30f)) * 57.29578f;
+							projectileBasic2.angle = Mathf.Cos(Mathf.Deg2Rad * (i * 8f + 30f)) * Mathf.Rad2Deg;
 						}
 						projectileBasic2.animatorController = laserAnimator;
 						projectileBasic2.animator = projectileBasic2.GetComponent<Animator>();
