@@ -176,15 +176,15 @@ public class TriggerJoy : FPBase360Enemy
 		}
 		// Picks the player nearest on the x axis only; height is ignored. Runs after state(), so
 		// states see the previous frame's target.
-		FPBaseObject result = null;
-		float num = 100000f;
-		while (FPStage.ForEach(FPPlayer.classID, ref result))
+		FPBaseObject player = null;
+		float nearestDistance = 100000f;
+		while (FPStage.ForEach(FPPlayer.classID, ref player))
 		{
-			float num2 = Mathf.Abs(result.position.x - position.x);
-			if (num2 < num)
+			float distance = Mathf.Abs(player.position.x - position.x);
+			if (distance < nearestDistance)
 			{
-				num = num2;
-				targetPlayer = (FPPlayer)result;
+				nearestDistance = distance;
+				targetPlayer = (FPPlayer)player;
 			}
 		}
 	}
@@ -266,10 +266,10 @@ public class TriggerJoy : FPBase360Enemy
 				{
 					bossActivated = true;
 					slowdownOnLanding = true;
-					FPBossHud component = GetComponent<FPBossHud>();
-					if (component != null)
+					FPBossHud bossHud = GetComponent<FPBossHud>();
+					if (bossHud != null)
 					{
-						component.MoveIn();
+						bossHud.MoveIn();
 					}
 					// Refills health so damage taken during ambushes does not carry into the
 					// fight.
@@ -587,27 +587,27 @@ public class TriggerJoy : FPBase360Enemy
 		// window.
 		if (genericTimer > 10f && genericTimer < 40f && animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1f)
 		{
-			Vector2 vector;
-			Vector2 vector2;
+			Vector2 eggOffset;
+			Vector2 laserOffset;
 			if (direction == FPDirection.FACING_RIGHT)
 			{
 				// Offsets are mirrored by facing so projectiles leave from the boss's back.
-				vector.x = -48f;
-				vector2.x = -64f;
+				eggOffset.x = -48f;
+				laserOffset.x = -64f;
 			}
 			else
 			{
-				vector.x = 48f;
-				vector2.x = 64f;
+				eggOffset.x = 48f;
+				laserOffset.x = 64f;
 			}
-			vector.y = 32f;
-			vector2.y = -136f;
+			eggOffset.y = 32f;
+			laserOffset.y = -136f;
 			if (!genericFlag)
 			{
 				genericFlag = true;
 				if (nextAction == 2)
 				{
-					ProjectileBasic projectileBasic = (ProjectileBasic)FPStage.CreateStageObject(ProjectileBasic.classID, position.x + vector.x, position.y + vector.y);
+					ProjectileBasic projectileBasic = (ProjectileBasic)FPStage.CreateStageObject(ProjectileBasic.classID, position.x + eggOffset.x, position.y + eggOffset.y);
 					if (direction == FPDirection.FACING_RIGHT)
 					{
 						projectileBasic.velocity.x = -10f;
@@ -626,7 +626,7 @@ public class TriggerJoy : FPBase360Enemy
 					projectileBasic.sfxExplode = sfxProjectileHit;
 					projectileBasic.parentObject = this;
 					projectileBasic.faction = faction;
-					FPStage.CreateStageObject(SmokeBlast.classID, position.x + vector.x, position.y + vector.y);
+					FPStage.CreateStageObject(SmokeBlast.classID, position.x + eggOffset.x, position.y + eggOffset.y);
 					FPAudio.PlaySfx(sfxBomb);
 				}
 				else
@@ -635,30 +635,30 @@ public class TriggerJoy : FPBase360Enemy
 					// speed, making the fan steep, e.g. i = 0 gives about (8.66, 10).
 					for (int i = 0; i < 7; i++)
 					{
-						ProjectileBasic projectileBasic2 = (ProjectileBasic)FPStage.CreateStageObject(ProjectileBasic.classID, position.x + vector2.x, position.y + vector2.y);
-						projectileBasic2.velocity.x = Mathf.Cos(Mathf.Deg2Rad * (i * 8f + 30f)) * 10f;
-						projectileBasic2.velocity.y = Mathf.Sin(Mathf.Deg2Rad * (i * 8f + 30f)) * 20f;
+						ProjectileBasic laser = (ProjectileBasic)FPStage.CreateStageObject(ProjectileBasic.classID, position.x + laserOffset.x, position.y + laserOffset.y);
+						laser.velocity.x = Mathf.Cos(Mathf.Deg2Rad * (i * 8f + 30f)) * 10f;
+						laser.velocity.y = Mathf.Sin(Mathf.Deg2Rad * (i * 8f + 30f)) * 20f;
 						if (direction == FPDirection.FACING_RIGHT)
 						{
-							projectileBasic2.velocity.x = 0f - projectileBasic2.velocity.x;
-							projectileBasic2.direction = FPDirection.FACING_LEFT;
-							projectileBasic2.angle = Mathf.Cos(Mathf.Deg2Rad * (i * 8f + 210f)) * Mathf.Rad2Deg;
+							laser.velocity.x = 0f - laser.velocity.x;
+							laser.direction = FPDirection.FACING_LEFT;
+							laser.angle = Mathf.Cos(Mathf.Deg2Rad * (i * 8f + 210f)) * Mathf.Rad2Deg;
 						}
 						else
 						{
-							projectileBasic2.direction = FPDirection.FACING_RIGHT;
-							projectileBasic2.angle = Mathf.Cos(Mathf.Deg2Rad * (i * 8f + 30f)) * Mathf.Rad2Deg;
+							laser.direction = FPDirection.FACING_RIGHT;
+							laser.angle = Mathf.Cos(Mathf.Deg2Rad * (i * 8f + 30f)) * Mathf.Rad2Deg;
 						}
-						projectileBasic2.animatorController = laserAnimator;
-						projectileBasic2.animator = projectileBasic2.GetComponent<Animator>();
-						projectileBasic2.animator.runtimeAnimatorController = projectileBasic2.animatorController;
-						projectileBasic2.explodeTimer = shotDecay;
-						projectileBasic2.explodeType = FPExplodeType.EXPLOSION;
-						projectileBasic2.sfxExplode = sfxProjectileHit;
-						projectileBasic2.parentObject = this;
-						projectileBasic2.faction = faction;
-						Warning warning = (Warning)FPStage.CreateStageObject(Warning.classID, position.x + vector2.x, position.y + vector2.y);
-						warning.parentObject = projectileBasic2;
+						laser.animatorController = laserAnimator;
+						laser.animator = laser.GetComponent<Animator>();
+						laser.animator.runtimeAnimatorController = laser.animatorController;
+						laser.explodeTimer = shotDecay;
+						laser.explodeType = FPExplodeType.EXPLOSION;
+						laser.sfxExplode = sfxProjectileHit;
+						laser.parentObject = this;
+						laser.faction = faction;
+						Warning warning = (Warning)FPStage.CreateStageObject(Warning.classID, position.x + laserOffset.x, position.y + laserOffset.y);
+						warning.parentObject = laser;
 						warning.warningBoxSize.x = 64f;
 						warning.warningBoxSize.y = 64f;
 						warning.top = true;
@@ -856,18 +856,18 @@ public class TriggerJoy : FPBase360Enemy
 				for (int i = 0; i < debrisSprites.Length; i++)
 				{
 					Sprite sprite = debrisSprites[i];
-					int num = Random.Range(i, debrisSprites.Length);
-					debrisSprites[i] = debrisSprites[num];
-					debrisSprites[num] = sprite;
+					int swapIndex = Random.Range(i, debrisSprites.Length);
+					debrisSprites[i] = debrisSprites[swapIndex];
+					debrisSprites[swapIndex] = sprite;
 				}
 				for (int j = 0; j < debrisSprites.Length; j++)
 				{
 					Action_Debris(j);
 				}
-				SpriteRenderer component = childCannon.GetComponent<SpriteRenderer>();
-				component.enabled = false;
-				component = childCannonBase.GetComponent<SpriteRenderer>();
-				component.enabled = false;
+				SpriteRenderer spriteRenderer = childCannon.GetComponent<SpriteRenderer>();
+				spriteRenderer.enabled = false;
+				spriteRenderer = childCannonBase.GetComponent<SpriteRenderer>();
+				spriteRenderer.enabled = false;
 				FPCamera.stageCamera.targetPlayer.screenShake = Mathf.Max(FPCamera.stageCamera.targetPlayer.screenShake, 30f);
 				FPAudio.PlaySfx(sfxBigExplode);
 				FPStage.SetGameSpeed(1f);
@@ -893,8 +893,8 @@ public class TriggerJoy : FPBase360Enemy
 				// units, not at a fixed rhythm.
 				explodeTimer = Random.Range(-2f, 1f);
 				flashTime = 4f;
-				Vector2 vector = new Vector2(childTorso.transform.position.x + Random.Range(-80f, 80f), childTorso.transform.position.y + Random.Range(-80f, 80f));
-				FPStage.CreateStageObject(Explosion.classID, vector.x, vector.y);
+				Vector2 explosionPosition = new Vector2(childTorso.transform.position.x + Random.Range(-80f, 80f), childTorso.transform.position.y + Random.Range(-80f, 80f));
+				FPStage.CreateStageObject(Explosion.classID, explosionPosition.x, explosionPosition.y);
 				FPAudio.PlayStaticSfx(sfxBigExplode);
 				FPCamera.stageCamera.targetPlayer.screenShake = Mathf.Max(FPCamera.stageCamera.targetPlayer.screenShake, 10f);
 			}
