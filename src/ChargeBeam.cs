@@ -53,11 +53,11 @@ public class ChargeBeam : FPBaseObject
 		{
 			state();
 		}
-		FPBaseObject obj = null;
-		while (FPStage.ForEach(FPPlayer.classID, ref obj))
+		FPBaseObject target = null;
+		while (FPStage.ForEach(FPPlayer.classID, ref target))
 		{
-			FPPlayer p = (FPPlayer)obj;
-			if (FPCollision.CheckOOBB(this, hbTouch, obj, p.hbTouch) && p.invincibilityTime <= 0f)
+			FPPlayer p = (FPPlayer)target;
+			if (FPCollision.CheckOOBB(this, hbTouch, target, p.hbTouch) && p.invincibilityTime <= 0f)
 			{
 				// Damages every frame while touching, unless the player is invincible.
 				p.healthDamage++;

@@ -108,27 +108,27 @@ public class DelaySpark : FPBaseObject
 		{
 			playSounds = false;
 		}
-		FPBaseObject obj = null;
-		float num = 10000f;
-		while (FPStage.ForEach(FPPlayer.classID, ref obj))
+		FPBaseObject target = null;
+		float nearestDistance = 10000f;
+		while (FPStage.ForEach(FPPlayer.classID, ref target))
 		{
-			FPPlayer fPPlayer = (FPPlayer)obj;
+			FPPlayer player = (FPPlayer)target;
 			// "Nearest" means smallest horizontal distance; the aim is fixed once the delay ends.
-			float num2 = Mathf.Abs(obj.position.x - position.x);
-			if (num2 < num)
+			float distance = Mathf.Abs(target.position.x - position.x);
+			if (distance < nearestDistance)
 			{
-				num = num2;
+				nearestDistance = distance;
 				if (launchTimer < launchDelay)
 				{
-					launchAngle = Mathf.Atan2(fPPlayer.position.y - position.y, fPPlayer.position.x - position.x);
+					launchAngle = Mathf.Atan2(player.position.y - position.y, player.position.x - position.x);
 					velocity.x = Mathf.Cos(launchAngle) * launchSpeed;
 					velocity.y = Mathf.Sin(launchAngle) * launchSpeed;
 				}
 			}
-			if (FPCollision.CheckOOBB(this, hbTouch, obj, fPPlayer.hbTouch) && fPPlayer.invincibilityTime <= 0f)
+			if (FPCollision.CheckOOBB(this, hbTouch, target, player.hbTouch) && player.invincibilityTime <= 0f)
 			{
-				fPPlayer.healthDamage += 0.5f;
-				fPPlayer.hurtKnockbackX = velocity.x * 0.6f;
+				player.healthDamage += 0.5f;
+				player.hurtKnockbackX = velocity.x * 0.6f;
 			}
 		}
 	}
