@@ -772,14 +772,14 @@ public class ProtoPincer : FPBase360Enemy
 	{
 		genericTimer += FPStage.deltaTime;
 
-		bool positionCheck;
+		bool nearStart;
 
 		// Within 50 units of the start point counts as back home, and the final explosion needs
 		// this together with ground contact.
 		if (position.x > start.x - 50 && position.x < start.x + 50)
-			positionCheck = true;
+			nearStart = true;
 		else
-			positionCheck = false;
+			nearStart = false;
 
 		// For the first 70 ticks the boss sits frozen in its KO pose, flashing and throwing out
 		// small explosions. The game speed stays at the quarter speed set when it died.
@@ -809,7 +809,7 @@ public class ProtoPincer : FPBase360Enemy
 				FPAudio.PlaySfx(sfxExplode[Random.Range(0, 3)]);
 		}
 		else if ((genericTimer >= 70.0f && genericTimer < 280.0f) ||
-				 (genericTimer >= 280.0f && (!colliderGround || !positionCheck)))
+				 (genericTimer >= 280.0f && (!colliderGround || !nearStart)))
 		{
 			if (genericFlag == false)
 			{
@@ -883,7 +883,7 @@ public class ProtoPincer : FPBase360Enemy
 				}
 			}
 		}
-		else if (genericTimer >= 280.0f && colliderGround != null && positionCheck)
+		else if (genericTimer >= 280.0f && colliderGround != null && nearStart)
 		{
 			if (genericFlag == true)
 			{
