@@ -126,8 +126,8 @@ public class BridgeSpawner : FPBaseObject
 
         float currentAngle = 0;
         float currentPlayerSegmentxAngle = 180;
-        float currentPlayerSegmentyAngle = 90f / (float)playerDepressedSegment;
-        float currentSegmentyAngle = 90f / (float)(segments.Length - playerDepressedSegment);
+        float currentPlayerSegmentyAngle = 90f / playerDepressedSegment;
+        float currentSegmentyAngle = 90f / (segments.Length - playerDepressedSegment);
 
         // Both loops write a half sine from the two ends toward the player's segment, so the
         // lowest point sits under the player.

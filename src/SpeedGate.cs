@@ -85,15 +85,15 @@ public class SpeedGate : FPBaseObject
 		{
 			// Orbs are spaced evenly around an ellipse: with 4 orbs the phases are 0, 90, 180 and
 			// 270 degrees plus spinTimer.
-			childOrbs[i].xOffset = Mathf.Cos(Mathf.Deg2Rad * (spinTimer + 360f / (float)childOrbs.Length * (float)i)) * gateWidth;
-			childOrbs[i].yOffset = Mathf.Sin(Mathf.Deg2Rad * (spinTimer + 360f / (float)childOrbs.Length * (float)i)) * gateHeight;
+			childOrbs[i].xOffset = Mathf.Cos(Mathf.Deg2Rad * (spinTimer + 360f / childOrbs.Length * i)) * gateWidth;
+			childOrbs[i].yOffset = Mathf.Sin(Mathf.Deg2Rad * (spinTimer + 360f / childOrbs.Length * i)) * gateHeight;
 			// Cosine maps the orb's phase to a scale of 0.5 to 1.0, so orbs on the far side look
 			// smaller.
-			childOrbs[i].transform.localScale = new Vector3(Mathf.Cos(Mathf.Deg2Rad * (spinTimer + 360f / (float)childOrbs.Length * (float)i)) * 0.25f + 0.75f, Mathf.Cos(Mathf.Deg2Rad * (spinTimer + 360f / (float)childOrbs.Length * (float)i)) * 0.25f + 0.75f, 1f);
+			childOrbs[i].transform.localScale = new Vector3(Mathf.Cos(Mathf.Deg2Rad * (spinTimer + 360f / childOrbs.Length * i)) * 0.25f + 0.75f, Mathf.Cos(Mathf.Deg2Rad * (spinTimer + 360f / childOrbs.Length * i)) * 0.25f + 0.75f, 1f);
 			SpriteRenderer component = childOrbs[i].GetComponent<SpriteRenderer>();
 			// Sorting order runs 0 to 4 with the same cosine, so nearer orbs draw over farther
 			// ones.
-			component.sortingOrder = (int)(Mathf.Cos(Mathf.Deg2Rad * (spinTimer + 360f / (float)childOrbs.Length * (float)i)) * 2f + 2f);
+			component.sortingOrder = (int)(Mathf.Cos(Mathf.Deg2Rad * (spinTimer + 360f / childOrbs.Length * i)) * 2f + 2f);
 			// The flash sprite set on collection stays; orbSprites must be at least as long as
 			// childOrbs.
 			if (state != State_Collected)
