@@ -30,7 +30,7 @@ public class Spring : FPBaseObject {
 	public AudioClip sfxLauncher;
 
 	private Collider2D colliderSpring;
-	private int state = 0;
+	private int state = STATE_IDLE;
 	private int springType = 0;
 	private float bounceTimer = 0;
 	private SpriteRenderer springRenderer;
