@@ -58,7 +58,7 @@ public class Drawbridge : FPBaseObject
             }
             else if (flashing)
             {
-                GetComponentInParent<Renderer>().material = FPResources.material[0];
+                GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_DEFAULT];
                 flashing = false;
             }
         }
