@@ -106,14 +106,14 @@ public class BridgeSpawner : FPBaseObject
         float playerXPosition = -9999.0f;
 
         {
-            FPBaseObject go = null;
-            while (FPStage.ForEach(FPPlayer.classID, ref go))
+            FPBaseObject currentObject = null;
+            while (FPStage.ForEach(FPPlayer.classID, ref currentObject))
             {
-                FPPlayer p = (FPPlayer)go;
+                FPPlayer player = (FPPlayer)currentObject;
 
-                if (FPCollision.CheckOOBB(this, hbTouch, go, p.hbTouch) && p.onGround)
+                if (FPCollision.CheckOOBB(this, hbTouch, currentObject, player.hbTouch) && player.onGround)
                 {
-                    playerXPosition = p.position.x;
+                    playerXPosition = player.position.x;
                 }
             }
         }

@@ -54,13 +54,13 @@ public class DrawbridgeLever : FPBaseObject
 
     void Update()
     {
-        FPBaseObject obj = null;
-        while (FPStage.ForEach(FPPlayer.classID, ref obj))
+        FPBaseObject currentObject = null;
+        while (FPStage.ForEach(FPPlayer.classID, ref currentObject))
         {
-            FPPlayer player = (FPPlayer)obj;
+            FPPlayer player = (FPPlayer)currentObject;
 
             //Check if player is on the bar
-            if (FPCollision.CheckAABB(this, barDimensions, obj, player.hbTouch))
+            if (FPCollision.CheckAABB(this, barDimensions, currentObject, player.hbTouch))
             {
                 if (player.state != player.State_Hurt && player.state != player.State_KO && player.barTimer <= 0)
                 {
@@ -130,9 +130,9 @@ public class DrawbridgeLever : FPBaseObject
             //Check sliding edges
             if (allowSliding)
             {
-                if (FPCollision.CheckAABB(this, barEdgeRight, obj, player.hbTouch))
+                if (FPCollision.CheckAABB(this, barEdgeRight, currentObject, player.hbTouch))
                 {
-                    player = (FPPlayer)obj;
+                    player = (FPPlayer)currentObject;
                     // Only the right edge is tested when both overlap, so a bar narrower than 40
                     // units favours the right edge.
                     if(player.state == player.State_Hanging && player.position.x > this.position.x + barEdgeRight.left)
@@ -142,9 +142,9 @@ public class DrawbridgeLever : FPBaseObject
                         player.hangingRightEdge = true;
                     }
                 }
-                else if (FPCollision.CheckAABB(this, barEdgeLeft, obj, player.hbTouch))
+                else if (FPCollision.CheckAABB(this, barEdgeLeft, currentObject, player.hbTouch))
                 {
-                    player = (FPPlayer)obj;
+                    player = (FPPlayer)currentObject;
                     if (player.state == player.State_Hanging && player.position.x < this.position.x + barEdgeLeft.right)
                     {
                         player.position.x = this.position.x + barEdgeLeft.right;

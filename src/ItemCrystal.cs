@@ -33,11 +33,11 @@ public class ItemCrystal : FPBaseObject
 			state();
 		}
 
-		FPBaseObject obj = null;
-		while (FPStage.ForEach(FPPlayer.classID, ref obj))
+		FPBaseObject currentObject = null;
+		while (FPStage.ForEach(FPPlayer.classID, ref currentObject))
 		{
-			FPPlayer player = (FPPlayer)obj;
-			if (FPCollision.CheckOOBB(this, hbTouch, obj, player.hbTouch))
+			FPPlayer player = (FPPlayer)currentObject;
+			if (FPCollision.CheckOOBB(this, hbTouch, currentObject, player.hbTouch))
 			{
 				player.crystals++;
 				player.totalCrystals++;

@@ -66,13 +66,13 @@ public class ItemStarCard : FPBaseObject
 			sparkle.spriteRenderer.sprite = null;
 			sparkle.animator.Play("SparkleSmall");
 		}
-		FPBaseObject obj = null;
-		while (FPStage.ForEach(FPPlayer.classID, ref obj))
+		FPBaseObject currentObject = null;
+		while (FPStage.ForEach(FPPlayer.classID, ref currentObject))
 		{
-			FPPlayer fPPlayer = (FPPlayer)obj;
+			FPPlayer player = (FPPlayer)currentObject;
 			// The state check stops a second player from triggering the victory again once this
 			// frame's first touch has switched state.
-			if (state == State_Idle && FPCollision.CheckOOBB(this, hbItem, obj, fPPlayer.hbTouch) && fPPlayer.state != fPPlayer.State_KO)
+			if (state == State_Idle && FPCollision.CheckOOBB(this, hbItem, currentObject, player.hbTouch) && player.state != player.State_KO)
 			{
 				FPStage.timeEnabled = false;
 				stageHud.state = 2;
@@ -82,16 +82,16 @@ public class ItemStarCard : FPBaseObject
 				resultsMenu.stageHud = stageHud;
 				// Clamps upward velocity to zero so the victory pose starts without rising
 				// further.
-				fPPlayer.velocity.y = Mathf.Min(fPPlayer.velocity.y, 0f);
-				fPPlayer.state = fPPlayer.State_Victory;
-				parentObject = fPPlayer;
+				player.velocity.y = Mathf.Min(player.velocity.y, 0f);
+				player.state = player.State_Victory;
+				parentObject = player;
 				// Kept active so the card keeps following the player even if the camera moves
 				// away.
 				activationMode = FPActivationMode.ALWAYS_ACTIVE;
 				FPStage.CreateStageObject(Sparkle.classID, position.x, position.y);
 				spinSpeed = 3f;
 				FPAudio.PlaySfx(sfxCardGet);
-				FPAudio.PlayMusic(fPPlayer.bgmResults);
+				FPAudio.PlayMusic(player.bgmResults);
 				FPAudio.PlayJingle(1);
 				FPAudio.currentJingle = 1;
 				state = State_Collected;

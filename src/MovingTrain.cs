@@ -82,11 +82,11 @@ public class MovingTrain : FPBaseObject
             genericTimer = 0;
 
             //Trigger check
-            var obj = (FPBaseObject)null;
-            obj = null;
-            while (FPStage.ForEach(FPPlayer.classID, ref obj))
+            var currentObject = (FPBaseObject)null;
+            currentObject = null;
+            while (FPStage.ForEach(FPPlayer.classID, ref currentObject))
             {
-                FPPlayer player = (FPPlayer)obj;
+                FPPlayer player = (FPPlayer)currentObject;
                 if (player.position.x > triggerStartX && player.position.x < triggerEndX)
                 {
                     active = true;
@@ -110,10 +110,10 @@ public class MovingTrain : FPBaseObject
             if (colliderPlatform != null)
             {
                 //MoveObjects (That are standing on platform)
-                var obj = (FPBaseObject)null;
-                while (FPStage.ForEach(FPPlayer.classID, ref obj))
+                var currentObject = (FPBaseObject)null;
+                while (FPStage.ForEach(FPPlayer.classID, ref currentObject))
                 {
-                    FPPlayer player = (FPPlayer)obj;
+                    FPPlayer player = (FPPlayer)currentObject;
                     // Only players grounded on this collider and not touching a wall are carried,
                     // so a wall stops them instead of the train pushing through it.
                     if ((player.colliderWall == null) && player.colliderGround == colliderPlatform)
@@ -130,10 +130,10 @@ public class MovingTrain : FPBaseObject
                     }
                 }
 
-                obj = null;
-                while (FPStage.ForEach(MeteorRoller.classID, ref obj))
+                currentObject = null;
+                while (FPStage.ForEach(MeteorRoller.classID, ref currentObject))
                 {
-                    MeteorRoller player = (MeteorRoller)obj;
+                    MeteorRoller player = (MeteorRoller)currentObject;
                     if (player.colliderWall == null && player.colliderGround == colliderPlatform)
                         player.position.x += moveSpeed * FPStage.deltaTime;
                 }

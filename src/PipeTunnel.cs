@@ -168,13 +168,13 @@ public class PipeTunnel : FPBaseObject
             activationMode = FPActivationMode.XY_RANGE;
         }
 
-        FPBaseObject go = null;
-        while (FPStage.ForEach(FPPlayer.classID, ref go))
+        FPBaseObject currentObject = null;
+        while (FPStage.ForEach(FPPlayer.classID, ref currentObject))
         {
-            FPPlayer p = (FPPlayer)go;
+            FPPlayer player = (FPPlayer)currentObject;
             // Entry and exit are checked separately so the same pipe can be ridden in either
             // direction; reverseTravel records which end the ride began at.
-            if (FPCollision.CheckOOBB(this, hbPipeEntry, go, p.hbTouch))
+            if (FPCollision.CheckOOBB(this, hbPipeEntry, currentObject, player.hbTouch))
             {
                 reverseTravel = false;
 
@@ -182,25 +182,25 @@ public class PipeTunnel : FPBaseObject
                 // the same plus 4 used on the curve, so the ride starts level.
                 if (entryAngle == 0 || entryAngle == 180)
                 {
-                    p.onGround = false;
-                    p.position.y = position.y + (hbPipeEntry.top + hbPipeEntry.bottom) * 0.5f + 4;
-                    p.Action_StopSound();
+                    player.onGround = false;
+                    player.position.y = position.y + (hbPipeEntry.top + hbPipeEntry.bottom) * 0.5f + 4;
+                    player.Action_StopSound();
 
-                    targetPlayer = p;
+                    targetPlayer = player;
                     currentMovementAngle = entryAngle;
                     curveDistanceTravelled = 0;
                     activationMode = FPActivationMode.ALWAYS_ACTIVE;
                     state = new FPObjectState(State_TravelStraight);
                     FPAudio.PlaySfx(sfxEntry);
                 }
-                else if (entryAngle == 90 && p.velocity.y >= 0 ||
-                         entryAngle == 270 && p.velocity.y <= 0)
+                else if (entryAngle == 90 && player.velocity.y >= 0 ||
+                         entryAngle == 270 && player.velocity.y <= 0)
                 {
-                    p.onGround = false;
-                    p.position.x = position.x + (hbPipeEntry.left + hbPipeEntry.right) * 0.5f;
-                    p.Action_StopSound();
+                    player.onGround = false;
+                    player.position.x = position.x + (hbPipeEntry.left + hbPipeEntry.right) * 0.5f;
+                    player.Action_StopSound();
 
-                    targetPlayer = p;
+                    targetPlayer = player;
                     currentMovementAngle = entryAngle;
                     curveDistanceTravelled = 0;
                     activationMode = FPActivationMode.ALWAYS_ACTIVE;
@@ -211,31 +211,31 @@ public class PipeTunnel : FPBaseObject
 
             // If the player touches both boxes in one frame, the exit check runs second and its
             // values overwrite the entry's.
-            if (FPCollision.CheckOOBB(this, hbPipeExit, go, p.hbTouch))
+            if (FPCollision.CheckOOBB(this, hbPipeExit, currentObject, player.hbTouch))
             {
                 reverseTravel = true;
 
                 if (exitAngle == 0 || exitAngle == 180)
                 {
-                    p.onGround = false;
-                    p.position.y = position.y + (hbPipeExit.top + hbPipeExit.bottom) * 0.5f + 4;
-                    p.Action_StopSound();
+                    player.onGround = false;
+                    player.position.y = position.y + (hbPipeExit.top + hbPipeExit.bottom) * 0.5f + 4;
+                    player.Action_StopSound();
 
-                    targetPlayer = p;
+                    targetPlayer = player;
                     currentMovementAngle = exitAngle;
                     curveDistanceTravelled = 0;
                     activationMode = FPActivationMode.ALWAYS_ACTIVE;
                     state = new FPObjectState(State_TravelStraight);
                     FPAudio.PlaySfx(sfxEntry);
                 }
-                else if (exitAngle == 90 && p.velocity.y >= 0 ||
-                         exitAngle == 270 && p.velocity.y <= 0)
+                else if (exitAngle == 90 && player.velocity.y >= 0 ||
+                         exitAngle == 270 && player.velocity.y <= 0)
                 {
-                    p.onGround = false;
-                    p.position.x = position.x + (hbPipeExit.left + hbPipeExit.right) * 0.5f;
-                    p.Action_StopSound();
+                    player.onGround = false;
+                    player.position.x = position.x + (hbPipeExit.left + hbPipeExit.right) * 0.5f;
+                    player.Action_StopSound();
 
-                    targetPlayer = p;
+                    targetPlayer = player;
                     currentMovementAngle = exitAngle;
                     curveDistanceTravelled = 0;
                     activationMode = FPActivationMode.ALWAYS_ACTIVE;

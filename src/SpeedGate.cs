@@ -90,14 +90,14 @@ public class SpeedGate : FPBaseObject
 			// Cosine maps the orb's phase to a scale of 0.5 to 1.0, so orbs on the far side look
 			// smaller.
 			childOrbs[i].transform.localScale = new Vector3(Mathf.Cos(Mathf.Deg2Rad * (spinTimer + 360f / childOrbs.Length * i)) * 0.25f + 0.75f, Mathf.Cos(Mathf.Deg2Rad * (spinTimer + 360f / childOrbs.Length * i)) * 0.25f + 0.75f, 1f);
-			SpriteRenderer component = childOrbs[i].GetComponent<SpriteRenderer>();
+			SpriteRenderer orbRenderer = childOrbs[i].GetComponent<SpriteRenderer>();
 			// Sorting order runs 0 to 4 with the same cosine, so nearer orbs draw over farther
 			// ones.
-			component.sortingOrder = (int)(Mathf.Cos(Mathf.Deg2Rad * (spinTimer + 360f / childOrbs.Length * i)) * 2f + 2f);
+			orbRenderer.sortingOrder = (int)(Mathf.Cos(Mathf.Deg2Rad * (spinTimer + 360f / childOrbs.Length * i)) * 2f + 2f);
 			// The flash sprite set on collection stays; orbSprites must be at least as long as
 			// childOrbs.
 			if (state != State_Collected)
-				component.sprite = orbSprites[i];
+				orbRenderer.sprite = orbSprites[i];
 		}
 		// Two degrees per time unit; subtracting 360 keeps the angle bounded without losing the
 		// remainder.
@@ -121,16 +121,16 @@ public class SpeedGate : FPBaseObject
 			}
 			createObjects = true;
 		}
-		FPBaseObject obj = null;
-		while (FPStage.ForEach(FPPlayer.classID, ref obj))
+		FPBaseObject currentObject = null;
+		while (FPStage.ForEach(FPPlayer.classID, ref currentObject))
 		{
-			FPPlayer fPPlayer = (FPPlayer)obj;
-			if (state == State_Idle && FPCollision.CheckOOBB(this, hbTouch, obj, fPPlayer.hbTouch))
+			FPPlayer player = (FPPlayer)currentObject;
+			if (state == State_Idle && FPCollision.CheckOOBB(this, hbTouch, currentObject, player.hbTouch))
 			{
 				for (int i = 0; i < childOrbs.Length; i++)
 				{
-					SpriteRenderer component = childOrbs[i].GetComponent<SpriteRenderer>();
-					component.sprite = flashSprite;
+					SpriteRenderer orbRenderer = childOrbs[i].GetComponent<SpriteRenderer>();
+					orbRenderer.sprite = flashSprite;
 				}
 				FPAudio.PlaySfx(sfxGate);
 				FPAudio.PlayJingle(bgmSpeedGate);
@@ -138,7 +138,7 @@ public class SpeedGate : FPBaseObject
 				state = State_Collected;
 				// Every player touching in the same frame is boosted, but the state check lets
 				// only the first play the audio.
-				fPPlayer.bonusBarTimer = 100f;
+				player.bonusBarTimer = 100f;
 			}
 		}
 	}

@@ -83,7 +83,7 @@ public class WaterFountain : FPBaseObject
 
     private void Update()
     {
-        FPBaseObject go = null;
+        FPBaseObject currentObject = null;
 
         // The offset is wrapped at 360 degrees to keep the float small. Sin is periodic, so the
         // motion stays smooth.
@@ -92,52 +92,52 @@ public class WaterFountain : FPBaseObject
         if (hoverAngleOffset >= 360)
             hoverAngleOffset -= 360;
 
-        while (FPStage.ForEach(FPPlayer.classID, ref go))
+        while (FPStage.ForEach(FPPlayer.classID, ref currentObject))
         {
-            FPPlayer p = (FPPlayer)go;
+            FPPlayer player = (FPPlayer)currentObject;
 
-            if (FPCollision.CheckAABB(this, hbTouch, go, p.hbTouch))
+            if (FPCollision.CheckAABB(this, hbTouch, currentObject, player.hbTouch))
             {
                 // Air animations are switched to Spring so a player who enters mid-jump shows the
                 // lifted pose.
-                if (p.currentAnimation == "Jumping" ||
-                    p.currentAnimation == "DoubleJump" ||
-                    p.currentAnimation == "Pounce" ||
-                    p.currentAnimation == "Floating")
-                    p.SetPlayerAnimation("Spring");
+                if (player.currentAnimation == "Jumping" ||
+                    player.currentAnimation == "DoubleJump" ||
+                    player.currentAnimation == "Pounce" ||
+                    player.currentAnimation == "Floating")
+                    player.SetPlayerAnimation("Spring");
 
                 // Compares delegates by target and method, so this matches only when the player is
                 // in the second dive-kick state.
-                if (p.state == new FPObjectState(p.State_Lilac_DivekickPt2))
+                if (player.state == new FPObjectState(player.State_Lilac_DivekickPt2))
                 {
-                    p.state = new FPObjectState(p.State_InAir);
-                    p.SetPlayerAnimation("Spring");
+                    player.state = new FPObjectState(player.State_InAir);
+                    player.SetPlayerAnimation("Spring");
                 }
 
-                p.jumpReleaseFlag = false;
-                p.jumpAbilityFlag = false;
-                p.boostCount = 0;
+                player.jumpReleaseFlag = false;
+                player.jumpAbilityFlag = false;
+                player.boostCount = 0;
                 // A grounded player is lifted off with their ground speed carried into horizontal
                 // velocity, so they don't lose momentum.
-                if (p.onGround)
+                if (player.onGround)
                 {
-                    p.angle = 0;
-                    p.velocity.x = p.groundVel;
-                    p.onGround = false;
+                    player.angle = 0;
+                    player.velocity.x = player.groundVel;
+                    player.onGround = false;
                 }
 
                 // The push is only applied below the cap, so the final step can overshoot
                 // fountainMaxVelocity by up to fountainStrength.
-                if (p.velocity.y < fountainMaxVelocity)
-                    p.velocity.y += fountainStrength;
+                if (player.velocity.y < fountainMaxVelocity)
+                    player.velocity.y += fountainStrength;
 
                 { // Spawn Particles
                     float xSpawn = UnityEngine.Random.Range(-15f, 15f);
                     float ySpawn = UnityEngine.Random.Range(-20f, 30f);
-                    TinySplash obj = (TinySplash)FPStage.CreateStageObject(TinySplash.classID, p.position.x + xSpawn, p.position.y + ySpawn);
+                    TinySplash obj = (TinySplash)FPStage.CreateStageObject(TinySplash.classID, player.position.x + xSpawn, player.position.y + ySpawn);
                     // Splashes are parented to the player and keep their offset, so they follow
                     // the player.
-                    obj.parentObject = p;
+                    obj.parentObject = player;
                     obj.velocity.x = xSpawn * .5f;
                     obj.velocity.y = ySpawn * .2f + 1f;
                     obj.xOffset = xSpawn;
@@ -147,12 +147,12 @@ public class WaterFountain : FPBaseObject
         }
 
 
-        go = null;
-        while (FPStage.ForEach(MeteorRoller.classID, ref go))
+        currentObject = null;
+        while (FPStage.ForEach(MeteorRoller.classID, ref currentObject))
         {
-            MeteorRoller p = (MeteorRoller)go;
+            MeteorRoller p = (MeteorRoller)currentObject;
 
-            if (FPCollision.CheckAABB(this, hbTouch, go, p.hbWeakpoint))
+            if (FPCollision.CheckAABB(this, hbTouch, currentObject, p.hbWeakpoint))
             {
                 if (p.onGround)
                 {
