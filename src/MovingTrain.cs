@@ -133,9 +133,9 @@ public class MovingTrain : FPBaseObject
                 currentObject = null;
                 while (FPStage.ForEach(MeteorRoller.classID, ref currentObject))
                 {
-                    MeteorRoller player = (MeteorRoller)currentObject;
-                    if (player.colliderWall == null && player.colliderGround == colliderPlatform)
-                        player.position.x += moveSpeed * FPStage.deltaTime;
+                    MeteorRoller roller = (MeteorRoller)currentObject;
+                    if (roller.colliderWall == null && roller.colliderGround == colliderPlatform)
+                        roller.position.x += moveSpeed * FPStage.deltaTime;
                 }
             }
 

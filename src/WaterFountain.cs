@@ -150,25 +150,25 @@ public class WaterFountain : FPBaseObject
         currentObject = null;
         while (FPStage.ForEach(MeteorRoller.classID, ref currentObject))
         {
-            MeteorRoller p = (MeteorRoller)currentObject;
+            MeteorRoller roller = (MeteorRoller)currentObject;
 
-            if (FPCollision.CheckAABB(this, hbTouch, currentObject, p.hbWeakpoint))
+            if (FPCollision.CheckAABB(this, hbTouch, currentObject, roller.hbWeakpoint))
             {
-                if (p.onGround)
+                if (roller.onGround)
                 {
-                    p.angle = 0;
-                    p.velocity.x = p.groundVel;
-                    p.onGround = false;
+                    roller.angle = 0;
+                    roller.velocity.x = roller.groundVel;
+                    roller.onGround = false;
                 }
 
                 // Rollers are clamped exactly, and at half the player cap.
-                p.velocity.y = Mathf.Min(p.velocity.y + fountainStrength, fountainMaxVelocity * 0.5f);
+                roller.velocity.y = Mathf.Min(roller.velocity.y + fountainStrength, fountainMaxVelocity * 0.5f);
 
                 { // Spawn Particles
                     float xSpawn = UnityEngine.Random.Range(-15f, 15f);
                     float ySpawn = UnityEngine.Random.Range(-20f, 30f);
-                    TinySplash obj = (TinySplash)FPStage.CreateStageObject(TinySplash.classID, p.position.x + xSpawn, p.position.y + ySpawn);
-                    obj.parentObject = p;
+                    TinySplash obj = (TinySplash)FPStage.CreateStageObject(TinySplash.classID, roller.position.x + xSpawn, roller.position.y + ySpawn);
+                    obj.parentObject = roller;
                     obj.velocity.x = xSpawn * .5f;
                     obj.velocity.y = ySpawn * .2f + 1f;
                     obj.xOffset = xSpawn;
