@@ -134,14 +134,14 @@ public class WaterFountain : FPBaseObject
                 { // Spawn Particles
                     float xSpawn = UnityEngine.Random.Range(-15f, 15f);
                     float ySpawn = UnityEngine.Random.Range(-20f, 30f);
-                    TinySplash obj = (TinySplash)FPStage.CreateStageObject(TinySplash.classID, player.position.x + xSpawn, player.position.y + ySpawn);
+                    TinySplash splash = (TinySplash)FPStage.CreateStageObject(TinySplash.classID, player.position.x + xSpawn, player.position.y + ySpawn);
                     // Splashes are parented to the player and keep their offset, so they follow
                     // the player.
-                    obj.parentObject = player;
-                    obj.velocity.x = xSpawn * .5f;
-                    obj.velocity.y = ySpawn * .2f + 1f;
-                    obj.xOffset = xSpawn;
-                    obj.yOffset = ySpawn;
+                    splash.parentObject = player;
+                    splash.velocity.x = xSpawn * .5f;
+                    splash.velocity.y = ySpawn * .2f + 1f;
+                    splash.xOffset = xSpawn;
+                    splash.yOffset = ySpawn;
                 }
             }
         }
@@ -167,12 +167,12 @@ public class WaterFountain : FPBaseObject
                 { // Spawn Particles
                     float xSpawn = UnityEngine.Random.Range(-15f, 15f);
                     float ySpawn = UnityEngine.Random.Range(-20f, 30f);
-                    TinySplash obj = (TinySplash)FPStage.CreateStageObject(TinySplash.classID, roller.position.x + xSpawn, roller.position.y + ySpawn);
-                    obj.parentObject = roller;
-                    obj.velocity.x = xSpawn * .5f;
-                    obj.velocity.y = ySpawn * .2f + 1f;
-                    obj.xOffset = xSpawn;
-                    obj.yOffset = ySpawn;
+                    TinySplash splash = (TinySplash)FPStage.CreateStageObject(TinySplash.classID, roller.position.x + xSpawn, roller.position.y + ySpawn);
+                    splash.parentObject = roller;
+                    splash.velocity.x = xSpawn * .5f;
+                    splash.velocity.y = ySpawn * .2f + 1f;
+                    splash.xOffset = xSpawn;
+                    splash.yOffset = ySpawn;
                 }
             }
         }

@@ -25,12 +25,12 @@ public class WaterFountainBase : FPBaseObject
     {
         float xSpawn = UnityEngine.Random.Range(-10f, 10f);
         float ySpawn = UnityEngine.Random.Range(0f, 10f);
-        TinySplash obj = (TinySplash)FPStage.CreateStageObject(TinySplash.classID, position.x + spawnOffset.x + xSpawn, position.y + spawnOffset.y + ySpawn);
-        obj.parentObject = null;
-        obj.velocity.x = xSpawn * .5f;
+        TinySplash splash = (TinySplash)FPStage.CreateStageObject(TinySplash.classID, position.x + spawnOffset.x + xSpawn, position.y + spawnOffset.y + ySpawn);
+        splash.parentObject = null;
+        splash.velocity.x = xSpawn * .5f;
         // Higher spawn points get faster upward speed: ySpawn of 10 gives 6, and 0 gives 1.
-        obj.velocity.y = ySpawn * .5f + 1f;
-        obj.xOffset = xSpawn;
-        obj.yOffset = ySpawn;
+        splash.velocity.y = ySpawn * .5f + 1f;
+        splash.xOffset = xSpawn;
+        splash.yOffset = ySpawn;
     }
 }
