@@ -82,8 +82,7 @@ public class MovingTrain : FPBaseObject
             genericTimer = 0;
 
             //Trigger check
-            var currentObject = (FPBaseObject)null;
-            currentObject = null;
+            FPBaseObject currentObject = null;
             while (FPStage.ForEach(FPPlayer.classID, ref currentObject))
             {
                 FPPlayer player = (FPPlayer)currentObject;
@@ -110,7 +109,7 @@ public class MovingTrain : FPBaseObject
             if (colliderPlatform != null)
             {
                 //MoveObjects (That are standing on platform)
-                var currentObject = (FPBaseObject)null;
+                FPBaseObject currentObject = null;
                 while (FPStage.ForEach(FPPlayer.classID, ref currentObject))
                 {
                     FPPlayer player = (FPPlayer)currentObject;
