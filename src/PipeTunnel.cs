@@ -327,32 +327,32 @@ public class PipeTunnel : FPBaseObject
 
             if (curveDistanceTravelled >= curveLength)
             {
-                FPHitBox hb;
-                float a;
+                FPHitBox openingBox;
+                float openingAngle;
                 // The ride leaves through the end opposite the one it entered.
                 if (!reverseTravel)
                 {
-                    hb = hbPipeExit;
-                    a = exitAngle;
+                    openingBox = hbPipeExit;
+                    openingAngle = exitAngle;
                 }
                 else
                 {
-                    hb = hbPipeEntry;
-                    a = entryAngle;
+                    openingBox = hbPipeEntry;
+                    openingAngle = entryAngle;
                 }
 
                 // The exit direction is reversed from the opening's angle, so an opening facing 0
                 // is left while moving at 180. The switch below uses the unreversed value.
-                currentMovementAngle = a + 180;
+                currentMovementAngle = openingAngle + 180;
                 // Snapping to the box's centre line removes any drift left from the curve before
                 // the straight exit.
-                if (a == 0 || a == 180)
+                if (openingAngle == 0 || openingAngle == 180)
                 {
-                    targetPlayer.position.y = position.y + (hb.top + hb.bottom) * 0.5f + 4;
+                    targetPlayer.position.y = position.y + (openingBox.top + openingBox.bottom) * 0.5f + 4;
                 }
                 else
                 {
-                    targetPlayer.position.x = position.x + (hb.left + hb.right) * 0.5f;
+                    targetPlayer.position.x = position.x + (openingBox.left + openingBox.right) * 0.5f;
                 }
 
                 state = new FPObjectState(State_ExitStraight);
@@ -376,25 +376,25 @@ public class PipeTunnel : FPBaseObject
             targetPlayer.position.x += Mathf.Cos(Mathf.Deg2Rad * currentMovementAngle) * 20.0f * FPStage.deltaTime;
             targetPlayer.position.y += Mathf.Sin(Mathf.Deg2Rad * currentMovementAngle) * 20.0f * FPStage.deltaTime;
 
-            FPHitBox hb;
-            float ang;
+            FPHitBox openingBox;
+            float openingAngle;
             if (!reverseTravel)
             {
-                hb = hbPipeExit;
-                ang = exitAngle;
+                openingBox = hbPipeExit;
+                openingAngle = exitAngle;
             }
             else
             {
-                hb = hbPipeEntry;
-                ang = entryAngle;
+                openingBox = hbPipeEntry;
+                openingAngle = entryAngle;
             }
 
             // Only the angles 0, 90, 180 and 270 are handled. Any other angle leaves the player
             // moving forever, never released.
-            switch ((int)ang)
+            switch ((int)openingAngle)
             {
                 case 0:
-                    if (targetPlayer.position.x < position.x + hb.left)
+                    if (targetPlayer.position.x < position.x + openingBox.left)
                     {
                         targetPlayer.state = new FPObjectState(targetPlayer.State_InAir);
                         // A grounded player carries speed in groundVel, so the launch speed is set
@@ -416,7 +416,7 @@ public class PipeTunnel : FPBaseObject
                     break;
 
                 case 90:
-                    if (targetPlayer.position.y < position.y + hb.bottom)
+                    if (targetPlayer.position.y < position.y + openingBox.bottom)
                     {
                         targetPlayer.state = new FPObjectState(targetPlayer.State_InAir);
                         targetPlayer.velocity.x = 0.0f;
@@ -431,7 +431,7 @@ public class PipeTunnel : FPBaseObject
                     break;
 
                 case 180:
-                    if (targetPlayer.position.x > position.x + hb.right)
+                    if (targetPlayer.position.x > position.x + openingBox.right)
                     {
                         targetPlayer.state = new FPObjectState(targetPlayer.State_InAir);
                         if (targetPlayer.onGround)
@@ -449,7 +449,7 @@ public class PipeTunnel : FPBaseObject
                     break;
 
                 case 270:
-                    if (targetPlayer.position.y > position.y + hb.top)
+                    if (targetPlayer.position.y > position.y + openingBox.top)
                     {
                         targetPlayer.state = new FPObjectState(targetPlayer.State_InAir);
                         targetPlayer.velocity.x = 0.0f;
