@@ -99,9 +99,8 @@ public class BridgeSpawner : FPBaseObject
             this.height[i] = 0.0f;
         }
 
-        // This local shadows the field; this.width below is half the span, while width is a
-        // segment's collider size.
-        float width = segments[0].GetComponent<BoxCollider2D>().size.x;
+        // this.width below is half the span, while segmentWidth is a segment's collider size.
+        float segmentWidth = segments[0].GetComponent<BoxCollider2D>().size.x;
         // With no grounded player, -9999 makes tensionMod 0, so every segment eases back to flat.
         float playerXPosition = -9999.0f;
 
@@ -120,7 +119,7 @@ public class BridgeSpawner : FPBaseObject
 
         // Counts segments from the right end to the player. Example: width 100, segment size 20,
         // player at centre gives 100 / 20 = 5.
-        int playerDepressedSegment = (int)Mathf.Max(Mathf.Min((Mathf.Abs(playerXPosition - position.x - this.width)) / width, this.width*2 ), 0);
+        int playerDepressedSegment = (int)Mathf.Max(Mathf.Min((Mathf.Abs(playerXPosition - position.x - this.width)) / segmentWidth, this.width*2 ), 0);
         // Sag is full at the centre and falls linearly to 0 at either end.
         float tensionMod = this.maxTension * Mathf.Max(1.0f-Mathf.Abs(Mathf.Floor(playerXPosition - position.x) / this.width), 0);
 
