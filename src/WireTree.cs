@@ -99,25 +99,25 @@ public class WireTree : FPBaseObject
 
 			while (FPStage.ForEach(FPPlayer.classID, ref checkObject))
 			{
-				FPPlayer targetPlayer = (FPPlayer)checkObject;
+				FPPlayer player = (FPPlayer)checkObject;
 
-				if (FPCollision.CheckOOBB(this, hbTouch, checkObject, targetPlayer.hbTouch))
+				if (FPCollision.CheckOOBB(this, hbTouch, checkObject, player.hbTouch))
 				{
-					if (!targetPlayer.onGround && targetPlayer.state != targetPlayer.State_KO)
+					if (!player.onGround && player.state != player.State_KO)
 					{
 						// The player is grabbed only when moving away from the trunk faster than
 						// 2, either rightward on the right side or leftward on the left side.
-						if (targetPlayer.velocity.x > 2 && targetPlayer.position.x > position.x)
+						if (player.velocity.x > 2 && player.position.x > position.x)
 						{
-							targetPlayer.onGround = false;
-							targetPlayer.jumpAbilityFlag = false;
-							targetPlayer.state = targetPlayer.State_Ball;
-							targetPlayer.Action_StopSound();
+							player.onGround = false;
+							player.jumpAbilityFlag = false;
+							player.state = player.State_Ball;
+							player.Action_StopSound();
 							state = State_Swing;
 							swingAngle = 0;
-							swingSpeed = targetPlayer.velocity;
-							this.targetPlayer = targetPlayer;
-							playerY = targetPlayer.position.y;
+							swingSpeed = player.velocity;
+							this.targetPlayer = player;
+							playerY = player.position.y;
 							// This keeps the tree updating while the player swings it out of the
 							// activation range. It goes back to XY_RANGE once the swing settles.
 							activationMode = FPActivationMode.ALWAYS_ACTIVE;
@@ -127,17 +127,17 @@ public class WireTree : FPBaseObject
 								wireSprites[i].GetComponent<SpriteRenderer>().enabled = true;
 							}
 						}
-						else if (targetPlayer.velocity.x < -2 && targetPlayer.position.x < position.x)
+						else if (player.velocity.x < -2 && player.position.x < position.x)
 						{
-							targetPlayer.onGround = false;
-							targetPlayer.jumpAbilityFlag = false;
-							targetPlayer.state = targetPlayer.State_Ball;
-							targetPlayer.Action_StopSound();
+							player.onGround = false;
+							player.jumpAbilityFlag = false;
+							player.state = player.State_Ball;
+							player.Action_StopSound();
 							state = State_Swing;
 							swingAngle = 0;
-							swingSpeed = targetPlayer.velocity;
-							this.targetPlayer = targetPlayer;
-							playerY = targetPlayer.position.y;
+							swingSpeed = player.velocity;
+							this.targetPlayer = player;
+							playerY = player.position.y;
 							activationMode = FPActivationMode.ALWAYS_ACTIVE;
 
 							for (int i = 0; i < wireSprites.Length; i++)
