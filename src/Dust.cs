@@ -64,7 +64,7 @@ public class Dust : FPBaseObject {
 		if (parentObject.useRotation && parentObject.angle != 0) { // Modify XY position to be relative to player's angle
 			Quaternion q = Quaternion.Euler(0, 0, originAngle);
 			Vector2 pos2 = new Vector2(xOffset, yOffset);
-			pos2 = (Vector2)(q * pos2);
+			pos2 = q * pos2;
 			//Round down
 			pos.x = Mathf.Floor(origin.x + pos2.x);
 			pos.y = Mathf.Floor(origin.y + pos2.y);

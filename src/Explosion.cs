@@ -26,7 +26,7 @@ public class Explosion : FPBaseObject {
 		for (int i = 0; i < childParticles.Length; i++) {
 			// The prefab children are cloned once in Start, and pooled reuse resets those same
 			// clones.
-			childParticles[i] = Instantiate(childParticles[i]) as FPChildSprite;
+			childParticles[i] = Instantiate(childParticles[i]);
 			childParticles[i].parentObject = this;
 		}
 

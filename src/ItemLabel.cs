@@ -15,7 +15,7 @@ public class ItemLabel : MonoBehaviour
 	// Use this for initialization
 	void Start()
 	{
-		itemText = Instantiate(itemText) as GameObject;
+		itemText = Instantiate(itemText);
 		itemText.transform.position = transform.position;
 		textMesh = itemText.GetComponent<TextMesh>();
 		// One reveal timer per letter, sized from itemName, so itemName must be set before Start
