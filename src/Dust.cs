@@ -63,11 +63,11 @@ public class Dust : FPBaseObject {
 		// saved at spawn.
 		if (parentObject.useRotation && parentObject.angle != 0) { // Modify XY position to be relative to player's angle
 			Quaternion q = Quaternion.Euler(0, 0, originAngle);
-			Vector2 pos2 = new Vector2(xOffset, yOffset);
-			pos2 = q * pos2;
+			Vector2 offset = new Vector2(xOffset, yOffset);
+			offset = q * offset;
 			//Round down
-			pos.x = Mathf.Floor(origin.x + pos2.x);
-			pos.y = Mathf.Floor(origin.y + pos2.y);
+			pos.x = Mathf.Floor(origin.x + offset.x);
+			pos.y = Mathf.Floor(origin.y + offset.y);
 		} else{
 			//Round down
 			pos.x = Mathf.Floor(origin.x + xOffset);
