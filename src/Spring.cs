@@ -76,8 +76,7 @@ public class Spring : FPBaseObject {
 	{
 		if (useRotation)
 		{
-			Quaternion q = Quaternion.Euler(0, 0, angle);
-			this.transform.rotation = q;
+			this.transform.rotation = Quaternion.Euler(0, 0, angle);
 		}
 	}
 	
