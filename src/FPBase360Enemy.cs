@@ -146,7 +146,7 @@ public class FPBase360Enemy : FPBase360
 	/// </summary>
 	public int DamageCheck()
 	{
-		FPBaseObject temp = null;
+		FPBaseObject attacker = null;
 		// Both centres are offsets in the same space as position, taken from the middle of each
 		// hitbox; a hitbox spanning left -10 to right 30 puts the centre 10 units right of
 		// position.
@@ -159,11 +159,11 @@ public class FPBase360Enemy : FPBase360
 
 		// This loop runs before the invincibility check below, so the super fireball can hit or be
 		// blocked even while invincibility is above 0.
-		while (FPStage.ForEach(BoostFireball.classID, ref temp) == true)
+		while (FPStage.ForEach(BoostFireball.classID, ref attacker) == true)
 		{
-			BoostFireball b = (BoostFireball)temp;
+			BoostFireball b = (BoostFireball)attacker;
 
-			if (FPCollision.CheckOOBB(this, hbWeakpoint, temp, b.hbTouch) == true)					// hit weakpoint
+			if (FPCollision.CheckOOBB(this, hbWeakpoint, attacker, b.hbTouch) == true)					// hit weakpoint
 			{
 				invincibility = b.attackEnemyInvTime;															// set invincibility
 				health -= b.attackPower;																		// deduct health
@@ -198,7 +198,7 @@ public class FPBase360Enemy : FPBase360
 					return DAMAGED;																			// return enemy was hit
 				}
 			}
-			else if (FPCollision.CheckOOBB(this, hbBlock, temp, b.hbTouch) == true)					// hit attack block
+			else if (FPCollision.CheckOOBB(this, hbBlock, attacker, b.hbTouch) == true)					// hit attack block
 			{
 				invincibility = b.attackEnemyInvTime;															// set invincibility
 				b.enemyCollision = true;																		// enemy was hit
@@ -227,14 +227,14 @@ public class FPBase360Enemy : FPBase360
 		// stage.
 		if (FPStage.FindObjectType("ItemBox") > -1)		// one or more boxes exist
 		{
-			// temp is reset before each ForEach so iteration starts from the first object of the
+			// attacker is reset before each ForEach so iteration starts from the first object of the
 			// next class rather than from the last object of the previous one.
-			temp = null;
-			while (FPStage.ForEach(ItemBox.classID, ref temp) == true)
+			attacker = null;
+			while (FPStage.ForEach(ItemBox.classID, ref attacker) == true)
 			{
-				ItemBox b = (ItemBox)temp;
+				ItemBox b = (ItemBox)attacker;
 
-				if (FPCollision.CheckOOBB(this, hbWeakpoint, temp, b.hbAttack) == true)					// hit weakpoint
+				if (FPCollision.CheckOOBB(this, hbWeakpoint, attacker, b.hbAttack) == true)					// hit weakpoint
 				{
 					// Item box hits use fixed invincibility and damage instead of values carried
 					// by the attacker.
@@ -265,7 +265,7 @@ public class FPBase360Enemy : FPBase360
 						return DAMAGED;																			// return enemy was hit
 					}
 				}
-				else if (FPCollision.CheckOOBB(this, hbBlock, temp, b.hbAttack))						// hit attack block
+				else if (FPCollision.CheckOOBB(this, hbBlock, attacker, b.hbAttack))						// hit attack block
 				{
 					invincibility = 15;																			// set invincibility
 
@@ -280,14 +280,14 @@ public class FPBase360Enemy : FPBase360
 
 		#region "BoostNeera" Neera blue fireball
 
-		temp = null;
-		while (FPStage.ForEach(NeeraFreeze.classID, ref temp) == true)
+		attacker = null;
+		while (FPStage.ForEach(NeeraFreeze.classID, ref attacker) == true)
 		{
-			NeeraFreeze f = (NeeraFreeze)temp;
+			NeeraFreeze f = (NeeraFreeze)attacker;
 
 			// A freezable enemy counts a touch on either hitbox as a hit; an enemy that cannot be
 			// frozen only counts the weakpoint here.
-			if (FPCollision.CheckOOBB(this, hbWeakpoint, temp, f.hbTouch) || (cannotBeFrozen == false && FPCollision.CheckOOBB(this, hbBlock, temp, f.hbTouch)) == true)		// hit weakpoint or touch hitbox (if the enemy can be frozen)
+			if (FPCollision.CheckOOBB(this, hbWeakpoint, attacker, f.hbTouch) || (cannotBeFrozen == false && FPCollision.CheckOOBB(this, hbBlock, attacker, f.hbTouch)) == true)		// hit weakpoint or touch hitbox (if the enemy can be frozen)
 			{
 				invincibility = f.attackEnemyInvTime;															// set invincibility
 				f.enemyCollision = true;																		// enemy was hit
@@ -327,7 +327,7 @@ public class FPBase360Enemy : FPBase360
 					return FROZEN;										// return enemy was frozen
 				}
 			}
-			else if (FPCollision.CheckOOBB(this, hbBlock, temp, f.hbTouch) == true)					// hit attack block
+			else if (FPCollision.CheckOOBB(this, hbBlock, attacker, f.hbTouch) == true)					// hit attack block
 			{
 				invincibility = f.attackEnemyInvTime;															// set invincibility
 				f.enemyCollision = true;																		// enemy was hit
@@ -342,14 +342,14 @@ public class FPBase360Enemy : FPBase360
 
 		#region "FPPlayer" Basic Attack
 
-		temp = null;
-		while (FPStage.ForEach(FPPlayer.classID, ref temp) == true)
+		attacker = null;
+		while (FPStage.ForEach(FPPlayer.classID, ref attacker) == true)
 		{
-			FPPlayer p = (FPPlayer)temp;
+			FPPlayer p = (FPPlayer)attacker;
 
 			// The argument order is reversed from the projectile checks: the player's attack box
 			// comes first and the enemy's box second.
-			if (FPCollision.CheckOOBB(temp, p.hbAttack, this, hbWeakpoint) == true)					// hit weakpoint
+			if (FPCollision.CheckOOBB(attacker, p.hbAttack, this, hbWeakpoint) == true)					// hit weakpoint
 			{
 				invincibility = p.attackEnemyInvTime;															// set invincibility
 				health -= p.attackPower;										// lower enemy health
@@ -393,7 +393,7 @@ public class FPBase360Enemy : FPBase360
 					return DAMAGED;						// return enemy was hit
 				}
 			}
-			else if (FPCollision.CheckOOBB(temp, p.hbAttack, this, hbBlock) == true)					// hit attack block
+			else if (FPCollision.CheckOOBB(attacker, p.hbAttack, this, hbBlock) == true)					// hit attack block
 			{
 				invincibility = p.attackEnemyInvTime;															// set invincibility
 				if (p.hitStun <= 0)				// unless already in hitstun, give us some hitstun so we don't get stunlocked
@@ -411,12 +411,12 @@ public class FPBase360Enemy : FPBase360
 
 		#region "BoostExplosion" super explosion
 
-		temp = null;
-		while (FPStage.ForEach(BoostExplosion.classID, ref temp) == true)
+		attacker = null;
+		while (FPStage.ForEach(BoostExplosion.classID, ref attacker) == true)
 		{
-			BoostExplosion p = (BoostExplosion)temp;
+			BoostExplosion p = (BoostExplosion)attacker;
 
-			if (FPCollision.CheckOOBB(this, hbWeakpoint, temp, p.hbAttack) == true)					// hit weakpoint
+			if (FPCollision.CheckOOBB(this, hbWeakpoint, attacker, p.hbAttack) == true)					// hit weakpoint
 			{
 				invincibility =  p.attackEnemyInvTime;															// set invincibility
 				health -= p.attackPower;										// lower enemy health
@@ -451,7 +451,7 @@ public class FPBase360Enemy : FPBase360
 					return DAMAGED;						// return enemy was hit
 				}
 			}
-			else if (FPCollision.CheckOOBB(this, hbBlock, temp, p.hbAttack) == true)					// hit attack block
+			else if (FPCollision.CheckOOBB(this, hbBlock, attacker, p.hbAttack) == true)					// hit attack block
 			{
 				invincibility =  p.attackEnemyInvTime;															// set invincibility
 
@@ -465,12 +465,12 @@ public class FPBase360Enemy : FPBase360
 
 		#region "CarolJumpDisc" sword disc
 
-		temp = null;
-		while (FPStage.ForEach(CarolJumpDisc.classID, ref temp) == true)
+		attacker = null;
+		while (FPStage.ForEach(CarolJumpDisc.classID, ref attacker) == true)
 		{
-			CarolJumpDisc p = (CarolJumpDisc)temp;
+			CarolJumpDisc p = (CarolJumpDisc)attacker;
 
-			if (FPCollision.CheckOOBB(this, hbWeakpoint, temp, p.hbTouch) == true)					// hit weakpoint
+			if (FPCollision.CheckOOBB(this, hbWeakpoint, attacker, p.hbTouch) == true)					// hit weakpoint
 			{
 				invincibility = p.attackEnemyInvTime;															// set invincibility
 				health -= p.attackPower;												// lower enemy health
@@ -506,7 +506,7 @@ public class FPBase360Enemy : FPBase360
 					return DAMAGED;						// return enemy was hit
 				}
 			}
-			else if (FPCollision.CheckOOBB(this, hbBlock, temp, p.hbTouch) == true)					// hit attack block
+			else if (FPCollision.CheckOOBB(this, hbBlock, attacker, p.hbTouch) == true)					// hit attack block
 			{
 				invincibility = p.attackEnemyInvTime;															// set invincibility
 				p.hitStun = p.attackHitStun;											// stun disc
@@ -521,12 +521,12 @@ public class FPBase360Enemy : FPBase360
 
 		#region "MillaShield" shield
 
-		temp = null;
-		while (FPStage.ForEach(MillaShield.classID, ref temp) == true)
+		attacker = null;
+		while (FPStage.ForEach(MillaShield.classID, ref attacker) == true)
 		{
-			MillaShield p = (MillaShield)temp;
+			MillaShield p = (MillaShield)attacker;
 
-			if (FPCollision.CheckOOBB(temp, p.hbAttack, this, hbWeakpoint) == true)					// hit weakpoint
+			if (FPCollision.CheckOOBB(attacker, p.hbAttack, this, hbWeakpoint) == true)					// hit weakpoint
 			{
 				invincibility = p.attackEnemyInvTime;															// set invincibility
 				health -= p.attackPower;
@@ -568,7 +568,7 @@ public class FPBase360Enemy : FPBase360
 					return DAMAGED;						// return enemy was hit
 				}
 			}
-			else if (FPCollision.CheckOOBB(temp, p.hbAttack, this, hbBlock) == true)					// hit attack block
+			else if (FPCollision.CheckOOBB(attacker, p.hbAttack, this, hbBlock) == true)					// hit attack block
 			{
 				invincibility =	p.attackEnemyInvTime;															// set invincibility
 
@@ -582,12 +582,12 @@ public class FPBase360Enemy : FPBase360
 
 		#region "MillaCube" cube
 
-		temp = null;
-		while (FPStage.ForEach(MillaCube.classID, ref temp) == true)
+		attacker = null;
+		while (FPStage.ForEach(MillaCube.classID, ref attacker) == true)
 		{
-			MillaCube p = (MillaCube)temp;
+			MillaCube p = (MillaCube)attacker;
 
-			if (FPCollision.CheckOOBB(this, hbWeakpoint, temp, p.hbTouch) == true)					// hit weakpoint
+			if (FPCollision.CheckOOBB(this, hbWeakpoint, attacker, p.hbTouch) == true)					// hit weakpoint
 			{
 				invincibility = p.attackEnemyInvTime;															// set invincibility
 				health -= p.attackPower;																		// deduct health
@@ -614,7 +614,7 @@ public class FPBase360Enemy : FPBase360
 					return DAMAGED;																			// return enemy was hit
 				}
 			}
-			else if (FPCollision.CheckOOBB(this, hbBlock, temp, p.hbTouch) == true)					// hit attack block
+			else if (FPCollision.CheckOOBB(this, hbBlock, attacker, p.hbTouch) == true)					// hit attack block
 			{
 				invincibility = p.attackEnemyInvTime;															// set invincibility
 				p.enemyCollision = true;																		// enemy was hit
@@ -636,14 +636,14 @@ public class FPBase360Enemy : FPBase360
 		// The lookup by type name skips the loop when no basic projectiles exist.
 		if (FPStage.FindObjectType("ProjectileBasic") > -1)			// check to see if projectile objects exist
 		{
-			temp = null;
-			while (FPStage.ForEach(ProjectileBasic.classID, ref temp) == true)
+			attacker = null;
+			while (FPStage.ForEach(ProjectileBasic.classID, ref attacker) == true)
 			{
-				ProjectileBasic p = (ProjectileBasic)temp;
+				ProjectileBasic p = (ProjectileBasic)attacker;
 
 				// A weakpoint hit requires a different faction and a projectile not fired by this
 				// enemy; the block branch below only checks that it was not fired by this enemy.
-				if (FPCollision.CheckOOBB(this, hbWeakpoint, temp, p.hbTouch) == true && p.faction != faction && p.parentObject != this)	// hit weakpoint
+				if (FPCollision.CheckOOBB(this, hbWeakpoint, attacker, p.hbTouch) == true && p.faction != faction && p.parentObject != this)	// hit weakpoint
 				{
 					// Projectile hits set short fixed invincibility values instead of using a
 					// value carried by the projectile.
@@ -677,7 +677,7 @@ public class FPBase360Enemy : FPBase360
 						return DAMAGED;						// return enemy was hit
 					}
 				}
-				else if (FPCollision.CheckOOBB(this, hbBlock, temp, p.hbTouch) == true && p.parentObject != this)		// hit attack block
+				else if (FPCollision.CheckOOBB(this, hbBlock, attacker, p.hbTouch) == true && p.parentObject != this)		// hit attack block
 				{
 					invincibility = 5;												// set invincibility
 					p.collision = true;												// mark projetile's collision as true so it can despawn if needed
@@ -695,12 +695,12 @@ public class FPBase360Enemy : FPBase360
 
 		if (FPStage.FindObjectType("PellerBomb") > -1)			// check to see if projectile objects exist
 		{
-			temp = null;
-			while (FPStage.ForEach(PellerBomb.classID, ref temp) == true)
+			attacker = null;
+			while (FPStage.ForEach(PellerBomb.classID, ref attacker) == true)
 			{
-				PellerBomb p = (PellerBomb)temp;
+				PellerBomb p = (PellerBomb)attacker;
 
-				if (FPCollision.CheckOOBB(this, hbWeakpoint, temp, p.hbTouch) == true && p.faction != faction && p.parentObject != this)	// hit weakpoint
+				if (FPCollision.CheckOOBB(this, hbWeakpoint, attacker, p.hbTouch) == true && p.faction != faction && p.parentObject != this)	// hit weakpoint
 				{
 					invincibility = 5;															// set invincibility
 
@@ -729,7 +729,7 @@ public class FPBase360Enemy : FPBase360
 						return DAMAGED;						// return enemy was hit
 					}
 				}
-				else if (FPCollision.CheckOOBB(this, hbBlock, temp, p.hbTouch) == true && p.parentObject != this)		// hit attack block
+				else if (FPCollision.CheckOOBB(this, hbBlock, attacker, p.hbTouch) == true && p.parentObject != this)		// hit attack block
 				{
 					invincibility = 5;												// set invincibility
 					p.collision = true;												// mark projetile's collision as true so it can despawn if needed
@@ -768,23 +768,23 @@ public class FPBase360Enemy : FPBase360
 			Destroy(iceBlock.gameObject);			// destroy ice block child object
 
 			int i = 0;
-			Glass temp;
+			Glass shard;
 			// Eight pieces are spread at 45-degree steps around the enemy, so together they cover
 			// a full circle.
 			while (i < 8)			// create debris
 			{
 				// The constant converts degrees to radians; each piece starts 10 units out along
 				// its angle, so i = 2 (90 degrees) places it 10 units above position.
-				temp = (Glass)FPStage.CreateStageObject (Glass.classID, position.x + UnityEngine.Mathf.Cos (i * 45 * Mathf.Deg2Rad) * 10, position.y + UnityEngine.Mathf.Sin (i * 45 * Mathf.Deg2Rad) * 10);		// create debris
+				shard = (Glass)FPStage.CreateStageObject (Glass.classID, position.x + UnityEngine.Mathf.Cos (i * 45 * Mathf.Deg2Rad) * 10, position.y + UnityEngine.Mathf.Sin (i * 45 * Mathf.Deg2Rad) * 10);		// create debris
 
 				// Each piece moves outward at speed 8 with up to 5 units of random sideways
 				// change, and the enemy's velocity is not added.
-				temp.velocity.x = UnityEngine.Mathf.Cos (i * 45 * Mathf.Deg2Rad) * 8 + UnityEngine.Random.Range (-5f, 5f);			// move debris while NOT inheriting enemy's momentum
+				shard.velocity.x = UnityEngine.Mathf.Cos (i * 45 * Mathf.Deg2Rad) * 8 + UnityEngine.Random.Range (-5f, 5f);			// move debris while NOT inheriting enemy's momentum
 				// The vertical speed also gets an added upward push of 3 to 6, so for i = 2 it
 				// starts between 11 and 14.
-				temp.velocity.y = UnityEngine.Mathf.Sin (i * 45 * Mathf.Deg2Rad) * 8 + UnityEngine.Random.Range (3f, 6f);
-				temp.gravityStrength = -0.7f;
-				temp.debrisSprite = Resources.Load<Sprite> ("IceBlockDebris");
+				shard.velocity.y = UnityEngine.Mathf.Sin (i * 45 * Mathf.Deg2Rad) * 8 + UnityEngine.Random.Range (3f, 6f);
+				shard.gravityStrength = -0.7f;
+				shard.debrisSprite = Resources.Load<Sprite> ("IceBlockDebris");
 
 				i++;
 			}
