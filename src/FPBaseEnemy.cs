@@ -265,7 +265,7 @@ public class FPBaseEnemy : FPBaseObject
 				// The player spark uses a quarter-way blend, (player + 3 * centre) / 4, and a
 				// wider jitter of up to 20 units; with the player at x 40 and the centre at x 0 it
 				// lands near x 10.
-				FPStage.CreateStageObject(HitSpark.classID, ((((FPBaseObject)p).position.x + attackSpriteCenter.x * 3) * 0.25f) + UnityEngine.Random.Range(-20f, 20f), ((((FPBaseObject)p).position.y + attackSpriteCenter.y * 3) * 0.25f) + UnityEngine.Random.Range(-20f, 20f));	// spawn hit spark
+				FPStage.CreateStageObject(HitSpark.classID, ((p.position.x + attackSpriteCenter.x * 3) * 0.25f) + UnityEngine.Random.Range(-20f, 20f), ((p.position.y + attackSpriteCenter.y * 3) * 0.25f) + UnityEngine.Random.Range(-20f, 20f));	// spawn hit spark
 
 				if (health <= 0)	// enemy is killed
 				{
@@ -302,7 +302,7 @@ public class FPBaseEnemy : FPBaseObject
 					p.hitStun = p.attackHitstun;	// set player hitstun
 				}
 
-				FPStage.CreateStageObject(HitBlock.classID, ((((FPBaseObject)p).position.x + touchSpriteCenter.x * 3) * 0.25f) + UnityEngine.Random.Range(-10f, 10f), ((((FPBaseObject)p).position.y + touchSpriteCenter.y * 3) * 0.25f) + UnityEngine.Random.Range(-10f, 10f));	// spawn block spark
+				FPStage.CreateStageObject(HitBlock.classID, ((p.position.x + touchSpriteCenter.x * 3) * 0.25f) + UnityEngine.Random.Range(-10f, 10f), ((p.position.y + touchSpriteCenter.y * 3) * 0.25f) + UnityEngine.Random.Range(-10f, 10f));	// spawn block spark
 
 				return BLOCKED;																					// return enemy blocked attack
 			}
