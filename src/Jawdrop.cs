@@ -211,8 +211,8 @@ public class Jawdrop : FPBase360Enemy
             }
         }
 
-        // Results from DamageCheck: 1 is a hit that flashes, 2 is defeat, 3 is a block, 4 is
-        // freezing; any other value does nothing.
+        // Results from DamageCheck: DAMAGED is a hit that flashes, KILLED is defeat, BLOCKED is a
+        // block, FROZEN is freezing; any other value does nothing.
         byte id;
         id = (byte)DamageCheck();
 
@@ -223,13 +223,13 @@ public class Jawdrop : FPBase360Enemy
                     break;
                 }
 
-            case 1:
+            case DAMAGED:
                 {
                     flashTime = 2.0f;
                     break;
                 }
 
-            case 3:
+            case BLOCKED:
                 {
                     FPAudio.PlaySfx(sfxBlock);
 
@@ -241,7 +241,7 @@ public class Jawdrop : FPBase360Enemy
                     break;
                 }
 
-            case 2:
+            case KILLED:
                 {
                     flashTime = 2.0f;
                     FPAudio.PlaySfx(sfxKO);
@@ -252,7 +252,7 @@ public class Jawdrop : FPBase360Enemy
                     break;
                 }
 
-            case 4:
+            case FROZEN:
                 {
                     // Health is set to 1 when frozen, so the next defeating hit can finish it.
                     health = 1;

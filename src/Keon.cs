@@ -220,11 +220,11 @@ public class Keon : FPBase360Enemy
 
         switch (DamageCheck())
         {
-            case 1:
+            case DAMAGED:
                 flashTime = 2;
                 break;
 
-            case 2:
+            case KILLED:
                 flashTime = 2;
                 animator.Play("Default");
                 FPAudio.PlaySfx(sfxKO);
@@ -233,7 +233,7 @@ public class Keon : FPBase360Enemy
                 invincibility = 20;
                 break;
 
-            case 4:
+            case FROZEN:
                 health = 1;
                 state = State_Frozen;
                 animator.speed = 0;
@@ -554,12 +554,12 @@ public class Keon : FPBase360Enemy
 
         switch (DamageCheck())
         {
-            case 2:
+            case KILLED:
                 flashTime = 2;
                 FPAudio.PlaySfx(sfxKO);
                 frozen = false;
                 break;
-            case 4:
+            case FROZEN:
                 health = 1;
                 state = State_Frozen;
                 animator.speed = 0;

@@ -78,10 +78,10 @@ public class LargeBell : FPBaseEnemy
         health = 0;
 
         int check = DamageCheck();
-        // Only result 2 from DamageCheck releases items and rings; the flags are cleared so items
-        // drop once.
-        if (check != 1)
-            if (check == 2)
+        // Only the KILLED result from DamageCheck releases items and rings; the flags are cleared
+        // so items drop once.
+        if (check != DAMAGED)
+            if (check == KILLED)
             {
                 if (containsCrystals)
                 {

@@ -179,16 +179,16 @@ public class MeteorRoller : FPBase360Enemy {
 		
 	}
 	/// <summary>
-	/// DamageCheck results: 1 flashes only, 2 switches to the death arc, 4 freezes with health kept
-	/// at 1.
+	/// DamageCheck results: DAMAGED flashes only, KILLED switches to the death arc, FROZEN freezes
+	/// with health kept at 1.
 	/// </summary>
 	void InteractWithObjects() {
 		switch (DamageCheck()) {
-			case 1:
+			case DAMAGED:
 				flashTime = 2;
 			break;
 			
-			case 2:
+			case KILLED:
 				flashTime = 2;
 				if (state == State_Active) {
 					if (flameSpriteA.gameObject != null) {
@@ -206,7 +206,7 @@ public class MeteorRoller : FPBase360Enemy {
 				invincibility = 20;
 				break;
 			
-			case 4:
+			case FROZEN:
 				health = 1;
 				state = State_Frozen;
 				animator.speed = 0;
@@ -523,13 +523,13 @@ public class MeteorRoller : FPBase360Enemy {
 		
 		// Interact With Objects
 		switch (DamageCheck()) {
-			case 2:
+			case KILLED:
 				flashTime = 2;
 				FPAudio.PlaySfx(sfxKO);
 				frozen = false;
 				break;
 			
-			case 4:
+			case FROZEN:
 				health = 1;
 				state = State_Frozen;
 				animator.speed = 0;

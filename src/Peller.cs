@@ -79,11 +79,11 @@ public class Peller : FPBase360Enemy {
 	}
 	void InteractWithObjects() {
 		switch (DamageCheck()) {
-			case 1:
+			case DAMAGED:
 				flashTime = 2;
 			break;
 			
-			case 2:
+			case KILLED:
 				flashTime = 2;
 				FPAudio.PlaySfx(sfxKO);
 				state = State_Death;
@@ -91,7 +91,7 @@ public class Peller : FPBase360Enemy {
 				invincibility = 20;
 				break;
 			
-			case 4:
+			case FROZEN:
 				health = 1;
 				state = State_Frozen;
 				animator.speed = 0;
@@ -234,13 +234,13 @@ public class Peller : FPBase360Enemy {
 		
 		// Interact With Objects
 		switch (DamageCheck()) {
-			case 2:
+			case KILLED:
 				flashTime = 2;
 				FPAudio.PlaySfx(sfxKO);
 				frozen = false;
 				break;
 			
-			case 4:
+			case FROZEN:
 				health = 1;
 				state = State_Frozen;
 				animator.speed = 0;

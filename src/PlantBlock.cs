@@ -110,9 +110,9 @@ public class PlantBlock : FPBaseEnemy
         int action = DamageCheck();
         switch (action)
         {
-            case 1: //Knockback
+            case DAMAGED: //Knockback
                 break;
-            case 2: //Death
+            case KILLED: //Death
                 FPAudio.PlayStaticSfx(sfxHit);
                 // Pushed 0.1 back in z while dead; respawn moves it forward again.
                 transform.position = new Vector3(transform.position.x, transform.position.y, transform.position.z + 0.1f);

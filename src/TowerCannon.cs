@@ -158,24 +158,24 @@ public class TowerCannon : FPBase360Enemy
 
 	private void InteractWithObjects()
 	{
-		// 1 means damaged, 2 destroyed, 3 blocked, 4 frozen; any other value leaves the state
-		// unchanged.
+		// DAMAGED, KILLED (destroyed), BLOCKED and FROZEN are handled; any other value leaves the
+		// state unchanged.
 		int hitState = DamageCheck();
 
 		switch (hitState)
 		{
 			// Player caused Damage.
-			case 1:
+			case DAMAGED:
 				flashTime = 2.0f;
 				break;
 
 			// Player Blocked with shield.
-			case 3:
+			case BLOCKED:
 				FPAudio.PlaySfx(sfxBlock);
 				break;
 
 			// Player Destroyed this object
-			case 2:
+			case KILLED:
 				flashTime = 2.0f;
 				FPAudio.PlaySfx(sfxKO);
 				state = State_Death;
@@ -184,7 +184,7 @@ public class TowerCannon : FPBase360Enemy
 				activationMode = FPActivationMode.ALWAYS_ACTIVE;
 				break;
 
-			case 4:
+			case FROZEN:
 				// Frozen objects keep one health point so the next hit destroys them.
 				health = 1;
 				state = State_Frozen;

@@ -184,12 +184,12 @@ public class Traumagotcha : FPBaseEnemy
 		switch (hitState)
 		{
 			// Player caused Damage.
-			case 1:
+			case DAMAGED:
 				flashTime = 2.0f;
 				break;
 
 			// Player destroyed the orbs
-			case 2:
+			case KILLED:
 				flashTime = 2.0f;
 
 				// Destroy all children
@@ -223,7 +223,7 @@ public class Traumagotcha : FPBaseEnemy
 				invincibility = 20;
 				break;
 
-			case 4:
+			case FROZEN:
 				// Hide all lasers
 				for (int j = 0; j < childLaser.Length; j++)
 				{
@@ -560,14 +560,14 @@ public class Traumagotcha : FPBaseEnemy
 		switch (hitState)
 		{
 			// Player continued damaging.
-			case 2:
+			case KILLED:
 				flashTime = 2.0f;
 				FPAudio.PlaySfx(sfxKO);
 				frozen = false;
 				break;
 
 			// Player uses klonoa ball.
-			case 4:
+			case FROZEN:
 				health = 1;
 				state = State_Frozen;
 				animator.speed = 0;

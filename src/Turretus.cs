@@ -101,14 +101,14 @@ public class Turretus : FPBaseEnemy
 
 	private void InteractWithObjects()
 	{
-		// Result codes used here: 1 is a plain hit, 2 is a knockout and 4 is a freeze. Any other
-		// value changes nothing.
+		// Result codes used here: DAMAGED is a plain hit, KILLED is a knockout and FROZEN is a
+		// freeze. Any other value changes nothing.
 		int num = DamageCheck();
-		if (num == 1)
+		if (num == DAMAGED)
 		{
 			flashTime = 2f;
 		}
-		else if (num == 2)
+		else if (num == KILLED)
 		{
 			flashTime = 2f;
 			FPAudio.PlaySfx(sfxKO);
@@ -117,7 +117,7 @@ public class Turretus : FPBaseEnemy
 			activationMode = FPActivationMode.ALWAYS_ACTIVE;
 			invincibility = 20f;
 		}
-		else if (num == 4)
+		else if (num == FROZEN)
 		{
 			// Health is set back to 1 so the frozen foe survives until it is hit again.
 			health = 1f;
@@ -262,13 +262,13 @@ public class Turretus : FPBaseEnemy
 		position.y += velocity.y * FPStage.deltaTime;
 		angle -= deathSpinSpeed;
 		int num = DamageCheck();
-		if (num == 2)
+		if (num == KILLED)
 		{
 			flashTime = 2f;
 			FPAudio.PlaySfx(sfxKO);
 			frozen = false;
 		}
-		else if (num == 4)
+		else if (num == FROZEN)
 		{
 			health = 1f;
 			state = State_Frozen;

@@ -124,11 +124,11 @@ public class WoodHopper : FPBase360Enemy
 	private void InteractWithObjects()
 	{
 		int num = DamageCheck();
-		if (num == 1)
+		if (num == DAMAGED)
 		{
 			flashTime = 2f;
 		}
-		else if (num == 2)
+		else if (num == KILLED)
 		{
 			flashTime = 2f;
 			FPAudio.PlaySfx(sfxKO);
@@ -143,7 +143,7 @@ public class WoodHopper : FPBase360Enemy
 			activationMode = FPActivationMode.ALWAYS_ACTIVE;
 			invincibility = 20f;
 		}
-		else if (num == 4)
+		else if (num == FROZEN)
 		{
 			health = 1f;
 			state = State_Frozen;
@@ -398,12 +398,12 @@ public class WoodHopper : FPBase360Enemy
 		Process360Movement();
 		angle -= deathSpinSpeed;
 		int num = DamageCheck();
-		if (num == 2)
+		if (num == KILLED)
 		{
 			flashTime = 2f;
 			FPAudio.PlaySfx(sfxKO);
 		}
-		else if (num == 4)
+		else if (num == FROZEN)
 		{
 			health = 1f;
 			state = State_Frozen;
