@@ -276,17 +276,17 @@ public class Jawdrop : FPBase360Enemy
 
                 if (!flashing)
                 {
-                    GetComponentInParent<Renderer>().material = FPResources.material[1];
-                    childLeft.GetComponentInParent<Renderer>().material = FPResources.material[1];
-                    childRight.GetComponentInParent<Renderer>().material = FPResources.material[1];
+                    GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_FLASH];
+                    childLeft.GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_FLASH];
+                    childRight.GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_FLASH];
                     flashing = true;
                 }
             }
             else if (flashing)
             {
-                GetComponentInParent<Renderer>().material = FPResources.material[0];
-                childLeft.GetComponentInParent<Renderer>().material = FPResources.material[0];
-                childRight.GetComponentInParent<Renderer>().material = FPResources.material[0];
+                GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_DEFAULT];
+                childLeft.GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_DEFAULT];
+                childRight.GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_DEFAULT];
                 flashing = false;
             }
         }
@@ -561,10 +561,10 @@ public class Jawdrop : FPBase360Enemy
             if (freezeTimer > 0)
             {
                 // Spawn an iceblock around this enemy
-                iceBlockBack = (FPChildSprite)Instantiate(FPResources.childSprite[1]);
+                iceBlockBack = (FPChildSprite)Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
                 iceBlockBack.parentObject = this;
                 iceBlockBack.yOffset = 6;
-                iceBlock = (FPChildSprite)Instantiate(FPResources.childSprite[0]);
+                iceBlock = (FPChildSprite)Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
                 iceBlock.parentObject = this;
                 iceBlock.yOffset = 6;
 

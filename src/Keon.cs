@@ -250,14 +250,14 @@ public class Keon : FPBase360Enemy
                 flashTime -= FPStage.deltaTime;
                 if (flashing == false)
                 {
-                    GetComponentInChildren<Renderer>().material = FPResources.material[1];
+                    GetComponentInChildren<Renderer>().material = FPResources.material[FPResources.MATERIAL_FLASH];
                     flashing = true;
                 }
 
             }
             else if (flashing == true)
             {
-                GetComponentInChildren<Renderer>().material = FPResources.material[0];
+                GetComponentInChildren<Renderer>().material = FPResources.material[FPResources.MATERIAL_DEFAULT];
                 flashing = false;
             }
         }
@@ -528,11 +528,11 @@ public class Keon : FPBase360Enemy
         {
             if (freezeTimer > 0)
             {
-                iceBlockBack = Instantiate(FPResources.childSprite[1]);
+                iceBlockBack = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
                 iceBlockBack.parentObject = this;
                 iceBlockBack.yOffset = 6;
                 iceBlockBack.GetComponent<SpriteRenderer>().sortingOrder = -2;
-                iceBlock = Instantiate(FPResources.childSprite[0]);
+                iceBlock = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
                 iceBlock.parentObject = this;
                 iceBlock.yOffset = 6;
                 frozen = true;

@@ -206,13 +206,13 @@ public class TowerCannon : FPBase360Enemy
 				flashTime -= FPStage.deltaTime;
 				if (!flashing)
 				{
-					render.material = FPResources.material[1];
+					render.material = FPResources.material[FPResources.MATERIAL_FLASH];
 					flashing = true;
 				}
 			}
 			else if (flashing && GetComponentInParent<Renderer>() != null)
 			{
-				render.material = FPResources.material[0];
+				render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 				flashing = false;
 			}
 		}
@@ -329,10 +329,10 @@ public class TowerCannon : FPBase360Enemy
 		// Create ice blocks if freshly frozen.
 		if (!frozen && freezeTimer > 0)
 		{
-			iceBlockBack = Instantiate(FPResources.childSprite[1]);
+			iceBlockBack = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
 			iceBlockBack.parentObject = this;
 			iceBlockBack.transform.localScale = new Vector3(1.0f, 1.25f, 1);
-			iceBlock = Instantiate(FPResources.childSprite[0]);
+			iceBlock = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
 			iceBlock.parentObject = this;
 			iceBlock.transform.localScale = new Vector3(1.0f, 1.25f, 1);
 			frozen = true;

@@ -137,13 +137,13 @@ public class Turretus : FPBaseEnemy
 				flashTime -= FPStage.deltaTime;
 				if (!flashing)
 				{
-					render.material = FPResources.material[1];
+					render.material = FPResources.material[FPResources.MATERIAL_FLASH];
 					flashing = true;
 				}
 			}
 			else if (flashing && GetComponentInParent<Renderer>() != null)
 			{
-				render.material = FPResources.material[0];
+				render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 				flashing = false;
 			}
 		}
@@ -240,10 +240,10 @@ public class Turretus : FPBaseEnemy
 		// created again on later ticks.
 		if (!frozen && freezeTimer > 0f)
 		{
-			iceBlockBack = UnityEngine.Object.Instantiate(FPResources.childSprite[1]);
+			iceBlockBack = UnityEngine.Object.Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
 			iceBlockBack.parentObject = this;
 			iceBlockBack.yOffset = 6f;
-			iceBlock = UnityEngine.Object.Instantiate(FPResources.childSprite[0]);
+			iceBlock = UnityEngine.Object.Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
 			iceBlock.parentObject = this;
 			iceBlock.yOffset = 6f;
 			iceBlock.GetComponent<SpriteRenderer>().sortingOrder = 3;

@@ -160,13 +160,13 @@ public class WoodHopper : FPBase360Enemy
 				flashTime -= FPStage.deltaTime;
 				if (!flashing)
 				{
-					GetComponentInParent<Renderer>().material = FPResources.material[1];
+					GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_FLASH];
 					flashing = true;
 				}
 			}
 			else if (flashing)
 			{
-				GetComponentInParent<Renderer>().material = FPResources.material[0];
+				GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 				flashing = false;
 			}
 		}
@@ -377,9 +377,9 @@ public class WoodHopper : FPBase360Enemy
 	{
 		if (!frozen && freezeTimer > 0f)
 		{
-			iceBlockBack = UnityEngine.Object.Instantiate(FPResources.childSprite[1]);
+			iceBlockBack = UnityEngine.Object.Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
 			iceBlockBack.parentObject = this;
-			iceBlock = UnityEngine.Object.Instantiate(FPResources.childSprite[0]);
+			iceBlock = UnityEngine.Object.Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
 			iceBlock.parentObject = this;
 			frozen = true;
 		}
