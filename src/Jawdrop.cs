@@ -123,9 +123,9 @@ public class Jawdrop : FPBase360Enemy
     void Start()
     {
         // Each child is cloned from its prefab so every enemy drives its own jaw sprites.
-        childLeft = (FPChildSprite)Instantiate(childLeft);
+        childLeft = Instantiate(childLeft);
         childLeft.parentObject = this;
-        childRight = (FPChildSprite)Instantiate(childRight);
+        childRight = Instantiate(childRight);
         childRight.parentObject = this;
         spriteRenderer = GetComponent<SpriteRenderer>();
 
@@ -213,8 +213,8 @@ public class Jawdrop : FPBase360Enemy
 
         // Results from DamageCheck: DAMAGED is a hit that flashes, KILLED is defeat, BLOCKED is a
         // block, FROZEN is freezing; any other value does nothing.
-        byte id;
-        id = (byte)DamageCheck();
+        int id;
+        id = DamageCheck();
 
         switch (id)
         {
@@ -561,10 +561,10 @@ public class Jawdrop : FPBase360Enemy
             if (freezeTimer > 0)
             {
                 // Spawn an iceblock around this enemy
-                iceBlockBack = (FPChildSprite)Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
+                iceBlockBack = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
                 iceBlockBack.parentObject = this;
                 iceBlockBack.yOffset = 6;
-                iceBlock = (FPChildSprite)Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
+                iceBlock = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
                 iceBlock.parentObject = this;
                 iceBlock.yOffset = 6;
 

@@ -124,7 +124,7 @@ public class LargeBell : FPBaseEnemy
             angle = 0;
         }
 
-        var obj = (FPBaseObject)null;
+        FPBaseObject obj = null;
         // The 20-unit invincibility after a blast keeps one explosion from hitting it again every
         // frame.
         if (invincibility <= 0)

@@ -115,9 +115,9 @@ public class MeteorRoller : FPBase360Enemy {
 	void Start () {
 		// The fields start out as prefab references. Each enemy instantiates its own flame copies
 		// so that offsets and enabling never touch the shared prefab.
-		flameSpriteA = (FPChildSprite)Instantiate(flameSpriteA);
+		flameSpriteA = Instantiate(flameSpriteA);
 		flameSpriteA.parentObject = this;
-		flameSpriteB = (FPChildSprite)Instantiate(flameSpriteB);
+		flameSpriteB = Instantiate(flameSpriteB);
 		flameSpriteB.parentObject = this;
 		// Kept so that a respawn can restore the facing the enemy had when it was placed, since
 		// wall hits flip it.
@@ -494,10 +494,10 @@ public class MeteorRoller : FPBase360Enemy {
 		// INIT
 		if (!frozen && freezeTimer > 0) {
 			// Create Block
-			iceBlockBack = (FPChildSprite)Instantiate(FPResources.childSprite[(int)FPChildSprites.ICE_BLOCK_HIT]);
+			iceBlockBack = Instantiate(FPResources.childSprite[(int)FPChildSprites.ICE_BLOCK_HIT]);
 			iceBlockBack.parentObject = this;
 			iceBlockBack.yOffset = 6;
-			iceBlock = (FPChildSprite)Instantiate(FPResources.childSprite[(int)FPChildSprites.ICE_BLOCK]);
+			iceBlock = Instantiate(FPResources.childSprite[(int)FPChildSprites.ICE_BLOCK]);
 			iceBlock.parentObject = this;
 			iceBlock.yOffset = 6;
 		

@@ -211,10 +211,10 @@ public class Peller : FPBase360Enemy {
 		// INIT
 		if (!frozen && freezeTimer > 0) {
 			// Create Block
-			iceBlockBack = (FPChildSprite)Instantiate(FPResources.childSprite[(int)FPChildSprites.ICE_BLOCK_HIT]);
+			iceBlockBack = Instantiate(FPResources.childSprite[(int)FPChildSprites.ICE_BLOCK_HIT]);
 			iceBlockBack.parentObject = this;
 			iceBlockBack.yOffset = 6;
-			iceBlock = (FPChildSprite)Instantiate(FPResources.childSprite[(int)FPChildSprites.ICE_BLOCK]);
+			iceBlock = Instantiate(FPResources.childSprite[(int)FPChildSprites.ICE_BLOCK]);
 			iceBlock.parentObject = this;
 			iceBlock.yOffset = 6;
 			

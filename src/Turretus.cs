@@ -315,7 +315,7 @@ public class Turretus : FPBaseEnemy
 		Debris obj = (Debris)FPStage.CreateStageObject(Debris.classID, position.x, position.y);
 		// The bases for 4 sprites are -6, -2, 2 and 6, so the pieces fan from left to right, plus
 		// a random jitter of ±8.
-		obj.velocity.x = UnityEngine.Random.Range(-8f, 8f) - 8f + ((float)sprite + 0.5f) * (16f / (float)debrisSprites.Length);
+		obj.velocity.x = UnityEngine.Random.Range(-8f, 8f) - 8f + (sprite + 0.5f) * (16f / debrisSprites.Length);
 		// Faster sideways pieces are thrown less high. A piece with x speed 8 loses 6 from its
 		// upward speed of 8 to 20.
 		obj.velocity.y = UnityEngine.Random.Range(8f, 20f) - Mathf.Abs(obj.velocity.x) * 0.75f;

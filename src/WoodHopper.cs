@@ -435,7 +435,7 @@ public class WoodHopper : FPBase360Enemy
 		obj.velocity.x = UnityEngine.Random.Range(-6f, 6f);
 		// Each later sprite index adds 3 to the upward speed, so for 4 pieces the bases are 4, 7,
 		// 10 and 13, plus up to 2 more.
-		obj.velocity.y = UnityEngine.Random.Range(4f, 6f) + (float)sprite * 3f;
+		obj.velocity.y = UnityEngine.Random.Range(4f, 6f) + sprite * 3f;
 		obj.gravityStrength = -0.7f;
 		obj.debrisSprite = debrisSprites[sprite];
 	}
