@@ -201,17 +201,17 @@ public class Traumagotcha : FPBaseEnemy
 						Destroy(childLaser[j].gameObject);
 				}
 
-				for (int num = 0; num < childOrb.Length; num++)
+				for (int j = 0; j < childOrb.Length; j++)
 				{
-					if (childOrb[num] != null)
+					if (childOrb[j] != null)
 					{
-						childOrb[num].detachFromParent = true;
-						childOrb[num].parentObject = null;
-						childOrb[num].velocity.x = velocity.x * 0.5f + Random.Range(-2.0f, 2.0f);
-						childOrb[num].velocity.y = velocity.y * 0.5f + Random.Range(-2.0f, 2.0f);
+						childOrb[j].detachFromParent = true;
+						childOrb[j].parentObject = null;
+						childOrb[j].velocity.x = velocity.x * 0.5f + Random.Range(-2.0f, 2.0f);
+						childOrb[j].velocity.y = velocity.y * 0.5f + Random.Range(-2.0f, 2.0f);
 						// Detached orbs fall on their own; clearing the slot stops this enemy from
 						// moving them again.
-						childOrb[num] = null;
+						childOrb[j] = null;
 					}
 				}
 
@@ -328,16 +328,16 @@ public class Traumagotcha : FPBaseEnemy
 
 		// Find closest player.
 		FPBaseObject playerObject = null;
-		var distance = 10000.0f;
+		var closestDistance = 10000.0f;
 		while (FPStage.ForEach(FPPlayer.classID, ref playerObject))
 		{
 			FPPlayer p = (FPPlayer) playerObject;
 			// Only horizontal distance is compared; a player who is closer vertically but further
 			// sideways is not picked.
-			float tempDist = Mathf.Abs(playerObject.position.x - this.position.x);
-			if (tempDist < distance)
+			float playerDistance = Mathf.Abs(playerObject.position.x - this.position.x);
+			if (playerDistance < closestDistance)
 			{
-				distance = tempDist;
+				closestDistance = playerDistance;
 				targetPlayer = p;
 			}
 		}
@@ -581,12 +581,12 @@ public class Traumagotcha : FPBaseEnemy
 			// Shuffle Debris Sprites
 			for (int i = 0; i < debrisSprites.Length; i += 1)
 			{
-				Sprite temp;
+				Sprite sprite;
 				int j;
 				j = Random.Range(i, debrisSprites.Length);
-				temp = debrisSprites[i];
+				sprite = debrisSprites[i];
 				debrisSprites[i] = debrisSprites[j];
-				debrisSprites[j] = temp;
+				debrisSprites[j] = sprite;
 			}
 
 			for (int i = 0; i < debrisSprites.Length; i++)
@@ -607,27 +607,27 @@ public class Traumagotcha : FPBaseEnemy
 	private void Action_ReleaseCrystals()
 	{
 		// Release crystals.
-		for (float num = 55; num <= 125; num += 35)
+		for (float launchAngle = 55; launchAngle <= 125; launchAngle += 35)
 		{
-			ItemCrystal temp = (ItemCrystal) FPStage.CreateStageObject(ItemCrystal.classID, position.x, position.y);
-			temp.state = temp.State_Released;
-			temp.velocity.x = Mathf.Cos(num * Mathf.Deg2Rad) * (5);
-			temp.velocity.y = Mathf.Sin(num * Mathf.Deg2Rad) * (5);
+			ItemCrystal crystal = (ItemCrystal) FPStage.CreateStageObject(ItemCrystal.classID, position.x, position.y);
+			crystal.state = crystal.State_Released;
+			crystal.velocity.x = Mathf.Cos(launchAngle * Mathf.Deg2Rad) * (5);
+			crystal.velocity.y = Mathf.Sin(launchAngle * Mathf.Deg2Rad) * (5);
 		}
 	}
 
-	private void Action_Debris(int sprite)
+	private void Action_Debris(int spriteIndex)
 	{
-		Debris temp = (Debris) FPStage.CreateStageObject(Debris.classID, position.x, position.y);
+		Debris debris = (Debris) FPStage.CreateStageObject(Debris.classID, position.x, position.y);
 		// Raises the camera target's shake to at least 10 without lowering a stronger shake
 		// already running.
 		FPCamera.stageCamera.targetPlayer.screenShake = Mathf.Max(FPCamera.stageCamera.targetPlayer.screenShake, 10);
 
 		//Vars
-		temp.velocity.x = Random.Range(-8.0f, 8.0f) - 8 + (sprite + 0.5f) * (16.0f / debrisSprites.Length);
-		temp.velocity.y = Random.Range(8.0f, 20.0f) - Mathf.Abs(temp.velocity.x) * 0.75f;
-		temp.gravityStrength = -0.7f;
-		temp.debrisSprite = debrisSprites[sprite];
-		temp.playSound = true;
+		debris.velocity.x = Random.Range(-8.0f, 8.0f) - 8 + (spriteIndex + 0.5f) * (16.0f / debrisSprites.Length);
+		debris.velocity.y = Random.Range(8.0f, 20.0f) - Mathf.Abs(debris.velocity.x) * 0.75f;
+		debris.gravityStrength = -0.7f;
+		debris.debrisSprite = debrisSprites[spriteIndex];
+		debris.playSound = true;
 	}
 }
