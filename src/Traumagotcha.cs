@@ -368,8 +368,7 @@ public class Traumagotcha : FPBaseEnemy
 					// Laser clips begin only after the orbs have fully arrived.
 					if (snapRatio >= 1)
 					{
-						var anim = childLaser[j].GetComponent<Animator>();
-						anim.Play("Laser");
+						childLaser[j].GetComponent<Animator>().Play("Laser");
 						childLaser[j].childSprite.enabled = true;
 					}
 
@@ -421,8 +420,7 @@ public class Traumagotcha : FPBaseEnemy
 					childOrb[j * 2].childSprite.sprite = orbSpriteOn;
 					childOrb[j * 2 + 1].childSprite.sprite = orbSpriteOn;
 
-					var anim = childLaser[j].GetComponent<Animator>();
-					anim.Play("Laser_Fire");
+					childLaser[j].GetComponent<Animator>().Play("Laser_Fire");
 				}
 
 
