@@ -213,10 +213,10 @@ public class Jawdrop : FPBase360Enemy
 
         // Results from DamageCheck: DAMAGED is a hit that flashes, KILLED is defeat, BLOCKED is a
         // block, FROZEN is freezing; any other value does nothing.
-        int id;
-        id = DamageCheck();
+        int hitState;
+        hitState = DamageCheck();
 
-        switch (id)
+        switch (hitState)
         {
             default:
                 {
@@ -612,18 +612,18 @@ public class Jawdrop : FPBase360Enemy
         ShaderUpdate();
     }
 
-    void Action_Debris(int sprite)
+    void Action_Debris(int spriteIndex)
     {
         Debris debris;
         debris = (Debris)FPStage.CreateStageObject(Debris.classID, position.x, position.y);
         FPCamera.stageCamera.targetPlayer.screenShake = Mathf.Max(FPCamera.stageCamera.targetPlayer.screenShake, 10);
         // Each piece gets its own share of -8 to 8 plus up to 8 of jitter either way; with 4
         // sprites, piece 0 centres on -6 and piece 3 on 6.
-        debris.velocity.x = Random.Range(-8f, 8f) - 8 + ((sprite + 0.5f) * (16.0f / debrisSprites.Length));
+        debris.velocity.x = Random.Range(-8f, 8f) - 8 + ((spriteIndex + 0.5f) * (16.0f / debrisSprites.Length));
         // Pieces thrown more to the side go less high.
         debris.velocity.y = Random.Range(8f, 20f) - (Mathf.Abs(debris.velocity.x) * 0.75f);
         debris.gravityStrength = -0.7f;
-        debris.debrisSprite = debrisSprites[sprite];
+        debris.debrisSprite = debrisSprites[spriteIndex];
         debris.playSound = true;
     }
 }
