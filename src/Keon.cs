@@ -267,11 +267,11 @@ public class Keon : FPBase360Enemy
     {
         if (invincibility <= 0)
         {
-            FPBaseObject obj = null;
-            while (FPStage.ForEach(FPPlayer.classID, ref obj) == true)
+            FPBaseObject playerObject = null;
+            while (FPStage.ForEach(FPPlayer.classID, ref playerObject) == true)
             {
-                FPPlayer player = (FPPlayer)obj;
-                if (FPCollision.CheckOOBB(this, hbAttack, obj, player.hbTouch) == true)
+                FPPlayer player = (FPPlayer)playerObject;
+                if (FPCollision.CheckOOBB(this, hbAttack, playerObject, player.hbTouch) == true)
                 {
                     if (player.invincibilityTime <= 0)
                     {
@@ -285,17 +285,17 @@ public class Keon : FPBase360Enemy
 
     void Pursue()
     {
-        FPBaseObject obj = null;
+        FPBaseObject playerObject = null;
         float detectedPlayerDistance = 10000;
-        while (FPStage.ForEach(FPPlayer.classID, ref obj) == true)
+        while (FPStage.ForEach(FPPlayer.classID, ref playerObject) == true)
         {
-            float playerDistance = UnityEngine.Mathf.Abs(obj.position.x - position.x);
+            float playerDistance = UnityEngine.Mathf.Abs(playerObject.position.x - position.x);
             if (frozen == false)
             {
                 if (playerDistance < detectedPlayerDistance)
                 {
                     detectedPlayerDistance = playerDistance;
-                    if (obj.position.x < position.x)
+                    if (playerObject.position.x < position.x)
                     {
                         direction = FPDirection.FACING_LEFT;
                     }
@@ -316,10 +316,10 @@ public class Keon : FPBase360Enemy
         hbWeakpoint.enabled = false;
         AttackUpdate();
 
-        FPBaseObject obj = null;
-        while (FPStage.ForEach(FPPlayer.classID, ref obj) == true)
+        FPBaseObject playerObject = null;
+        while (FPStage.ForEach(FPPlayer.classID, ref playerObject) == true)
         {
-            if (obj.position.x < position.x + detectRange.x && obj.position.x > position.x - detectRange.x && obj.position.y < position.y + detectRange.y && obj.position.y > position.y - detectRange.y)
+            if (playerObject.position.x < position.x + detectRange.x && playerObject.position.x > position.x - detectRange.x && playerObject.position.y < position.y + detectRange.y && playerObject.position.y > position.y - detectRange.y)
             {
                 if (direction == FPDirection.FACING_LEFT)
                 {
@@ -331,9 +331,9 @@ public class Keon : FPBase360Enemy
                 }
                 position.y = start.y + 600;
                 activationMode = FPActivationMode.ALWAYS_ACTIVE;
-                WhiteBurst objSpawn = (WhiteBurst)FPStage.CreateStageObject(WhiteBurst.classID, start.x, start.y);
-                objSpawn.scale.x = 1;
-                objSpawn.scale.y = 1;
+                WhiteBurst burst = (WhiteBurst)FPStage.CreateStageObject(WhiteBurst.classID, start.x, start.y);
+                burst.scale.x = 1;
+                burst.scale.y = 1;
                 hbWeakpoint.enabled = true;
                 genericTimer = 0;
                 FPAudio.PlaySfx(sfxBurrow);
@@ -350,12 +350,12 @@ public class Keon : FPBase360Enemy
             animator.Play("Burrow");
             animator.speed = 1;
 
-            float a = angle + 90;
-            float b = Mathf.Min(genericTimer, 64);
+            float riseAngle = angle + 90;
+            float riseDistance = Mathf.Min(genericTimer, 64);
 
             genericTimer += 3 * FPStage.deltaTime;
-            position.x = start.x + Mathf.Cos(Mathf.Deg2Rad * a) * b;
-            position.y = start.y + Mathf.Sin(Mathf.Deg2Rad * a) * b;
+            position.x = start.x + Mathf.Cos(Mathf.Deg2Rad * riseAngle) * riseDistance;
+            position.y = start.y + Mathf.Sin(Mathf.Deg2Rad * riseAngle) * riseDistance;
         }
         else
         {
@@ -573,10 +573,10 @@ public class Keon : FPBase360Enemy
             //Shuffle the debris sprites (Knuth shuffle).
             for (int i = 0; i < debrisSprites.Length; i++)
             {
-                Sprite temp = debrisSprites[i];
+                Sprite sprite = debrisSprites[i];
                 int randomIndex = UnityEngine.Random.Range(i, debrisSprites.Length);
                 debrisSprites[i] = debrisSprites[randomIndex];
-                debrisSprites[randomIndex] = temp;
+                debrisSprites[randomIndex] = sprite;
             }
             for (int i = 0; i < debrisSprites.Length; i++)
             {
@@ -590,14 +590,14 @@ public class Keon : FPBase360Enemy
         ShaderUpdate();
     }
 
-    void Action_Debris(int sprite)
+    void Action_Debris(int spriteIndex)
     {
         FPCamera.stageCamera.targetPlayer.screenShake = Mathf.Max(FPCamera.stageCamera.targetPlayer.screenShake, 10);
-        Debris objSpawn = (Debris)FPStage.CreateStageObject(Debris.classID, position.x, position.y);
-        objSpawn.velocity.x = UnityEngine.Random.Range(-8f, 8f) - 8 + (sprite + 0.5F) * (16f / debrisSprites.Length);
-        objSpawn.velocity.y = UnityEngine.Random.Range(8F, 20F) - Mathf.Abs(objSpawn.velocity.x) * 0.75F;
-        objSpawn.gravityStrength = -0.7f;
-        objSpawn.debrisSprite = debrisSprites[sprite];
-        objSpawn.playSound = true;
+        Debris debris = (Debris)FPStage.CreateStageObject(Debris.classID, position.x, position.y);
+        debris.velocity.x = UnityEngine.Random.Range(-8f, 8f) - 8 + (spriteIndex + 0.5F) * (16f / debrisSprites.Length);
+        debris.velocity.y = UnityEngine.Random.Range(8F, 20F) - Mathf.Abs(debris.velocity.x) * 0.75F;
+        debris.gravityStrength = -0.7f;
+        debris.debrisSprite = debrisSprites[spriteIndex];
+        debris.playSound = true;
     }
 }
