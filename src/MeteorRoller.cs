@@ -271,9 +271,9 @@ public class MeteorRoller : FPBase360Enemy {
 				position.y = start.y + 600;
 				// Keeps it updating while it is still off screen during the fall.
 				activationMode = FPActivationMode.ALWAYS_ACTIVE;
-				WhiteBurst wb = (WhiteBurst)FPStage.CreateStageObject(WhiteBurst.classID,position.x,position.y);
-				wb.scale.x = 1;
-				wb.scale.y = 1;
+				WhiteBurst burst = (WhiteBurst)FPStage.CreateStageObject(WhiteBurst.classID,position.x,position.y);
+				burst.scale.x = 1;
+				burst.scale.y = 1;
 				
 				hbWeakpoint.enabled = true;
 				
@@ -555,16 +555,16 @@ public class MeteorRoller : FPBase360Enemy {
 		}
 		ShaderUpdate();
 	}
-	void Action_Debris(int sprite) {
+	void Action_Debris(int spriteIndex) {
 		FPCamera.stageCamera.targetPlayer.screenShake = Mathf.Max(FPCamera.stageCamera.targetPlayer.screenShake,10);
 		Debris debris = (Debris)FPStage.CreateStageObject(Debris.classID,position.x,position.y);
 		
 		// Evenly spread lanes plus ±8 jitter. With 4 sprites the lane centres are -6, -2, 2 and 6.
-		debris.velocity.x = Random.Range(-8F,8F) - 8 + (sprite+0.5F) * (16F/debrisSprites.Length);
+		debris.velocity.x = Random.Range(-8F,8F) - 8 + (spriteIndex+0.5F) * (16F/debrisSprites.Length);
 		// Pieces thrown further sideways are launched lower.
 		debris.velocity.y = Random.Range(8F,20F) - Mathf.Abs(debris.velocity.x) * 0.75F;
 		debris.gravityStrength = -0.7F;
-		debris.debrisSprite = debrisSprites[sprite];
+		debris.debrisSprite = debrisSprites[spriteIndex];
 		debris.playSound = true;
 	}
 	
