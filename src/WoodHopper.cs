@@ -41,33 +41,33 @@ public class WoodHopper : FPBase360Enemy
 
 	private void OnDrawGizmosSelected()
 	{
-		Vector3 result = default(Vector3);
-		result.z = 0f;
-		Vector3 result2 = default(Vector3);
-		result2.z = 0f;
+		Vector3 pointA = default(Vector3);
+		pointA.z = 0f;
+		Vector3 pointB = default(Vector3);
+		pointB.z = 0f;
 		if (hbWeakpoint.visible)
 		{
 			Gizmos.color = new Color(0.75f, 0f, 0f, 1f);
-			result.x = base.transform.position.x + hbWeakpoint.left;
-			result2.x = base.transform.position.x + hbWeakpoint.right;
-			result.y = base.transform.position.y + hbWeakpoint.top;
-			result2.y = base.transform.position.y + hbWeakpoint.top;
-			Gizmos.DrawLine(result, result2);
-			result.x = base.transform.position.x + hbWeakpoint.left;
-			result2.x = base.transform.position.x + hbWeakpoint.right;
-			result.y = base.transform.position.y + hbWeakpoint.bottom;
-			result2.y = base.transform.position.y + hbWeakpoint.bottom;
-			Gizmos.DrawLine(result, result2);
-			result.x = base.transform.position.x + hbWeakpoint.left;
-			result2.x = base.transform.position.x + hbWeakpoint.left;
-			result.y = base.transform.position.y + hbWeakpoint.top;
-			result2.y = base.transform.position.y + hbWeakpoint.bottom;
-			Gizmos.DrawLine(result, result2);
-			result.x = base.transform.position.x + hbWeakpoint.right;
-			result2.x = base.transform.position.x + hbWeakpoint.right;
-			result.y = base.transform.position.y + hbWeakpoint.top;
-			result2.y = base.transform.position.y + hbWeakpoint.bottom;
-			Gizmos.DrawLine(result, result2);
+			pointA.x = base.transform.position.x + hbWeakpoint.left;
+			pointB.x = base.transform.position.x + hbWeakpoint.right;
+			pointA.y = base.transform.position.y + hbWeakpoint.top;
+			pointB.y = base.transform.position.y + hbWeakpoint.top;
+			Gizmos.DrawLine(pointA, pointB);
+			pointA.x = base.transform.position.x + hbWeakpoint.left;
+			pointB.x = base.transform.position.x + hbWeakpoint.right;
+			pointA.y = base.transform.position.y + hbWeakpoint.bottom;
+			pointB.y = base.transform.position.y + hbWeakpoint.bottom;
+			Gizmos.DrawLine(pointA, pointB);
+			pointA.x = base.transform.position.x + hbWeakpoint.left;
+			pointB.x = base.transform.position.x + hbWeakpoint.left;
+			pointA.y = base.transform.position.y + hbWeakpoint.top;
+			pointB.y = base.transform.position.y + hbWeakpoint.bottom;
+			Gizmos.DrawLine(pointA, pointB);
+			pointA.x = base.transform.position.x + hbWeakpoint.right;
+			pointB.x = base.transform.position.x + hbWeakpoint.right;
+			pointA.y = base.transform.position.y + hbWeakpoint.top;
+			pointB.y = base.transform.position.y + hbWeakpoint.bottom;
+			Gizmos.DrawLine(pointA, pointB);
 		}
 	}
 
@@ -123,12 +123,12 @@ public class WoodHopper : FPBase360Enemy
 
 	private void InteractWithObjects()
 	{
-		int num = DamageCheck();
-		if (num == DAMAGED)
+		int hitState = DamageCheck();
+		if (hitState == DAMAGED)
 		{
 			flashTime = 2f;
 		}
-		else if (num == KILLED)
+		else if (hitState == KILLED)
 		{
 			flashTime = 2f;
 			FPAudio.PlaySfx(sfxKO);
@@ -143,7 +143,7 @@ public class WoodHopper : FPBase360Enemy
 			activationMode = FPActivationMode.ALWAYS_ACTIVE;
 			invincibility = 20f;
 		}
-		else if (num == FROZEN)
+		else if (hitState == FROZEN)
 		{
 			health = 1f;
 			state = State_Frozen;
@@ -175,13 +175,13 @@ public class WoodHopper : FPBase360Enemy
 	private void LookAtPlayer()
 	{
 		FPBaseObject target = null;
-		float num = 10000f;
+		float closestDistance = 10000f;
 		while (FPStage.ForEach(FPPlayer.classID, ref target))
 		{
-			float num2 = Mathf.Abs(target.position.x - position.x);
-			if (num2 < num)
+			float playerDistance = Mathf.Abs(target.position.x - position.x);
+			if (playerDistance < closestDistance)
 			{
-				num = num2;
+				closestDistance = playerDistance;
 				if (target.position.x < position.x)
 				{
 					direction = FPDirection.FACING_LEFT;
@@ -341,15 +341,15 @@ public class WoodHopper : FPBase360Enemy
 			}
 			while (FPStage.ForEach(FPPlayer.classID, ref target))
 			{
-				FPPlayer fPPlayer = (FPPlayer)target;
-				if (FPCollision.CheckOOBB(this, hbAttack, target, fPPlayer.hbTouch) && fPPlayer.invincibilityTime <= 0f)
+				FPPlayer player = (FPPlayer)target;
+				if (FPCollision.CheckOOBB(this, hbAttack, target, player.hbTouch) && player.invincibilityTime <= 0f)
 				{
 					// Adds 0.5 damage each tick for as long as the player overlaps and is not
 					// invincible.
-					fPPlayer.healthDamage += 0.5f;
+					player.healthDamage += 0.5f;
 					// The spark is placed three quarters of the way from the hopper to the player,
 					// with ±20 of jitter.
-					FPStage.CreateStageObject(HitSpark.classID, (fPPlayer.position.x * 3f + position.x) * 0.25f + UnityEngine.Random.Range(-20f, 20f), (fPPlayer.position.y * 3f + position.y) * 0.25f + UnityEngine.Random.Range(-20f, 20f));
+					FPStage.CreateStageObject(HitSpark.classID, (player.position.x * 3f + position.x) * 0.25f + UnityEngine.Random.Range(-20f, 20f), (player.position.y * 3f + position.y) * 0.25f + UnityEngine.Random.Range(-20f, 20f));
 				}
 			}
 			angle = 0f;
@@ -397,13 +397,13 @@ public class WoodHopper : FPBase360Enemy
 		terrainCollision = false;
 		Process360Movement();
 		angle -= deathSpinSpeed;
-		int num = DamageCheck();
-		if (num == KILLED)
+		int hitState = DamageCheck();
+		if (hitState == KILLED)
 		{
 			flashTime = 2f;
 			FPAudio.PlaySfx(sfxKO);
 		}
-		else if (num == FROZEN)
+		else if (hitState == FROZEN)
 		{
 			health = 1f;
 			state = State_Frozen;
@@ -414,9 +414,9 @@ public class WoodHopper : FPBase360Enemy
 			for (int i = 0; i < debrisSprites.Length; i++)
 			{
 				Sprite sprite = debrisSprites[i];
-				int num2 = UnityEngine.Random.Range(i, debrisSprites.Length);
-				debrisSprites[i] = debrisSprites[num2];
-				debrisSprites[num2] = sprite;
+				int randomIndex = UnityEngine.Random.Range(i, debrisSprites.Length);
+				debrisSprites[i] = debrisSprites[randomIndex];
+				debrisSprites[randomIndex] = sprite;
 			}
 			for (int j = 0; j < debrisSprites.Length; j++)
 			{
@@ -429,14 +429,14 @@ public class WoodHopper : FPBase360Enemy
 		ShaderUpdate();
 	}
 
-	private void Action_Debris(int sprite)
+	private void Action_Debris(int spriteIndex)
 	{
-		Debris obj = (Debris)FPStage.CreateStageObject(Debris.classID, position.x, position.y);
-		obj.velocity.x = UnityEngine.Random.Range(-6f, 6f);
+		Debris debris = (Debris)FPStage.CreateStageObject(Debris.classID, position.x, position.y);
+		debris.velocity.x = UnityEngine.Random.Range(-6f, 6f);
 		// Each later sprite index adds 3 to the upward speed, so for 4 pieces the bases are 4, 7,
 		// 10 and 13, plus up to 2 more.
-		obj.velocity.y = UnityEngine.Random.Range(4f, 6f) + sprite * 3f;
-		obj.gravityStrength = -0.7f;
-		obj.debrisSprite = debrisSprites[sprite];
+		debris.velocity.y = UnityEngine.Random.Range(4f, 6f) + spriteIndex * 3f;
+		debris.gravityStrength = -0.7f;
+		debris.debrisSprite = debrisSprites[spriteIndex];
 	}
 }
