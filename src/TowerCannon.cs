@@ -54,67 +54,67 @@ public class TowerCannon : FPBase360Enemy
 
 	void OnDrawGizmosSelected()
 	{
-		Vector3 tip = new Vector3();
-		Vector3 baseln = new Vector3();
-		tip.z = 0;
-		baseln.z = 0;
+		Vector3 pointA = new Vector3();
+		Vector3 pointB = new Vector3();
+		pointA.z = 0;
+		pointB.z = 0;
 
 		// Draw weakpoint hitbox;
 		if (hbWeakpoint.visible)
 		{
 			Gizmos.color = new Color(0.75f, 0.0f, 0.0f, 1.0f);
-			tip.x = transform.position.x + hbWeakpoint.left;
-			baseln.x = transform.position.x + hbWeakpoint.right;
-			tip.y = transform.position.y + hbWeakpoint.top;
-			baseln.y = transform.position.y + hbWeakpoint.top;
-			Gizmos.DrawLine(tip, baseln);
+			pointA.x = transform.position.x + hbWeakpoint.left;
+			pointB.x = transform.position.x + hbWeakpoint.right;
+			pointA.y = transform.position.y + hbWeakpoint.top;
+			pointB.y = transform.position.y + hbWeakpoint.top;
+			Gizmos.DrawLine(pointA, pointB);
 
-			tip.x = transform.position.x + hbWeakpoint.left;
-			baseln.x = transform.position.x + hbWeakpoint.right;
-			tip.y = transform.position.y + hbWeakpoint.bottom;
-			baseln.y = transform.position.y + hbWeakpoint.bottom;
-			Gizmos.DrawLine(tip, baseln);
+			pointA.x = transform.position.x + hbWeakpoint.left;
+			pointB.x = transform.position.x + hbWeakpoint.right;
+			pointA.y = transform.position.y + hbWeakpoint.bottom;
+			pointB.y = transform.position.y + hbWeakpoint.bottom;
+			Gizmos.DrawLine(pointA, pointB);
 
-			tip.x = transform.position.x + hbWeakpoint.left;
-			baseln.x = transform.position.x + hbWeakpoint.left;
-			tip.y = transform.position.y + hbWeakpoint.top;
-			baseln.y = transform.position.y + hbWeakpoint.bottom;
-			Gizmos.DrawLine(tip, baseln);
+			pointA.x = transform.position.x + hbWeakpoint.left;
+			pointB.x = transform.position.x + hbWeakpoint.left;
+			pointA.y = transform.position.y + hbWeakpoint.top;
+			pointB.y = transform.position.y + hbWeakpoint.bottom;
+			Gizmos.DrawLine(pointA, pointB);
 
-			tip.x = transform.position.x + hbWeakpoint.right;
-			baseln.x = transform.position.x + hbWeakpoint.right;
-			tip.y = transform.position.y + hbWeakpoint.top;
-			baseln.y = transform.position.y + hbWeakpoint.bottom;
-			Gizmos.DrawLine(tip, baseln);
+			pointA.x = transform.position.x + hbWeakpoint.right;
+			pointB.x = transform.position.x + hbWeakpoint.right;
+			pointA.y = transform.position.y + hbWeakpoint.top;
+			pointB.y = transform.position.y + hbWeakpoint.bottom;
+			Gizmos.DrawLine(pointA, pointB);
 		}
 
 		// Draw block hitbox;
 		if (hbBlock.visible)
 		{
 			Gizmos.color = new Color(0.0f, 0.75f, 0.0f, 1.0f);
-			tip.x = transform.position.x + hbBlock.left;
-			baseln.x = transform.position.x + hbBlock.right;
-			tip.y = transform.position.y + hbBlock.top;
-			baseln.y = transform.position.y + hbBlock.top;
-			Gizmos.DrawLine(tip, baseln);
+			pointA.x = transform.position.x + hbBlock.left;
+			pointB.x = transform.position.x + hbBlock.right;
+			pointA.y = transform.position.y + hbBlock.top;
+			pointB.y = transform.position.y + hbBlock.top;
+			Gizmos.DrawLine(pointA, pointB);
 
-			tip.x = transform.position.x + hbBlock.left;
-			baseln.x = transform.position.x + hbBlock.right;
-			tip.y = transform.position.y + hbBlock.bottom;
-			baseln.y = transform.position.y + hbBlock.bottom;
-			Gizmos.DrawLine(tip, baseln);
+			pointA.x = transform.position.x + hbBlock.left;
+			pointB.x = transform.position.x + hbBlock.right;
+			pointA.y = transform.position.y + hbBlock.bottom;
+			pointB.y = transform.position.y + hbBlock.bottom;
+			Gizmos.DrawLine(pointA, pointB);
 
-			tip.x = transform.position.x + hbBlock.left;
-			baseln.x = transform.position.x + hbBlock.left;
-			tip.y = transform.position.y + hbBlock.top;
-			baseln.y = transform.position.y + hbBlock.bottom;
-			Gizmos.DrawLine(tip, baseln);
+			pointA.x = transform.position.x + hbBlock.left;
+			pointB.x = transform.position.x + hbBlock.left;
+			pointA.y = transform.position.y + hbBlock.top;
+			pointB.y = transform.position.y + hbBlock.bottom;
+			Gizmos.DrawLine(pointA, pointB);
 
-			tip.x = transform.position.x + hbBlock.right;
-			baseln.x = transform.position.x + hbBlock.right;
-			tip.y = transform.position.y + hbBlock.top;
-			baseln.y = transform.position.y + hbBlock.bottom;
-			Gizmos.DrawLine(tip, baseln);
+			pointA.x = transform.position.x + hbBlock.right;
+			pointB.x = transform.position.x + hbBlock.right;
+			pointA.y = transform.position.y + hbBlock.top;
+			pointB.y = transform.position.y + hbBlock.bottom;
+			Gizmos.DrawLine(pointA, pointB);
 		}
 	}
 
@@ -347,14 +347,14 @@ public class TowerCannon : FPBase360Enemy
 		// Shuffle Debris Sprites
 		for (int i = 0; i < debrisSprites.Length; i += 1)
 		{
-			Sprite temp;
+			Sprite sprite;
 			int j;
 			// The int overload of Random.Range excludes its upper bound, so j stays inside the
 			// array.
 			j = Random.Range(i, debrisSprites.Length);
-			temp = debrisSprites[i];
+			sprite = debrisSprites[i];
 			debrisSprites[i] = debrisSprites[j];
-			debrisSprites[j] = temp;
+			debrisSprites[j] = sprite;
 		}
 
 		for (int i = 0; i < debrisSprites.Length; i++)
@@ -374,25 +374,25 @@ public class TowerCannon : FPBase360Enemy
 	private void Action_ReleaseCrystals()
 	{
 		// Release crystals.
-		for (float num = 55; num <= 125; num += 35)
+		for (float launchAngle = 55; launchAngle <= 125; launchAngle += 35)
 		{
-			ItemCrystal temp = (ItemCrystal) FPStage.CreateStageObject(ItemCrystal.classID, position.x, position.y);
-			temp.state = temp.State_Released;
-			temp.velocity.x = Mathf.Cos(num * Mathf.Deg2Rad) * (5);
-			temp.velocity.y = Mathf.Sin(num * Mathf.Deg2Rad) * (5);
+			ItemCrystal crystal = (ItemCrystal) FPStage.CreateStageObject(ItemCrystal.classID, position.x, position.y);
+			crystal.state = crystal.State_Released;
+			crystal.velocity.x = Mathf.Cos(launchAngle * Mathf.Deg2Rad) * (5);
+			crystal.velocity.y = Mathf.Sin(launchAngle * Mathf.Deg2Rad) * (5);
 		}
 	}
 
-	private void Action_Debris(int sprite)
+	private void Action_Debris(int spriteIndex)
 	{
-		Debris temp = (Debris) FPStage.CreateStageObject(Debris.classID, position.x, position.y);
+		Debris debris = (Debris) FPStage.CreateStageObject(Debris.classID, position.x, position.y);
 
 		//Vars
-		temp.velocity.x = Random.Range(-8.0f, 8.0f) - 8 + (sprite + 0.5f) * (16.0f / debrisSprites.Length);
+		debris.velocity.x = Random.Range(-8.0f, 8.0f) - 8 + (spriteIndex + 0.5f) * (16.0f / debrisSprites.Length);
 		// Pieces thrown further sideways get less lift, so the burst stays roughly round.
-		temp.velocity.y = Random.Range(8.0f, 20.0f) - Mathf.Abs(temp.velocity.x) * 0.75f;
-		temp.gravityStrength = -0.7f;
-		temp.debrisSprite = debrisSprites[sprite];
-		temp.playSound = true;
+		debris.velocity.y = Random.Range(8.0f, 20.0f) - Mathf.Abs(debris.velocity.x) * 0.75f;
+		debris.gravityStrength = -0.7f;
+		debris.debrisSprite = debrisSprites[spriteIndex];
+		debris.playSound = true;
 	}
 }
