@@ -71,38 +71,38 @@ public class Traumagotcha : FPBaseEnemy
 
 	void OnDrawGizmosSelected()
 	{
-		Vector3 tip = new Vector3();
-		Vector3 baseln = new Vector3();
-		tip.z = 0;
-		baseln.z = 0;
+		Vector3 pointA = new Vector3();
+		Vector3 pointB = new Vector3();
+		pointA.z = 0;
+		pointB.z = 0;
 
 		// Draw weakpoint hitbox;
 		if (hbWeakpoint.visible)
 		{
 			Gizmos.color = new Color(0.75f, 0.0f, 0.0f, 1.0f);
-			tip.x = transform.position.x + hbWeakpoint.left;
-			baseln.x = transform.position.x + hbWeakpoint.right;
-			tip.y = transform.position.y + hbWeakpoint.top;
-			baseln.y = transform.position.y + hbWeakpoint.top;
-			Gizmos.DrawLine(tip, baseln);
+			pointA.x = transform.position.x + hbWeakpoint.left;
+			pointB.x = transform.position.x + hbWeakpoint.right;
+			pointA.y = transform.position.y + hbWeakpoint.top;
+			pointB.y = transform.position.y + hbWeakpoint.top;
+			Gizmos.DrawLine(pointA, pointB);
 
-			tip.x = transform.position.x + hbWeakpoint.left;
-			baseln.x = transform.position.x + hbWeakpoint.right;
-			tip.y = transform.position.y + hbWeakpoint.bottom;
-			baseln.y = transform.position.y + hbWeakpoint.bottom;
-			Gizmos.DrawLine(tip, baseln);
+			pointA.x = transform.position.x + hbWeakpoint.left;
+			pointB.x = transform.position.x + hbWeakpoint.right;
+			pointA.y = transform.position.y + hbWeakpoint.bottom;
+			pointB.y = transform.position.y + hbWeakpoint.bottom;
+			Gizmos.DrawLine(pointA, pointB);
 
-			tip.x = transform.position.x + hbWeakpoint.left;
-			baseln.x = transform.position.x + hbWeakpoint.left;
-			tip.y = transform.position.y + hbWeakpoint.top;
-			baseln.y = transform.position.y + hbWeakpoint.bottom;
-			Gizmos.DrawLine(tip, baseln);
+			pointA.x = transform.position.x + hbWeakpoint.left;
+			pointB.x = transform.position.x + hbWeakpoint.left;
+			pointA.y = transform.position.y + hbWeakpoint.top;
+			pointB.y = transform.position.y + hbWeakpoint.bottom;
+			Gizmos.DrawLine(pointA, pointB);
 
-			tip.x = transform.position.x + hbWeakpoint.right;
-			baseln.x = transform.position.x + hbWeakpoint.right;
-			tip.y = transform.position.y + hbWeakpoint.top;
-			baseln.y = transform.position.y + hbWeakpoint.bottom;
-			Gizmos.DrawLine(tip, baseln);
+			pointA.x = transform.position.x + hbWeakpoint.right;
+			pointB.x = transform.position.x + hbWeakpoint.right;
+			pointA.y = transform.position.y + hbWeakpoint.top;
+			pointB.y = transform.position.y + hbWeakpoint.bottom;
+			Gizmos.DrawLine(pointA, pointB);
 		}
 
 		Gizmos.color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
