@@ -34,33 +34,33 @@ public class Turretus : FPBaseEnemy
 
 	private void OnDrawGizmosSelected()
 	{
-		Vector3 result = default(Vector3);
-		result.z = 0f;
-		Vector3 result2 = default(Vector3);
-		result2.z = 0f;
+		Vector3 pointA = default(Vector3);
+		pointA.z = 0f;
+		Vector3 pointB = default(Vector3);
+		pointB.z = 0f;
 		if (hbWeakpoint.visible)
 		{
 			Gizmos.color = new Color(0.75f, 0f, 0f, 1f);
-			result.x = base.transform.position.x + hbWeakpoint.left;
-			result2.x = base.transform.position.x + hbWeakpoint.right;
-			result.y = base.transform.position.y + hbWeakpoint.top;
-			result2.y = base.transform.position.y + hbWeakpoint.top;
-			Gizmos.DrawLine(result, result2);
-			result.x = base.transform.position.x + hbWeakpoint.left;
-			result2.x = base.transform.position.x + hbWeakpoint.right;
-			result.y = base.transform.position.y + hbWeakpoint.bottom;
-			result2.y = base.transform.position.y + hbWeakpoint.bottom;
-			Gizmos.DrawLine(result, result2);
-			result.x = base.transform.position.x + hbWeakpoint.left;
-			result2.x = base.transform.position.x + hbWeakpoint.left;
-			result.y = base.transform.position.y + hbWeakpoint.top;
-			result2.y = base.transform.position.y + hbWeakpoint.bottom;
-			Gizmos.DrawLine(result, result2);
-			result.x = base.transform.position.x + hbWeakpoint.right;
-			result2.x = base.transform.position.x + hbWeakpoint.right;
-			result.y = base.transform.position.y + hbWeakpoint.top;
-			result2.y = base.transform.position.y + hbWeakpoint.bottom;
-			Gizmos.DrawLine(result, result2);
+			pointA.x = base.transform.position.x + hbWeakpoint.left;
+			pointB.x = base.transform.position.x + hbWeakpoint.right;
+			pointA.y = base.transform.position.y + hbWeakpoint.top;
+			pointB.y = base.transform.position.y + hbWeakpoint.top;
+			Gizmos.DrawLine(pointA, pointB);
+			pointA.x = base.transform.position.x + hbWeakpoint.left;
+			pointB.x = base.transform.position.x + hbWeakpoint.right;
+			pointA.y = base.transform.position.y + hbWeakpoint.bottom;
+			pointB.y = base.transform.position.y + hbWeakpoint.bottom;
+			Gizmos.DrawLine(pointA, pointB);
+			pointA.x = base.transform.position.x + hbWeakpoint.left;
+			pointB.x = base.transform.position.x + hbWeakpoint.left;
+			pointA.y = base.transform.position.y + hbWeakpoint.top;
+			pointB.y = base.transform.position.y + hbWeakpoint.bottom;
+			Gizmos.DrawLine(pointA, pointB);
+			pointA.x = base.transform.position.x + hbWeakpoint.right;
+			pointB.x = base.transform.position.x + hbWeakpoint.right;
+			pointA.y = base.transform.position.y + hbWeakpoint.top;
+			pointB.y = base.transform.position.y + hbWeakpoint.bottom;
+			Gizmos.DrawLine(pointA, pointB);
 		}
 	}
 
@@ -103,12 +103,12 @@ public class Turretus : FPBaseEnemy
 	{
 		// Result codes used here: DAMAGED is a plain hit, KILLED is a knockout and FROZEN is a
 		// freeze. Any other value changes nothing.
-		int num = DamageCheck();
-		if (num == DAMAGED)
+		int hitState = DamageCheck();
+		if (hitState == DAMAGED)
 		{
 			flashTime = 2f;
 		}
-		else if (num == KILLED)
+		else if (hitState == KILLED)
 		{
 			flashTime = 2f;
 			FPAudio.PlaySfx(sfxKO);
@@ -117,7 +117,7 @@ public class Turretus : FPBaseEnemy
 			activationMode = FPActivationMode.ALWAYS_ACTIVE;
 			invincibility = 20f;
 		}
-		else if (num == FROZEN)
+		else if (hitState == FROZEN)
 		{
 			// Health is set back to 1 so the frozen foe survives until it is hit again.
 			health = 1f;
@@ -152,20 +152,20 @@ public class Turretus : FPBaseEnemy
 	private void State_Default()
 	{
 		FPBaseObject target = null;
-		float num = 10000f;
+		float closestDistance = 10000f;
 		// Only horizontal distance counts, so the turret faces whichever player is nearest along
 		// x, whatever the height.
 		while (FPStage.ForEach(FPPlayer.classID, ref target))
 		{
-			float num2 = Mathf.Abs(target.position.x - position.x);
+			float playerDistance = Mathf.Abs(target.position.x - position.x);
 			// While frozen the loop skips every player and the facing stays as it was.
 			if (frozen)
 			{
 				continue;
 			}
-			if (num2 < num)
+			if (playerDistance < closestDistance)
 			{
-				num = num2;
+				closestDistance = playerDistance;
 				if (target.position.x < position.x)
 				{
 					direction = FPDirection.FACING_LEFT;
@@ -198,26 +198,26 @@ public class Turretus : FPBaseEnemy
 		{
 			// Spawned 16 units up and 32 units out on the facing side, so the shot begins ahead of
 			// the barrel.
-			ProjectileBasic projectileBasic = (ProjectileBasic)FPStage.CreateStageObject(ProjectileBasic.classID, position.x, position.y + 16f);
-			projectileBasic.animatorController = projectileAnimator;
-			projectileBasic.animator = projectileBasic.GetComponent<Animator>();
-			projectileBasic.animator.runtimeAnimatorController = projectileBasic.animatorController;
-			projectileBasic.direction = direction;
-			projectileBasic.angle = 0f;
-			projectileBasic.velocity.y = shotVelocityY;
-			projectileBasic.explodeType = FPExplodeType.EXPLOSION;
-			projectileBasic.sfxExplode = sfxProjectileHit;
-			projectileBasic.parentObject = this;
-			projectileBasic.faction = faction;
+			ProjectileBasic shot = (ProjectileBasic)FPStage.CreateStageObject(ProjectileBasic.classID, position.x, position.y + 16f);
+			shot.animatorController = projectileAnimator;
+			shot.animator = shot.GetComponent<Animator>();
+			shot.animator.runtimeAnimatorController = shot.animatorController;
+			shot.direction = direction;
+			shot.angle = 0f;
+			shot.velocity.y = shotVelocityY;
+			shot.explodeType = FPExplodeType.EXPLOSION;
+			shot.sfxExplode = sfxProjectileHit;
+			shot.parentObject = this;
+			shot.faction = faction;
 			if (direction == FPDirection.FACING_LEFT)
 			{
-				projectileBasic.position.x -= 32f;
-				projectileBasic.velocity.x = 0f - shotVelocityX;
+				shot.position.x -= 32f;
+				shot.velocity.x = 0f - shotVelocityX;
 			}
 			else
 			{
-				projectileBasic.position.x += 32f;
-				projectileBasic.velocity.x = shotVelocityX;
+				shot.position.x += 32f;
+				shot.velocity.x = shotVelocityX;
 			}
 			FPAudio.PlaySfx(sfxShoot);
 			hasShot = true;
@@ -261,14 +261,14 @@ public class Turretus : FPBaseEnemy
 		position.x += velocity.x * FPStage.deltaTime;
 		position.y += velocity.y * FPStage.deltaTime;
 		angle -= deathSpinSpeed;
-		int num = DamageCheck();
-		if (num == KILLED)
+		int hitState = DamageCheck();
+		if (hitState == KILLED)
 		{
 			flashTime = 2f;
 			FPAudio.PlaySfx(sfxKO);
 			frozen = false;
 		}
-		else if (num == FROZEN)
+		else if (hitState == FROZEN)
 		{
 			health = 1f;
 			state = State_Frozen;
@@ -281,9 +281,9 @@ public class Turretus : FPBaseEnemy
 			for (int i = 0; i < debrisSprites.Length; i++)
 			{
 				Sprite sprite = debrisSprites[i];
-				int num2 = UnityEngine.Random.Range(i, debrisSprites.Length);
-				debrisSprites[i] = debrisSprites[num2];
-				debrisSprites[num2] = sprite;
+				int randomIndex = UnityEngine.Random.Range(i, debrisSprites.Length);
+				debrisSprites[i] = debrisSprites[randomIndex];
+				debrisSprites[randomIndex] = sprite;
 			}
 			for (int j = 0; j < debrisSprites.Length; j++)
 			{
@@ -301,26 +301,26 @@ public class Turretus : FPBaseEnemy
 	{
 		// Three crystals are thrown at 55, 90 and 125 degrees with speed 5, so they spread up and
 		// out in a fan.
-		for (float num = 55f; num <= 125f; num += 35f)
+		for (float launchAngle = 55f; launchAngle <= 125f; launchAngle += 35f)
 		{
-			ItemCrystal itemCrystal = (ItemCrystal)FPStage.CreateStageObject(ItemCrystal.classID, position.x, position.y);
-			itemCrystal.state = itemCrystal.State_Released;
-			itemCrystal.velocity.x = Mathf.Cos(num * Mathf.Deg2Rad) * 5f;
-			itemCrystal.velocity.y = Mathf.Sin(num * Mathf.Deg2Rad) * 5f;
+			ItemCrystal crystal = (ItemCrystal)FPStage.CreateStageObject(ItemCrystal.classID, position.x, position.y);
+			crystal.state = crystal.State_Released;
+			crystal.velocity.x = Mathf.Cos(launchAngle * Mathf.Deg2Rad) * 5f;
+			crystal.velocity.y = Mathf.Sin(launchAngle * Mathf.Deg2Rad) * 5f;
 		}
 	}
 
-	private void Action_Debris(int sprite)
+	private void Action_Debris(int spriteIndex)
 	{
-		Debris obj = (Debris)FPStage.CreateStageObject(Debris.classID, position.x, position.y);
+		Debris debris = (Debris)FPStage.CreateStageObject(Debris.classID, position.x, position.y);
 		// The bases for 4 sprites are -6, -2, 2 and 6, so the pieces fan from left to right, plus
 		// a random jitter of ±8.
-		obj.velocity.x = UnityEngine.Random.Range(-8f, 8f) - 8f + (sprite + 0.5f) * (16f / debrisSprites.Length);
+		debris.velocity.x = UnityEngine.Random.Range(-8f, 8f) - 8f + (spriteIndex + 0.5f) * (16f / debrisSprites.Length);
 		// Faster sideways pieces are thrown less high. A piece with x speed 8 loses 6 from its
 		// upward speed of 8 to 20.
-		obj.velocity.y = UnityEngine.Random.Range(8f, 20f) - Mathf.Abs(obj.velocity.x) * 0.75f;
-		obj.gravityStrength = -0.7f;
-		obj.debrisSprite = debrisSprites[sprite];
-		obj.playSound = true;
+		debris.velocity.y = UnityEngine.Random.Range(8f, 20f) - Mathf.Abs(debris.velocity.x) * 0.75f;
+		debris.gravityStrength = -0.7f;
+		debris.debrisSprite = debrisSprites[spriteIndex];
+		debris.playSound = true;
 	}
 }
