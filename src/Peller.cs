@@ -153,19 +153,19 @@ public class Peller : FPBase360Enemy {
 		// A bomb drops whenever the timer passes the start of a 5-unit window before 50, once a
 		// window at any frame step. explodeTimer grows with shootTimer, so later bombs explode later.
 		if (shootTimer < 50 && Mathf.Repeat(shootTimer,5) < FPStage.deltaTime) {
-			PellerBomb pb = (PellerBomb)FPStage.CreateStageObject(PellerBomb.classID,position.x,position.y-10);
+			PellerBomb bomb = (PellerBomb)FPStage.CreateStageObject(PellerBomb.classID,position.x,position.y-10);
 			// Calculate Movement
-			pb.direction = direction;
+			bomb.direction = direction;
 			if (direction == FPDirection.FACING_LEFT) {
-				pb.velocity.x = Random.Range(-3.0F,0);
+				bomb.velocity.x = Random.Range(-3.0F,0);
 			} else {
-				pb.velocity.x = Random.Range(0f,3.0F);
+				bomb.velocity.x = Random.Range(0f,3.0F);
 			}
 			
-			pb.velocity.y = Random.Range(-2.0F,0);
-			pb.explodeTimer = 60+shootTimer;
-			pb.parentObject = this;
-			pb.faction = faction;
+			bomb.velocity.y = Random.Range(-2.0F,0);
+			bomb.explodeTimer = 60+shootTimer;
+			bomb.parentObject = this;
+			bomb.faction = faction;
 		}
 		if (shootTimer > 70) {
 			shootTimer = 0;
@@ -185,11 +185,11 @@ public class Peller : FPBase360Enemy {
 	void SetTarget() {
 		target = start;
 		FPBaseObject player = null;
-		float P1Dist = 10000;
+		float closestDistance = 10000;
 		while (FPStage.ForEach(FPPlayer.classID,ref player)) {
-			float tDist = Mathf.Abs(player.position.x-position.x);
-			if (tDist < P1Dist) {
-				P1Dist = tDist;
+			float playerDistance = Mathf.Abs(player.position.x-position.x);
+			if (playerDistance < closestDistance) {
+				closestDistance = playerDistance;
 				if (player.position.x < position.x) {
 					direction = FPDirection.FACING_LEFT;
 					target.x = player.position.x - 40;
@@ -268,35 +268,35 @@ public class Peller : FPBase360Enemy {
 	}
 	void Action_ReleaseCrystals() {
 		// Three crystals at 55°, 90° and 125°, speed 5.
-		for (float d = 55; d <= 125; d += 35) {
+		for (float launchAngle = 55; launchAngle <= 125; launchAngle += 35) {
 			// Create Crystal
-			ItemCrystal ic = (ItemCrystal)FPStage.CreateStageObject(ItemCrystal.classID,position.x,position.y);
-			ic.state = ic.State_Released;
-			ic.velocity.x = Mathf.Cos(d*Mathf.Deg2Rad) * 5;
-			ic.velocity.y = Mathf.Sin(d*Mathf.Deg2Rad) * 5;
+			ItemCrystal crystal = (ItemCrystal)FPStage.CreateStageObject(ItemCrystal.classID,position.x,position.y);
+			crystal.state = crystal.State_Released;
+			crystal.velocity.x = Mathf.Cos(launchAngle*Mathf.Deg2Rad) * 5;
+			crystal.velocity.y = Mathf.Sin(launchAngle*Mathf.Deg2Rad) * 5;
 		}
 	}
 	
-	void Action_Debris(int sprite) {
+	void Action_Debris(int spriteIndex) {
 		Debris debris = (Debris)FPStage.CreateStageObject(Debris.classID,position.x,position.y);
 		
 		FPCamera.stageCamera.targetPlayer.screenShake = Mathf.Max(FPCamera.stageCamera.targetPlayer.screenShake,10);
-		debris.velocity.x = Random.Range(-8F,8F) - 8 + (sprite+0.5F) * (16F/debrisSprites.Length);
+		debris.velocity.x = Random.Range(-8F,8F) - 8 + (spriteIndex+0.5F) * (16F/debrisSprites.Length);
 		debris.velocity.y = Random.Range(8F,20F) - Mathf.Abs(debris.velocity.x) * 0.75F;
 		debris.gravityStrength = -0.7F;
-		debris.debrisSprite = debrisSprites[sprite];
+		debris.debrisSprite = debrisSprites[spriteIndex];
 		debris.playSound = true;
 		
 		//Generate Peller Bombs
-		PellerBomb pb = (PellerBomb)FPStage.CreateStageObject(PellerBomb.classID,position.x,position.y-10);
+		PellerBomb bomb = (PellerBomb)FPStage.CreateStageObject(PellerBomb.classID,position.x,position.y-10);
 		// Calculate Movement
-		pb.direction = direction;
+		bomb.direction = direction;
 		// Each debris piece also releases a bomb. Higher indices fly higher and explode later: 60,
 		// 70, 80, 90 for four sprites.
-		pb.velocity.x = Random.Range(-6.0F,6.0F);
-		pb.velocity.y = Random.Range(2.0F,3.0F) + sprite * 1.5F;
-		pb.explodeTimer = 60+sprite*10;
-		pb.parentObject = this;
-		pb.faction = faction;
+		bomb.velocity.x = Random.Range(-6.0F,6.0F);
+		bomb.velocity.y = Random.Range(2.0F,3.0F) + spriteIndex * 1.5F;
+		bomb.explodeTimer = 60+spriteIndex*10;
+		bomb.parentObject = this;
+		bomb.faction = faction;
 	}
 }
