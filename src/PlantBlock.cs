@@ -107,8 +107,8 @@ public class PlantBlock : FPBaseEnemy
     /// </summary>
     private void InteractWithObjects()
     {
-        int action = DamageCheck();
-        switch (action)
+        int hitState = DamageCheck();
+        switch (hitState)
         {
             case DAMAGED: //Knockback
                 break;
@@ -147,15 +147,15 @@ public class PlantBlock : FPBaseEnemy
     private void State_Death()
     {
         //Shuffle the debris sprites
-        Sprite temp;
+        Sprite sprite;
         int index;
         // Fisher-Yates shuffle, so each debris direction gets a random sprite.
         for (int i = 0; i < debrisSprites.Length; ++i)
         {
-            temp = debrisSprites[i];
+            sprite = debrisSprites[i];
             index = Random.Range(i, debrisSprites.Length);
             debrisSprites[i] = debrisSprites[index];
-            debrisSprites[index] = temp;
+            debrisSprites[index] = sprite;
         }
 
         for (int i = 0; i < debrisSprites.Length; ++i)
@@ -210,16 +210,16 @@ public class PlantBlock : FPBaseEnemy
         }
     }
 
-    private void Action_Debris(int sprite)
+    private void Action_Debris(int spriteIndex)
     {
         Glass debris = (Glass)FPStage.CreateStageObject(Glass.classID, position.x, position.y);
         // Each index gets its own 16/count wide band of horizontal speed plus a random spread.
         // With 4 sprites, centres are -6, -2, 2 and 6, before the ±8 jitter.
-        debris.velocity.x = UnityEngine.Random.Range(-8f, 8f) - 8 + (sprite + 0.5f) * (16.0f / debrisSprites.Length);
+        debris.velocity.x = UnityEngine.Random.Range(-8f, 8f) - 8 + (spriteIndex + 0.5f) * (16.0f / debrisSprites.Length);
         // Faster sideways pieces launch lower.
         debris.velocity.y = UnityEngine.Random.Range(8f, 20f) - Mathf.Abs(debris.velocity.x) * 0.75f;
         debris.gravityStrength = -0.7f;
-        debris.debrisSprite = debrisSprites[sprite];
+        debris.debrisSprite = debrisSprites[spriteIndex];
     }
 
     private void FallCheck()
