@@ -58,11 +58,11 @@ public class LargeBell : FPBaseEnemy
 
     void Start()
     {
-        GameObject obj = new GameObject("BellAudioSource");
-        obj.transform.parent = gameObject.transform;
+        GameObject audioObject = new GameObject("BellAudioSource");
+        audioObject.transform.parent = gameObject.transform;
 
         // A dedicated channel lets each hit cut off the previous ring before playing again.
-        audioChannel = obj.AddComponent<AudioSource>();
+        audioChannel = audioObject.AddComponent<AudioSource>();
 
         base.Start();
         classID = FPStage.RegisterObjectType(this.gameObject, this.GetType().Name);
@@ -77,11 +77,11 @@ public class LargeBell : FPBaseEnemy
         // Health stays at zero every frame, so damage never destroys the bell.
         health = 0;
 
-        int check = DamageCheck();
+        int hitState = DamageCheck();
         // Only the KILLED result from DamageCheck releases items and rings; the flags are cleared
         // so items drop once.
-        if (check != DAMAGED)
-            if (check == KILLED)
+        if (hitState != DAMAGED)
+            if (hitState == KILLED)
             {
                 if (containsCrystals)
                 {
@@ -124,14 +124,14 @@ public class LargeBell : FPBaseEnemy
             angle = 0;
         }
 
-        FPBaseObject obj = null;
+        FPBaseObject explosionObject = null;
         // The 20-unit invincibility after a blast keeps one explosion from hitting it again every
         // frame.
         if (invincibility <= 0)
-            while (FPStage.ForEach(Explosion.classID, ref obj))
+            while (FPStage.ForEach(Explosion.classID, ref explosionObject))
             {
-                Explosion explosion = (Explosion)obj;
-                if (FPCollision.CheckOOBB(this, hbWeakpoint, obj, explosion.hbTouch))
+                Explosion explosion = (Explosion)explosionObject;
+                if (FPCollision.CheckOOBB(this, hbWeakpoint, explosionObject, explosion.hbTouch))
                 {
                     velocity.y = 4.5f;
                     // Random.Range on ints excludes 2, so the push is either -6 or +6.
